@@ -1,0 +1,38 @@
+namespace GalveVel.ModelHelper
+{
+    public class EnumHelper
+    {
+        public EnumHelper()
+        {
+
+        }
+        /// <summary>
+        /// The numeric order matters: values start at 0 and rise from FreeLimited to Elite.
+        /// </summary>
+        public enum EllaLioVersion
+        {
+            [System.ComponentModel.Description("FreeLimited")]
+            FreeLimited = 0,
+            [System.ComponentModel.Description("FreeUnlimited")]
+            FreeUnlimited,
+            [System.ComponentModel.Description("Basic")]
+            Basic,
+            [System.ComponentModel.Description("Elite")]
+            Elite,
+
+        };
+
+        /// <summary>
+        /// Scores run 0 to 2, from Low to High. Each Description repeats its member's name.
+        /// </summary>
+        public enum PrivacyScore
+        {
+            [System.ComponentModel.Description("Low")]
+            Low = 0,
+            [System.ComponentModel.Description("Medium")]
+            Medium,
+            [System.ComponentModel.Description("High")]
+            High
+        };
+    }
+}
