@@ -43,6 +43,8 @@ namespace NetFilter
         /// <summary>
         /// The port the proxy listens on (the one chosen by the system when 0 was asked for).
         /// </summary>
+        private Thread accept;
+
         public int Port
         {
             get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
@@ -52,13 +54,17 @@ namespace NetFilter
         {
             listener = new TcpListener(IPAddress.Loopback, requestedPort);
             listener.Start();
-            Thread accept = new Thread(AcceptLoop) { IsBackground = true };
+            accept = new Thread(AcceptLoop) { IsBackground = true };
             accept.Start();
         }
 
+        /// <summary>
+        /// Stops listening and waits for the accepting thread to end.
+        /// </summary>
         public void Stop()
         {
             listener.Stop();
+            accept.Join();
         }
 
         private void AcceptLoop()

@@ -44,7 +44,7 @@ namespace EllaLio.Tests
             HttpListener server = new HttpListener();
             server.Prefixes.Add(site);
             server.Start();
-            Task.Run(() =>
+            Task serving = Task.Run(() =>
             {
                 while (server.IsListening)
                 {
@@ -80,6 +80,7 @@ namespace EllaLio.Tests
             {
                 driver.Stop();
                 server.Close();
+                serving.Wait();
             }
         }
     }
