@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlServerCe;
-using Priroto.EllaLio.Common.Base.Interface;
 using GalveVel.ModelHelper;
 using Priroto.EllaLio.Model;
-using Ekasrv.Common;
 using System.Security.Principal;
 
 namespace Priroto.ModelHelper
