@@ -64,7 +64,7 @@ namespace PrivacyCore.Helper
                 string text = Convert.ToBase64String(ProtectedData.Protect(plain, Entropy, DataProtectionScope.CurrentUser));
                 lock (FileLock)
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                    Directory.CreateDirectory(FilePath.Substring(0, FilePath.LastIndexOfAny(new[] { '\\', '/' })));
                     File.WriteAllText(FilePath, text);
                 }
                 return text;

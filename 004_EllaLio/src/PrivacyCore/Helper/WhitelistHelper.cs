@@ -29,7 +29,7 @@ namespace PrivacyCore.Helper
                 {
                     if (!File.Exists(path))
                     {
-                        Directory.CreateDirectory(Path.GetDirectoryName(path));
+                        Directory.CreateDirectory(path.Substring(0, path.LastIndexOfAny(new[] { '\\', '/' })));
                         string defaults = global::PrivacyCore.PrivacyCore.LocalAppDataPath + LocalAppDataFolder.DefaultCookieWhitelistPath;
                         if (File.Exists(defaults))
                         {

@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
+using PrivacyCore.Helper;
+using PrivacyCore.Models.Constants;
+using PrivacyCore.Models.Enum;
+using Xunit;
+using Core = PrivacyCore.PrivacyCore;
+
+namespace EllaLio.Tests
+{
+    /// <summary>
+    /// PrivacyCore as Index and its bound objects call it, on the test database (found through
+    /// HKLM ...\Uninstall\EllaLio DBRelativePath) and a local application data folder under the
+    /// test root.
+    /// </summary>
+    public class PrivacyCoreTests
+    {
+        public PrivacyCoreTests()
+        {
+            GalveVel.ModelHelper.Constants.LocalAppDataFolder.LocalAppDataEllaLioPath = Path.Combine(TestDatabase.Root, "LocalAppData", "EllaLio");
+            string dataSource = MiroTra.Helper.GetConnectionString().Split(';')[0].Substring("Data Source=".Length);
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(GalveVel.ModelHelper.Constants.RegistryPath.UninstallEllaLioPath))
+            {
+                key.SetValue("DBRelativePath", dataSource);
+            }
+        }
+
+        [Fact]
+        public void ConfigHelper_ValuesRoundTrip_MissingKeyIsNull()
+        {
+            ConfigHelper config = Core.Instance.ConfigHelper;
+            Assert.True(config.UpdateValueByKey(ConfigKey.OnBoardingSteps, "Step1"));
+            Assert.True(config.UpdateValueByKey(ConfigKey.OnBoardingSteps, "Done"));
+            config.UpdateValueByKey(ConfigKey.TrackingAttemptInterval, TrackingAttemptFrequency.Low.String());
+
+            Assert.Equal("Done", config.GetValue(ConfigKey.OnBoardingSteps));
+            Assert.Equal(1, Convert.ToInt32(TestDatabase.Scalar("SELECT COUNT(*) FROM CONFIG WHERE [Key] = 'OnBoardingSteps'")));
+            var values = config.GetValues(new[] { ConfigKey.OnBoardingSteps, ConfigKey.TrackingAttemptInterval, "NoSuchKey" });
+            Assert.Equal("sixhour", values[ConfigKey.TrackingAttemptInterval]);
+            Assert.False(values.ContainsKey("NoSuchKey"));
+            // Callers turn a missing value into 0 with Convert.ToInt32, which needs null, not "".
+            Assert.Null(config.GetValue("NoSuchKey"));
+        }
+
+        [Fact]
+        public void RegistryHelper_SavesAndReadsUnderTimenVersion()
+        {
+            RegistryHelper registry = Core.Instance.RegistryHelper;
+            Assert.True(registry.SaveHKCUKeyValue("TotalCookieClears", 42.String()));
+
+            Assert.Equal("42", registry.GetHKCUKeyValue("TotalCookieClears"));
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\TimenVersion"))
+            {
+                Assert.Equal("42", key.GetValue("TotalCookieClears"));
+            }
+            Assert.Null(registry.GetHKCUKeyValue("NeverWritten"));
+            Assert.True(registry.RegistryValid());
+        }
+
+        [Fact]
+        public void TrackingHelper_ReturnsNLatest_DeletesByType()
+        {
+            TestDatabase.Execute("DELETE FROM TrackingHistory");
+            TestDatabase.Execute("DELETE FROM ObfuscationHistory");
+            foreach (string source in new[] { "a.example", "b.example", "c.example" })
+            {
+                TestDatabase.Execute("INSERT INTO TrackingHistory ([Source], [Type], [Epoch]) VALUES ('" + source + "', 'tracker', 1600000000)");
+            }
+            TestDatabase.Execute("INSERT INTO ObfuscationHistory ([Browser], [TrackingID], [Epoch]) VALUES ('GoogleChrome', 'id-1', 1600000000)");
+            TrackingHelper tracking = Core.Instance.TrackingHelper;
+
+            var latest = tracking.GetNTrackers(2);
+            Assert.Equal(new[] { "c.example", "b.example" }, latest.ConvertAll(t => t.Source));
+            Assert.Equal(2, tracking.GetLatestTrackingActivityCount(latest[1].Id - 1, out var newest, out bool step2));
+            Assert.Equal("c.example", newest.Source);
+            Assert.True(step2);
+
+            Assert.True(tracking.DeleteHistoryRecords(100000, "PotentialTracking", out int deleted));
+            Assert.Equal(3, deleted);
+            Assert.Empty(tracking.GetNTrackers(10));
+            Assert.Single(tracking.GetLastNObfuscationHistory(10));
+            Assert.False(tracking.DeleteHistoryRecords(100000, "other", out deleted));
+        }
+
+        [Fact]
+        public void WhitelistHelper_AddAndDelete_KeepOtherLines()
+        {
+            WhitelistHelper whitelist = Core.Instance.WhitelistHelper;
+            string path = whitelist.GetCookieWhitelistPath();
+            File.WriteAllLines(path, new[] { "kept.org|1590000000", "legacy.net" });
+
+            whitelist.AddCookieWhitelistEntry("https://www.Example.com/page?q=1", out bool added);
+            whitelist.AddCookieWhitelistEntry("example.com", out bool addedTwice);
+            whitelist.AddCookieWhitelistEntry("nodot", out bool addedInvalid);
+            whitelist.DeleteCookieWhitelistEntry("legacy.net", out bool removed);
+
+            Assert.True(added);
+            Assert.False(addedTwice);
+            Assert.False(addedInvalid);
+            Assert.True(removed);
+            string[] lines = whitelist.GetCookieWhitelistFromFile();
+            Assert.Equal(2, lines.Length);
+            Assert.Equal("kept.org|1590000000", lines[0]);
+            Assert.Matches(@"^example\.com\|\d{10}$", lines[1]);
+        }
+
+        [Fact]
+        public void EmailCheckAndEpochConversions()
+        {
+            Assert.True(Core.Instance.CommonHelper.EmailValid("user.name@example.com"));
+            Assert.False(Core.Instance.CommonHelper.EmailValid("user@"));
+
+            DateTime local = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime();
+            Assert.Equal(1577836800, local.LocalToEpochNoNull());
+            Assert.Equal(1577836800, ((DateTime?)local).LocalToEpoch());
+            Assert.Null(((DateTime?)null).LocalToEpoch());
+            Assert.Equal(local, "1577836800".ToLocalDateTime());
+            // Aliased names write the long one, which the cookie schedulers compare against.
+            Assert.Equal("GoogleChrome", Browsers.CH.String());
+        }
+    }
+}
