@@ -1,0 +1,193 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using Microsoft.Win32;
+using PrivacyCore.Models.Constants;
+using PrivacyCore.Models.Enum;
+using PrivacySDK.Models.Enum;
+using Xunit;
+
+namespace EllaLio.Tests
+{
+    /// <summary>
+    /// PrivacySDK as Index and the Cef bound objects call it: cookies in browser-shaped stores
+    /// made under the test's TEMP parent, the Chrome user agent row, the filter process and the
+    /// licence.
+    /// </summary>
+    public class PrivacySDKTests
+    {
+        private static PrivacySDK.PrivacySDK Sdk { get { return PrivacySDK.PrivacySDK.Instance; } }
+
+        public PrivacySDKTests()
+        {
+            TestDatabase.Execute("DELETE FROM UA_Intercept");
+            TestDatabase.Execute("DELETE FROM CONFIG");
+            // PrivacyCore opens the database HKLM DBRelativePath names: the test's one.
+            string source = Regex.Match(MiroTra.Helper.GetConnectionString(), "Data Source=([^;]*)").Groups[1].Value;
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(GalveVel.ModelHelper.Constants.RegistryPath.UninstallEllaLioPath))
+            {
+                key.SetValue("DBRelativePath", source);
+            }
+        }
+
+        private static void Sql(string database, params string[] statements)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(database));
+            using (var connection = new SQLiteConnection("Data Source=" + database))
+            {
+                connection.Open();
+                foreach (string sql in statements)
+                {
+                    using (var command = new SQLiteCommand(sql, connection))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
+        private static string Hosts(string database, string sql)
+        {
+            using (var connection = new SQLiteConnection("Data Source=" + database))
+            using (var command = new SQLiteCommand(sql, connection))
+            {
+                connection.Open();
+                return Convert.ToString(command.ExecuteScalar());
+            }
+        }
+
+        [Fact]
+        public void Cookies_AreCountedAndCleared_KeepingWhitelistedDomains()
+        {
+            string chrome = Path.Combine(TestDatabase.Root, "Google", "Chrome", "User Data", "Default", "Cookies");
+            Sql(chrome, "CREATE TABLE cookies (host_key TEXT, name TEXT)",
+                "INSERT INTO cookies VALUES ('.keep.test', 'a'), ('ads.tracker.test', 'b'), ('shop.example.test', 'c')");
+            string roaming = Path.Combine(TestDatabase.Root, "Roaming");
+            string firefox = Path.Combine(roaming, "Mozilla", "Firefox", "Profiles", "t.default", "cookies.sqlite");
+            Sql(firefox, "CREATE TABLE moz_cookies (id INTEGER PRIMARY KEY, host TEXT, name TEXT)",
+                "INSERT INTO moz_cookies (host, name) VALUES ('.keep.test', 'a'), ('www.keep.test', 'b'), ('tracker.test', 'c')");
+            File.WriteAllText(Path.Combine(roaming, "Mozilla", "Firefox", "profiles.ini"), "[Profile0]\nName=default\nIsRelative=1\nPath=Profiles/t.default\nDefault=1\n");
+            PrivacyCore.PrivacyCore.Instance.WhitelistHelper.AddCookieWhitelistEntry("keep.test", out bool added);
+            // Mono's ApplicationData (Firefox's and Opera's roaming folder) follows XDG_CONFIG_HOME.
+            string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", roaming);
+            try
+            {
+                var cookies = Sdk.BrowserCookieHelper;
+                Assert.Equal(3, cookies.GetGoogleChromeCookieCount());
+                Assert.Equal(3, cookies.GetMozillaFirefoxCookieCount());
+                Assert.Equal(6, cookies.GetCookieCount().TotalCookies);
+
+                var settings = new EllaLio.Models.CookieClearingSettings { IsHttpCookies = true };
+                Assert.Equal(2, cookies.ClearSelectedContent(new System.Collections.Generic.List<BrowserAttribute> { BrowserAttribute.HTTPCookies }, Browsers.GoogleChrome, settings, true));
+                Assert.Equal(".keep.test", Hosts(chrome, "SELECT group_concat(host_key) FROM cookies"));
+                Assert.Equal("True", PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(ConfigKey.IsSaveMySetting));
+                Assert.Contains("\"IsHttpCookies\":true", PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(ConfigKey.ClearDataSelectionSetting));
+
+                Assert.Equal(1, cookies.ClearCookiesOnScheduler("firefox.exe"));
+                Assert.Equal(".keep.test,www.keep.test", Hosts(firefox, "SELECT group_concat(host) FROM (SELECT host FROM moz_cookies ORDER BY host)"));
+
+                cookies.UpdateCookieDataAfterClearing(2);
+                cookies.UpdateCookieDataAfterClearing(1);
+                Assert.Equal("3", PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(ConfigKey.TotalCookiesCleared));
+                Assert.Equal("3", PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(ConfigKey.CookieClearedToday));
+                Assert.Equal("3", Convert.ToString(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue("TotalCookies")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            }
+        }
+
+        [Fact]
+        public void ChromeObfuscation_ChangesTheUserAgentRow_AndRestorePutsTheDefaultBack()
+        {
+            var row = new MiroTra.UA_InterceptHelper();
+            row.Insert("", "1,2,3", true, false, false);
+
+            // Without the extension nothing reads the row, so it stays as it is.
+            Sdk.BrowserExtensionHelper.ObfuscateChromeFingerprint(ConfigKey.ChromeExtensionID);
+            Assert.Equal("", row.SelectData().UA);
+
+            Directory.CreateDirectory(Path.Combine(TestDatabase.Root, "Google", "Chrome", "User Data", "Default", "Extensions", ConfigKey.ChromeExtensionID));
+            Sdk.BrowserExtensionHelper.ObfuscateChromeFingerprint(ConfigKey.ChromeExtensionID);
+            var changed = row.SelectData();
+            Assert.Matches("^[A-Za-z0-9]{8}-[0-9]+$", changed.UA);
+            Assert.False(changed.IsRestore);
+            Assert.Equal(changed.UA, PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(ConfigKey.TrackignDetailsChrome));
+
+            Sdk.BrowserExtensionHelper.ChromeRestoreToDefault();
+            var restored = row.SelectData();
+            Assert.Equal("", restored.UA);
+            Assert.True(restored.IsRestore);
+        }
+
+        /// <summary>
+        /// The stand-in filter is a copy of the Mono runtime named EllaLioFilter.exe that runs a
+        /// small assembly sleeping for a minute (MONO_ENV_OPTIONS, read by the started runtime).
+        /// </summary>
+        [Fact]
+        public void Filter_StartsOneProcess_AndStopEndsItByName()
+        {
+            string folder = Path.Combine(TestDatabase.Root, "NetFilter");
+            Directory.CreateDirectory(folder);
+            string filter = Path.Combine(folder, "EllaLioFilter.exe");
+            File.Copy(Process.GetCurrentProcess().MainModule.FileName, filter, true);
+            Process.Start(new ProcessStartInfo("chmod", "+x \"" + filter + "\"") { UseShellExecute = false }).WaitForExit();
+            string sleeper = Path.Combine(folder, "Sleeper.exe");
+            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters { GenerateExecutable = true, OutputAssembly = sleeper },
+                "class Sleeper { static void Main() { System.Threading.Thread.Sleep(60000); } }");
+            Assert.Empty(compiled.Errors);
+            PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey("NetfilterExe", filter);
+
+            Environment.SetEnvironmentVariable("MONO_ENV_OPTIONS", sleeper);
+            try
+            {
+                Sdk.ProcessHelper.StartFilter();
+                System.Threading.Thread.Sleep(1000);
+                Sdk.ProcessHelper.StartFilter();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_ENV_OPTIONS", null);
+            }
+            Assert.Single(Process.GetProcessesByName("EllaLioFilter"));
+
+            Sdk.ProcessHelper.StopFilter();
+            Assert.Empty(Process.GetProcessesByName("EllaLioFilter"));
+        }
+
+        [Fact]
+        public void Licence_StaysUnlicensed_AndActivationReturnsTheRefusal()
+        {
+            Assert.Equal(License.NONE, PrivacySDK.Lic.LicenseHelper.GetLicense());
+            Assert.False(PrivacySDK.Lic.LicenseHelper.OpenKeySrvInitialized);
+
+            string error = PrivacySDK.Lic.LicenseHelper.LicenseActivate("user@mail.test", "KEY-1234", "welcome", License.NONE, out License license);
+            Assert.Equal(Ekc.KeyCheck.Refused, error);
+            Assert.Equal(License.NONE, license);
+
+            Assert.False(PrivacySDK.Lic.LicenseHelper.TrialActivate("user@mail.test", "welcome", License.NONE, out License trial));
+            Assert.Equal(License.NONE, trial);
+        }
+
+        [Fact]
+        public void PrivacyScore_AddsTheProtectionsInForce()
+        {
+            var config = PrivacyCore.PrivacyCore.Instance.ConfigHelper;
+            Assert.Equal(0, Sdk.GetPrivacyScore(true, true));
+            config.UpdateValueByKey(ConfigKey.GlobalFGChangesNetFilter, "True");
+            config.UpdateValueByKey(ConfigKey.GlobalFGChangesFF, "true");
+            config.UpdateValueByKey(ConfigKey.CookieClearIntervalCH, "0");
+            config.UpdateValueByKey(ConfigKey.VpnNetworkState, "4");
+            config.UpdateValueByKey(ConfigKey.DWSEmailMonitoringEnabled, "true");
+            // VPN counts only with isElite, monitoring only with isDWS.
+            Assert.Equal(65, Sdk.GetPrivacyScore(true, false));
+            Assert.Equal("65", Convert.ToString(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue("PrivacyScore")));
+        }
+    }
+}
