@@ -25,6 +25,7 @@ namespace EllaLio.Tests
         {
             TestDatabase.Execute("DELETE FROM UA_Intercept");
             TestDatabase.Execute("DELETE FROM CONFIG");
+            TestDatabase.Execute("DELETE FROM ObfuscationHistory");
             // PrivacyCore opens the database HKLM DBRelativePath names: the test's one.
             string source = Regex.Match(MiroTra.Helper.GetConnectionString(), "Data Source=([^;]*)").Groups[1].Value;
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(GalveVel.ModelHelper.Constants.RegistryPath.UninstallEllaLioPath))
@@ -118,6 +119,7 @@ namespace EllaLio.Tests
             Assert.Matches("^[A-Za-z0-9]{8}-[0-9]+$", changed.UA);
             Assert.False(changed.IsRestore);
             Assert.Equal(changed.UA, PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(ConfigKey.TrackignDetailsChrome));
+            Assert.Equal(changed.UA, TestDatabase.Scalar("SELECT [TrackingID] FROM [ObfuscationHistory] WHERE [Browser] = 'GoogleChrome'"));
 
             Sdk.BrowserExtensionHelper.ChromeRestoreToDefault();
             var restored = row.SelectData();

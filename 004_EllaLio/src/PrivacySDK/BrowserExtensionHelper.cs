@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlServerCe;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using Newtonsoft.Json;
+using PrivacyCore.Helper;
 using Browsers = PrivacyCore.Models.Enum.Browsers;
 using ConfigKey = PrivacyCore.Models.Constants.ConfigKey;
 
@@ -33,8 +35,9 @@ namespace PrivacySDK
         #region Obfuscate
 
         /// <summary>
-        /// The periodic rotation: every browser whose protection is on (GlobalFGChanges*) gets a
-        /// new identity, and the session fonts are changed once for all.
+        /// The periodic rotation: one new automatic tracking ID (also IE's user agent token and
+        /// Edge's ID when they are protected) with new session fonts, and a new identity for each
+        /// other browser whose protection is on (GlobalFGChanges*).
         /// </summary>
         public void ObfuscateAll()
         {
@@ -45,13 +48,23 @@ namespace PrivacySDK
                 var flags = config.GetValues(new[] { ConfigKey.GlobalFGChangesIE, ConfigKey.GlobalFGChangesCH, ConfigKey.GlobalFGChangesFF, ConfigKey.GlobalFGChangesEDGE, ConfigKey.GlobalFGChangesOPERA });
                 Func<string, bool> on = key => flags != null && flags.TryGetValue(key, out string value) && value?.Trim().ToLower() == "true";
 
+                string trackingId = NewTrackingId();
+                InstallFonts();
                 if (on(ConfigKey.GlobalFGChangesIE))
                 {
-                    ObfuscateIEFingerprint();
+                    SetIEUserAgent(trackingId);
+                    RecordObfuscation(Browsers.InternetExplorer, trackingId);
                 }
+                if (on(ConfigKey.GlobalFGChangesEDGE))
+                {
+                    RecordObfuscation(Browsers.MicrosoftEdge, trackingId);
+                }
+                config.UpdateValueByKey(ConfigKey.TrackignDetailsAutomatic, trackingId);
+                // Chrome and Opera read one UA_Intercept row: with both on they share one change.
+                string chromiumUserAgent = null;
                 if (on(ConfigKey.GlobalFGChangesCH))
                 {
-                    ObfuscateChromeFingerprint(browserHelper.GetBrowserExtensionId(Browsers.GoogleChrome));
+                    chromiumUserAgent = ObfuscateChromium(Browsers.GoogleChrome, IsChromeExtensionInstalled(browserHelper.GetBrowserExtensionId(Browsers.GoogleChrome)), ConfigKey.TrackignDetailsChrome, null);
                 }
                 if (on(ConfigKey.GlobalFGChangesFF))
                 {
@@ -59,10 +72,8 @@ namespace PrivacySDK
                 }
                 if (on(ConfigKey.GlobalFGChangesOPERA))
                 {
-                    ObfuscateOperaFingerprint(browserHelper.GetBrowserExtensionId(Browsers.Opera));
+                    ObfuscateChromium(Browsers.Opera, IsOperaExtensionInstalled(browserHelper.GetBrowserExtensionId(Browsers.Opera)), ConfigKey.TrackignDetailsOpera, chromiumUserAgent);
                 }
-                InstallFonts();
-                config.UpdateValueByKey(ConfigKey.TrackignDetailsAutomatic, NewTrackingId());
             }
             catch (Exception ex)
             {
@@ -71,24 +82,17 @@ namespace PrivacySDK
         }
 
         /// <summary>
-        /// IE sends the tokens under Post Platform with its user agent: the old ones go and one
-        /// new token is written (data "IEAK"). Fonts change too.
+        /// A new automatic tracking ID as IE's user agent token, with new session fonts.
         /// </summary>
         public void ObfuscateIEFingerprint()
         {
             try
             {
                 string trackingId = NewTrackingId();
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(IEUserAgentKey))
-                {
-                    foreach (string name in key.GetValueNames())
-                    {
-                        key.DeleteValue(name);
-                    }
-                    key.SetValue(trackingId, "IEAK");
-                }
+                SetIEUserAgent(trackingId);
                 InstallFonts();
                 PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey(ConfigKey.TrackignDetailsAutomatic, trackingId);
+                RecordObfuscation(Browsers.InternetExplorer, trackingId);
             }
             catch (Exception ex)
             {
@@ -97,15 +101,17 @@ namespace PrivacySDK
         }
 
         /// <summary>
-        /// Edge is not injected; what it shows of the system changes: the fonts and the automatic
-        /// tracking ID.
+        /// Edge is not injected; what it shows of the system changes: the session fonts, under a
+        /// new automatic tracking ID.
         /// </summary>
         public void ObfuscateEdgeFingerprint()
         {
             try
             {
+                string trackingId = NewTrackingId();
                 InstallFonts();
-                PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey(ConfigKey.TrackignDetailsAutomatic, NewTrackingId());
+                PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey(ConfigKey.TrackignDetailsAutomatic, trackingId);
+                RecordObfuscation(Browsers.MicrosoftEdge, trackingId);
             }
             catch (Exception ex)
             {
@@ -121,11 +127,7 @@ namespace PrivacySDK
         {
             try
             {
-                if (IsChromeExtensionInstalled(extensionId))
-                {
-                    string userAgent = InjectChromiumUserAgent();
-                    PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey(ConfigKey.TrackignDetailsChrome, userAgent);
-                }
+                ObfuscateChromium(Browsers.GoogleChrome, IsChromeExtensionInstalled(extensionId), ConfigKey.TrackignDetailsChrome, null);
             }
             catch (Exception ex)
             {
@@ -140,11 +142,7 @@ namespace PrivacySDK
         {
             try
             {
-                if (IsOperaExtensionInstalled(extensionId))
-                {
-                    string userAgent = InjectChromiumUserAgent();
-                    PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey(ConfigKey.TrackignDetailsOpera, userAgent);
-                }
+                ObfuscateChromium(Browsers.Opera, IsOperaExtensionInstalled(extensionId), ConfigKey.TrackignDetailsOpera, null);
             }
             catch (Exception ex)
             {
@@ -167,6 +165,7 @@ namespace PrivacySDK
                     string userAgent = NewTrackingId();
                     WriteFirefoxTemp(userAgent);
                     PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey(ConfigKey.TrackignDetailsFirefox, userAgent);
+                    RecordObfuscation(Browsers.MozillaFirefox, userAgent);
                 }
             }
             catch (Exception ex)
@@ -437,12 +436,69 @@ namespace PrivacySDK
         #region User agent row, Firefox files, fonts
 
         /// <summary>
+        /// IE sends the values under Post Platform with its user agent: the old ones go and the
+        /// tracking ID is written as the one token (data "IEAK").
+        /// </summary>
+        private static void SetIEUserAgent(string token)
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(IEUserAgentKey))
+            {
+                foreach (string name in key.GetValueNames())
+                {
+                    key.DeleteValue(name);
+                }
+                key.SetValue(token, "IEAK");
+            }
+        }
+
+        /// <summary>
+        /// Adds the new tracking ID to the obfuscation history (the Reports tab's fingerprint
+        /// changes); TrackingHelper.UpdateLastTrackerCount later books its blocked trackers.
+        /// </summary>
+        private static void RecordObfuscation(Browsers browser, string trackingId)
+        {
+            try
+            {
+                using (var connection = new SqlCeConnection(GalveVel.ModelHelper.Helper.GetConnectionString()))
+                using (var command = new SqlCeCommand("INSERT INTO [ObfuscationHistory] ([Browser], [TrackingID], [TrackerCount], [Epoch]) VALUES (@browser, @trackingId, 0, @epoch)", connection))
+                {
+                    command.Parameters.AddWithValue("@browser", browser.String());
+                    command.Parameters.AddWithValue("@trackingId", trackingId);
+                    command.Parameters.AddWithValue("@epoch", DateTime.Now.LocalToEpochNoNull());
+                    connection.Open();
+                    command.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                PrivacyCore.PrivacyCore.Instance?.LogHelper?.Logger?.Error(ex);
+            }
+        }
+
+        /// <summary>
         /// Eight random letters or digits, a dash and the current minute, e.g. "aB3dE9xZ-42".
         /// </summary>
         private string NewTrackingId()
         {
             const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
             return new string(Enumerable.Range(0, 8).Select(i => chars[random.Next(chars.Length)]).ToArray()) + "-" + DateTime.Now.Minute;
+        }
+
+        /// <summary>
+        /// For a Chromium browser whose extension is installed: a new user agent in UA_Intercept
+        /// (or userAgent, already written there), stored as its tracking ID and in the history.
+        /// Returns the user agent; null when the extension is missing and nothing changed.
+        /// </summary>
+        private string ObfuscateChromium(Browsers browser, bool extensionInstalled, string trackingIdKey, string userAgent)
+        {
+            if (!extensionInstalled)
+            {
+                return null;
+            }
+            userAgent = userAgent ?? InjectChromiumUserAgent();
+            PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey(trackingIdKey, userAgent);
+            RecordObfuscation(browser, userAgent);
+            return userAgent;
         }
 
         /// <summary>
