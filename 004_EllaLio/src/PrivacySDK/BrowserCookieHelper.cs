@@ -107,8 +107,7 @@ namespace PrivacySDK
                     case "chrome.exe": browser = Browsers.GoogleChrome; break;
                     case "firefox.exe": browser = Browsers.MozillaFirefox; break;
                     case "iexplore.exe": browser = Browsers.InternetExplorer; break;
-                    case "microsoftedge.exe":
-                    case "msedge.exe": browser = Browsers.MicrosoftEdge; break;
+                    case "microsoftedge.exe": browser = Browsers.MicrosoftEdge; break;
                     case "opera.exe": browser = Browsers.Opera; break;
                     default: return 0;
                 }
