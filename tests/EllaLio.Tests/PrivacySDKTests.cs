@@ -26,7 +26,9 @@ namespace EllaLio.Tests
             TestDatabase.Execute("DELETE FROM UA_Intercept");
             TestDatabase.Execute("DELETE FROM CONFIG");
             TestDatabase.Execute("DELETE FROM ObfuscationHistory");
-            // PrivacyCore opens the database HKLM DBRelativePath names: the test's one.
+            // PrivacyCore opens the database HKLM DBRelativePath names (the test's one) and keeps
+            // the cookie whitelist in its local application data folder (under the test root).
+            GalveVel.ModelHelper.Constants.LocalAppDataFolder.LocalAppDataEllaLioPath = Path.Combine(TestDatabase.Root, "LocalAppData", "EllaLio");
             string source = Regex.Match(MiroTra.Helper.GetConnectionString(), "Data Source=([^;]*)").Groups[1].Value;
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(GalveVel.ModelHelper.Constants.RegistryPath.UninstallEllaLioPath))
             {
