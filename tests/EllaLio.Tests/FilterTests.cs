@@ -61,6 +61,8 @@ namespace EllaLio.Tests
                     }
                     catch (Exception)
                     {
+                        // Closed by the test.
+                        break;
                     }
                 }
             });
