@@ -1,10 +1,10 @@
 // Stand-in for the servers EllaLio calls that can't be had here: the reseller API (/api/v2/freemium
 // install and activation events, /api/v1/app), the dark-web-scan API (/api/v1/search,
 // email/verification, email/status, email/monitor, email/edit), the IPM server (/api/v3/ipm), the
-// feedback IPM server (/api/v1/feedback/get-ipm) and analytics (/collect). Written from the
-// requests the callers send and the answers they parse; every answer is worked out from the
-// request, the data files in Data\ and the state kept while it runs. Licence activation is not
-// among its jobs.
+// feedback IPM server (/api/v1/feedback/get-ipm), analytics (/collect) and the connectivity check
+// (/generate_204). Written from the requests the callers send and the answers they parse; every
+// answer is worked out from the request, the data files in Data\ and the state kept while it
+// runs. Licence activation is not among its jobs.
 // Start: ServerStandIn.exe <port> [data folder]   (under Mono: mono ServerStandIn.exe <port>)
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -95,6 +95,7 @@ namespace ServerStandIn
                     case "/api/v3/ipm": reply = post ? Ipm(form) : NotAllowed(); break;
                     case "/api/v1/feedback/get-ipm": reply = FeedbackIpm(form, context.Request.AcceptTypes); break;
                     case "/collect": reply = AnalyticsHit(form); break;
+                    case "/generate_204": reply = Text(204, "text/plain", string.Empty); break;
                     default: reply = Json(404, new { status = 404, message = "no such path" }); break;
                 }
             }

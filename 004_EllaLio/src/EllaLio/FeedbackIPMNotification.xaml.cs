@@ -127,7 +127,7 @@ namespace EllaLio
                     if (this.RootBrowser.IsBrowserInitialized)
                     {
                         // The prompt is requested per installation, keyed by GUID.
-                        var url = (System.Configuration.ConfigurationManager.AppSettings["FeedbackIPMApiUrl"] ?? "https://api.notify.example/api/v1/feedback/get-ipm?guid=") + GUID;
+                        var url = (System.Configuration.ConfigurationManager.AppSettings["FeedbackIPMApiUrl"] is string setting && !string.IsNullOrWhiteSpace(setting) ? setting : "https://api.notify.example/api/v1/feedback/get-ipm?guid=") + GUID;
                         RootBrowser.Load(url);
 
                     }

@@ -147,7 +147,7 @@ namespace EllaLio.AppHelper
                     isDataSend = false;
                 }
 
-                string url = (System.Configuration.ConfigurationManager.AppSettings["ResellerApiBaseUrl"] ?? "https://reseller.example") + "/api/v1/app";
+                string url = (System.Configuration.ConfigurationManager.AppSettings["ResellerApiBaseUrl"] is string setting && !string.IsNullOrWhiteSpace(setting) ? setting : "https://reseller.example") + "/api/v1/app";
                 string postParams = "ActivationKey=" + activationKey + "&Email=" + email;
                 using (WebClient client = new WebClient())
                 {
@@ -276,7 +276,7 @@ namespace EllaLio.AppHelper
                             using (WebClient client = new WebClient())
                             {
                                 client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
-                                resp = client.UploadString((System.Configuration.ConfigurationManager.AppSettings["ResellerApiBaseUrl"] ?? "https://reseller.example") + "/api/v2/freemium", postParams);
+                                resp = client.UploadString((System.Configuration.ConfigurationManager.AppSettings["ResellerApiBaseUrl"] is string setting && !string.IsNullOrWhiteSpace(setting) ? setting : "https://reseller.example") + "/api/v2/freemium", postParams);
 
                                 // The body must read "success" or "200", trimmed and
                                 // case-insensitive; other replies queue the event.

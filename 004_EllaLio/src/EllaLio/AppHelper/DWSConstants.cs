@@ -5,7 +5,7 @@ namespace EllaLio.AppHelper
     /// </summary>
     public static class DWSConstants
     {
-        public static readonly string DWSUri = System.Configuration.ConfigurationManager.AppSettings["DWSApiBaseUrl"] ?? "http://dw.example/api/v1/";
+        public static readonly string DWSUri = System.Configuration.ConfigurationManager.AppSettings["DWSApiBaseUrl"] is string setting && !string.IsNullOrWhiteSpace(setting) ? setting : "http://dw.example/api/v1/";
         public static readonly string IllustratePage = "IllustratePage";
         public static readonly string Landing = "Landing";
         public static readonly string ScanInProgress = "ScanInProgress";

@@ -13,7 +13,7 @@ namespace EllaLio.Models
             public static readonly int FirstLaunchWait = 300;
             public static readonly int ExceptionWait = 300;
             public static readonly int MaxTryOnException = 5;
-            public static readonly string EndUri = System.Configuration.ConfigurationManager.AppSettings["IPMApiUrl"] ?? "https://reseller.vendor.example/api/v3/ipm";
+            public static readonly string EndUri = System.Configuration.ConfigurationManager.AppSettings["IPMApiUrl"] is string setting && !string.IsNullOrWhiteSpace(setting) ? setting : "https://reseller.vendor.example/api/v3/ipm";
             public static readonly string FallbackProductUrl = "https://www.vendor.example/en/products/standard";
             /// <summary>
             /// These strings are storage keys, so renaming one loses the value saved under the old
