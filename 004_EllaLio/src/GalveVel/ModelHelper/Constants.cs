@@ -13,6 +13,15 @@ namespace GalveVel.ModelHelper
     public static class Constants
     {
         /// <summary>
+        /// Type texts for Helper.WriteLogEntries, written by name (ToString()).
+        /// </summary>
+        public enum LogErrorLevel
+        {
+            Error,
+            Warning
+        }
+
+        /// <summary>
         /// Timing and storage values for in-product messages. The epoch fields are key names under
         /// which timestamps are saved, not timestamps themselves.
         /// </summary>

@@ -7,7 +7,8 @@ namespace GalveVel.ModelHelper
 
         }
         /// <summary>
-        /// The numeric order matters: values start at 0 and rise from FreeLimited to Elite.
+        /// The numeric order matters: values start at 0 and rise from FreeLimited to Elite; the editions added after Elite
+        /// (Freemium, FreeRegistered, FreeStandard, Mini) keep those numbers unchanged.
         /// </summary>
         public enum EllaLioVersion
         {
@@ -19,6 +20,14 @@ namespace GalveVel.ModelHelper
             Basic,
             [System.ComponentModel.Description("Elite")]
             Elite,
+            [System.ComponentModel.Description("Freemium")]
+            Freemium,
+            [System.ComponentModel.Description("FreeRegistered")]
+            FreeRegistered,
+            [System.ComponentModel.Description("FreeStandard")]
+            FreeStandard,
+            [System.ComponentModel.Description("Mini")]
+            Mini,
 
         };
 

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using GalveVel.Models;
 using GalveVel.ModelHelper;
 using System.Windows.Threading;
-using GalveVel.ModelHelper.Constants;
+using static GalveVel.ModelHelper.Constants;
 using System.Windows.Controls;
 
 namespace GalveVel.ViewModels

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using GalveVel.ModelHelper;
-using GalveVel.ModelHelper.Constants;
+using static GalveVel.ModelHelper.Constants;
 using GalveVel.Models;
 using GalveVel.Views;
 using static GalveVel.ModelHelper.Constants.GAConfig;

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using GalveVel.CustomControl;
 using GalveVel.ModelHelper;
-using GalveVel.ModelHelper.Constants;
+using static GalveVel.ModelHelper.Constants;
 
 namespace GalveVel.Views
 {

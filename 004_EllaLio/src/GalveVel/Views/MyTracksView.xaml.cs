@@ -7,7 +7,7 @@ using Priroto.EllaLio.Model;
 using Priroto.EllaLio.Model.EllaLioService;
 using GalveVel.ViewModels;
 using GalveVel.ModelHelper;
-using GalveVel.ModelHelper.Constants;
+using static GalveVel.ModelHelper.Constants;
 using Priroto.EllaLio.Model.APIProxy;
 #endregion
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using GalveVel.ModelHelper;
-using GalveVel.ModelHelper.Constants;
+using static GalveVel.ModelHelper.Constants;
 
 namespace GalveVel.Views
 {

@@ -1,0 +1,12 @@
+namespace GalveVel.Models
+{
+    /// <summary>
+    /// Kind of a notification card or popup.
+    /// </summary>
+    public enum NotificationsType
+    {
+        Info,
+        Warning,
+        Error
+    }
+}
