@@ -100,7 +100,7 @@ namespace GalveVel.CustomControl
             }
             catch (Exception ex)
             {
-                Priroto.EllaLio.Helper.Helper.WriteLogEntries(ex, "WatermarkTextBox => WatermarkTextBox_PreviewKeyDown", "Error");
+                GalveVel.ModelHelper.Helper.WriteLogEntries(ex, "WatermarkTextBox => WatermarkTextBox_PreviewKeyDown", "Error");
             }
         }
 
@@ -132,7 +132,7 @@ namespace GalveVel.CustomControl
             }
             catch (Exception ex)
             {
-                Priroto.EllaLio.Helper.Helper.WriteLogEntries(ex, "WatermarkTextBox => WatermarkTextBox_MouseUp", "Error");
+                GalveVel.ModelHelper.Helper.WriteLogEntries(ex, "WatermarkTextBox => WatermarkTextBox_MouseUp", "Error");
             }
         }
 
@@ -168,7 +168,7 @@ namespace GalveVel.CustomControl
             }
             catch (Exception ex)
             {
-                Priroto.EllaLio.Helper.Helper.WriteLogEntries(ex, "WatermarkTextBox => Paste_Click", "Error");
+                GalveVel.ModelHelper.Helper.WriteLogEntries(ex, "WatermarkTextBox => Paste_Click", "Error");
             }
         }
     }

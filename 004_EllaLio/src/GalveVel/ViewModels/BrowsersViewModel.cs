@@ -579,7 +579,7 @@ namespace GalveVel.ViewModels
             }
             catch (Exception ex)
             {
-                Priroto.EllaLio.Helper.Helper.WriteLogEntries(ex, classMethodName, "Error");
+                GalveVel.ModelHelper.Helper.WriteLogEntries(ex, classMethodName, "Error");
             }
         }
 
@@ -894,7 +894,7 @@ namespace GalveVel.ViewModels
             }
             catch (Exception Ex)
             {
-                Priroto.EllaLio.Helper.Helper.WriteLogEntries(Ex, "BrowsersViewModel => ObfuscateFingerprint", "Error");
+                GalveVel.ModelHelper.Helper.WriteLogEntries(Ex, "BrowsersViewModel => ObfuscateFingerprint", "Error");
                 return false;
             }
         }

@@ -675,7 +675,7 @@ namespace GalveVel.ViewModels
                             Company = darkWebScanResult.company;
                             // The breach date arrives as epoch time and is shown as a short date
                             // in the current culture.
-                            BreachedAt = Priroto.EllaLio.Helper.Helper.ConvertEpochToDateTime(darkWebScanResult.date).ToShortDateString();
+                            BreachedAt = Priroto.EllaLio.Helper.EpochHelper.ConvertEpochToDateTime(darkWebScanResult.date).ToShortDateString();
                             Severity = darkWebScanResult.severity;
                             if (darkWebScanResult.latestBreach != null)
                             {

@@ -13,7 +13,7 @@ using GalveVel.Models;
 using GalaSoft.MvvmLight.Command;
 using Priroto.ModelHelper;
 using Constants = GalveVel.ModelHelper.Constants;
-using Helper = Priroto.EllaLio.Helper.Helper;
+using Helper = GalveVel.ModelHelper.Helper;
 
 namespace GalveVel.ViewModels
 {
@@ -217,7 +217,7 @@ namespace GalveVel.ViewModels
                     }
                 });
 
-                var cookieWhitelistFromFile = ellaLioHelper?.GetCookieWhitelistFromFile(Priroto.EllaLio.Helper.Constants.LocalAppDataFolder.LocalAppDataEllaLioPath + "\\EllaLioFiles\\CookieWhitelist.txt")?.ToArray();
+                var cookieWhitelistFromFile = ellaLioHelper?.GetCookieWhitelistFromFile(Priroto.EllaLio.Helper.EllaLioConstants.LocalAppDataFolder.LocalAppDataEllaLioPath + "\\EllaLioFiles\\CookieWhitelist.txt")?.ToArray();
                 // cookieWhitelistFromFile is null when the helper or its result is null, and Any()
                 // then throws into the outer catch, leaving the previous count. Blank lines are
                 // not counted, so a file of three names and one empty line gives 3.
@@ -278,7 +278,7 @@ namespace GalveVel.ViewModels
                                     // loads.
                                     if (prev.Result[i].AvatarName == "-999")
                                     {
-                                        string avatarName = Priroto.EllaLio.Helper.Constants.AvatarAdjective[rand.Next(Priroto.EllaLio.Helper.Constants.AvatarAdjective.Length)] + " " + Priroto.EllaLio.Helper.Constants.AvatarNoun[rand.Next(Priroto.EllaLio.Helper.Constants.AvatarNoun.Length)];
+                                        string avatarName = Priroto.EllaLio.Helper.EllaLioConstants.AvatarAdjective[rand.Next(Priroto.EllaLio.Helper.EllaLioConstants.AvatarAdjective.Length)] + " " + Priroto.EllaLio.Helper.EllaLioConstants.AvatarNoun[rand.Next(Priroto.EllaLio.Helper.EllaLioConstants.AvatarNoun.Length)];
                                         prev.Result[i].AvatarName = avatarName;
                                         ellaLioEntriesHelper.UpdateEllaLioEntriesForAvatarName(prev.Result[i].Id, avatarName);
                                     }
