@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Priroto.EllaLio.Helper;
 using PrivacyCore.Helper;
+using DWSEntriesHelper = PrivacyCore.Helper.DWSEntriesHelper;
 
 namespace PrivacyCore
 {
