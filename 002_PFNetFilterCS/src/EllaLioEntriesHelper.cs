@@ -8,7 +8,7 @@ namespace PFNetFilterCS
     /// Records page/child URL pairs in EllaLioEntries, at most once per pair per clock hour. It
     /// shares one conn field across calls, the same as FoundJSLogHelper.
     /// </summary>
-    class EllaLioEntriesHelper
+    public class EllaLioEntriesHelper
     {
         private SqlCeEngine engine = null;
         private SqlCeConnection conn = null;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MyLibrary;
 using System.IO;
-using Priroto.Domain;
 using Priroto.ModelHelper;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -16,8 +15,6 @@ using System.Diagnostics;
 using System.Net;
 using Ekc;
 using Upd;
-using Aut;
-using Sup;
 using System.Windows.Threading;
 using System.ServiceProcess;
 using SHDocVw;
@@ -29,7 +26,6 @@ using System.Management;
 using Microsoft.Win32;
 using System.Data;
 using System.Security;
-using Ekasrv;
 using System.Web;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
@@ -597,30 +593,6 @@ namespace EllaLio
             object url2 = url; ((IWebBrowser2)newInstance).Navigate2(ref url2, ref m, ref m, ref m, ref m);
             newInstance.Visible = true;
             return newInstance;
-        }
-
-        /// <summary>
-        /// Flags passed as the Navigate2 flags argument. Members without a value continue from the
-        /// previous one: navOpenInNewTab is 0x1001 and navOpenNewForegroundTab is 0x1002.
-        /// </summary>
-        [Flags]
-        public enum BrowserNavConstants
-        {
-            navOpenInNewWindow = 0x0001,
-
-            navNoHistory = 0x0002,
-
-            navNoReadFromCache = 0x0004,
-
-            navNoWriteToCache = 0x0008,
-
-            navOpenInBackgroundTab = 0x1000,
-
-            navOpenInNewTab,
-
-            navOpenNewForegroundTab,
-
-            navOpenNewBackgroundTab = 0x1040
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using Ekasrv;
 using Hardcodet.Wpf.TaskbarNotification;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -18,11 +17,10 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Window = System.Windows.Window;
 using MiroTra;
+using Helper = GalveVel.ModelHelper.Helper;
 using Upd;
 using GalveVel;
 using GalveVel.ModelHelper;
-using GalveVel.BO;
-using SYRAVAN_Browser_Security_Solution;
 using Newtonsoft.Json.Serialization;
 
 namespace EllaLio

@@ -11,7 +11,6 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using EllaLio;
 using System.Windows.Threading;
-using GalveVel.ViewModel;
 using System.Management;
 using Ekc;
 using Priroto.ModelHelper;

@@ -2,19 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using GalveVel;
 using GalveVel.ModelHelper;
 using Microsoft.Win32;
 using System.Management;
 using System.Configuration;
 using System.ComponentModel;
-using Clifton.NetFilter;
 using System.Collections;
 using Hardcodet.Wpf.TaskbarNotification;
 using System.Data.SqlServerCe;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Media;
-using EKALYPTUSSRVLib;
 using System.IO;
 using System.Net;
 using System.Runtime.InteropServices;
@@ -73,16 +72,6 @@ namespace EllaLio
             catch (Exception ioe) { Helper.WriteLogEntries(ioe, "dTVPNConnecting_Pop"); }
         }
     
-
-        /// <summary>
-        /// Timer Settings
-        /// Starts calling changeUserAgent at specific interval
-        /// </summary>
-        private System.Windows.Threading.DispatcherTimer dTVPNConnecting = new System.Windows.Threading.DispatcherTimer();
-        private System.Windows.Threading.DispatcherTimer dTSettings = new System.Windows.Threading.DispatcherTimer();
-        private System.Windows.Threading.DispatcherTimer dTSettingsFont = new System.Windows.Threading.DispatcherTimer();
-        private System.Windows.Threading.DispatcherTimer dTSettingsNF = new System.Windows.Threading.DispatcherTimer();
-        private System.Windows.Threading.DispatcherTimer dTCheckNetfilter = new System.Windows.Threading.DispatcherTimer();
 
         /// <summary>
         /// The first wait is a random number of minutes from SetRandomTimer, and every tick picks a

@@ -16,7 +16,6 @@ using GalveVel;
 using GalveVel.ModelHelper;
 using EllaLio;
 using Priroto.ModelHelper;
-using GalveVel.Model;
 using System.Linq;
 
 namespace EllaLio {

@@ -8,14 +8,12 @@ namespace EllaLio
   using System.Windows;
   using System.Windows.Controls;
   using System.Collections.Generic;
-  using IWshRuntimeLibrary; //winscript lib
   using System.Windows.Threading;
   using Hardcodet.Wpf.TaskbarNotification;
   using Priroto.ModelHelper;
   using System.Linq;
   using System.Data.SqlServerCe;
   using System.Data;
-  using Controller;
   using GalveVel.ModelHelper;
 
   public partial class MainWindow : Window

@@ -11,6 +11,8 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using Priroto.ModelHelper;
+using UA_InterceptHelper = MiroTra.UA_InterceptHelper;
+using UA_Intercept = MiroTra.UA_Intercept;
 using Hardcodet.Wpf.TaskbarNotification;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
