@@ -618,6 +618,11 @@ namespace EllaLio
                 string getUserEmail = configKeyHelper.GetAppValue("UserEmail");
                 var guid = guidReg.GetValue("GUID").ToString();
                 string URI = "http://203.0.113.10/reportrevwire.php";
+                // appSettings ReportServerBaseUrl, when set, points this report at another server.
+                if (!string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"]))
+                {
+                    URI = System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"].TrimEnd('/') + "/reportrevwire.php";
+                }
                 string myParameters = "";
                 string postData = "GUID=" + guid + "&Email=" + getUserEmail;
 
@@ -654,6 +659,11 @@ namespace EllaLio
                 configRegKey.SetValue("ActNowSeen", "0");
                 configRegKey.SetValue("TrackingAttempts", "0");
                 string URI = "http://203.0.113.10/reportfirstrun.php";
+                // appSettings ReportServerBaseUrl, when set, points this report at another server.
+                if (!string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"]))
+                {
+                    URI = System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"].TrimEnd('/') + "/reportfirstrun.php";
+                }
                 string myParameters = "";
                 // The GUID sent here is the same value just stored in the registry, so later
                 // reports can be matched to it.

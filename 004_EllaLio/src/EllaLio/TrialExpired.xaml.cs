@@ -300,6 +300,11 @@ namespace EllaLio
             // escapes the slashes, colons and plus sign for the form body.
             String dat = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:zzz");
             String url = "http://203.0.113.10/reportactivate.php";
+            // appSettings ReportServerBaseUrl, when set, points this report at another server.
+            if (!string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"]))
+            {
+                url = System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"].TrimEnd('/') + "/reportactivate.php";
+            }
             String response = "";
             String email = configKeyHelper.GetAppValue("UserEmail");
             //GUID               
@@ -329,6 +334,11 @@ namespace EllaLio
             try
             {
                 String url = "http://reseller.vendor.example/r00120s.php";
+                // appSettings ResellerReportUrl, when set, points this report at another server.
+                if (!string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["ResellerReportUrl"]))
+                {
+                    url = System.Configuration.ConfigurationManager.AppSettings["ResellerReportUrl"];
+                }
                 String response = "";
                 String actKey = textBoxActKey.Text;
                 String email = textBoxEmail.Text;
