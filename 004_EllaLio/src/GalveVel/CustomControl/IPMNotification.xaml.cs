@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using GalveVel.ModelHelper;
 using GalveVel.Models;
+using EllaLio.Models;
 using Newtonsoft.Json;
 using Hardcodet.Wpf.TaskbarNotification;
 using Priroto.ModelHelper;

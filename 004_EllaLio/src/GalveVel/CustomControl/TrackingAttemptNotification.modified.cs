@@ -5,6 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
+using GalveVel.ModelHelper;
+
 namespace GalveVel.CustomControl {
     public partial class TrackingAttemptNotification : UserControl {
         private int _trackingAttempt;

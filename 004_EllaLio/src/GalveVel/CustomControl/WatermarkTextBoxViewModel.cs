@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight.Command;
 using Priroto.EllaLio.Helper;
 using System;
 using GalveVel.ViewModels;
+using Helper = GalveVel.ModelHelper.Helper;
 
 namespace GalveVel.CustomControl
 {

@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using PrivacyCore.Helper;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using ConfigKey = GalveVel.ModelHelper.Constants.ConfigKey;
@@ -100,18 +99,11 @@ namespace GalveVel.ModelHelper
         }
 
         /// <summary>
-        /// Opens the address in the user's default browser.
+        /// Opens the web address in the user's default browser (PrivacyCore's BrowserHelper).
         /// </summary>
         public void LaunchBrowserForSearch(string url)
         {
-            try
-            {
-                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
-            }
-            catch (Exception ex)
-            {
-                Helper.WriteLogEntries(ex, "EllaLioHelper => LaunchBrowserForSearch");
-            }
+            global::PrivacyCore.PrivacyCore.Instance.BrowserHelper.LaunchBrowserForSearch(url);
         }
 
         /// <summary>

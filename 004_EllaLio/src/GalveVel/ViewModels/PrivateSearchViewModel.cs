@@ -1,4 +1,3 @@
-using Priroto.Helper;
 using Priroto.ModelHelper;
 using System;
 using System.Collections.Generic;
@@ -14,8 +13,6 @@ using GalaSoft.MvvmLight.Command;
 
 
 using Priroto.EllaLio;
-using Priroto.EllaLio.Browsers;
-using Priroto.EllaLio.ChildTrackingCategory;
 using Priroto.EllaLio.Helper;
 using Priroto.EllaLio.Model;
 using System.Linq.Expressions;

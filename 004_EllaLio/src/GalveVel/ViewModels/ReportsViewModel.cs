@@ -1,5 +1,4 @@
 using Priroto.EllaLio;
-using Priroto.EllaLio.ChildTrackingCategory;
 using Priroto.EllaLio.Helper;
 using Priroto.EllaLio.Model;
 using System;

@@ -8,7 +8,8 @@ namespace Priroto.EllaLio.Helper
     /// <summary>
     /// The dark web scan rows of the GalveVel screens: scanned e-mails (DWSScannedEmails) and the
     /// monitored e-mail's status changes (DWSEmailMonitoring), with their epochs in seconds since
-    /// 1970 UTC.
+    /// 1970 UTC. PrivacyCore's DWSEntriesHelper writes the rows; the clearing by date is this
+    /// class's own.
     /// </summary>
     public class DWSEntriesHelper
     {
@@ -17,8 +18,7 @@ namespace Priroto.EllaLio.Helper
         /// </summary>
         public void InsertScannedEmail(string email, int breachCount, double epoch, string json)
         {
-            Execute("INSERT INTO DWSScannedEmails ([Email],[BreachCount],[Epoch],[Json]) VALUES (@email,@count,@epoch,@json)", "InsertScannedEmail",
-                new SqlCeParameter("@email", email), new SqlCeParameter("@count", breachCount), new SqlCeParameter("@epoch", epoch), new SqlCeParameter("@json", (object)json ?? DBNull.Value));
+            global::PrivacyCore.PrivacyCore.Instance.DWSEntriesHelper.InsertScannedEmail(email, breachCount, epoch, json);
         }
 
         /// <summary>
@@ -26,8 +26,7 @@ namespace Priroto.EllaLio.Helper
         /// </summary>
         public void InsertEmailMonitoring(string email, string status, double epoch)
         {
-            Execute("INSERT INTO DWSEmailMonitoring ([Email],[Status],[Epoch]) VALUES (@email,@status,@epoch)", "InsertEmailMonitoring",
-                new SqlCeParameter("@email", email), new SqlCeParameter("@status", status), new SqlCeParameter("@epoch", epoch));
+            global::PrivacyCore.PrivacyCore.Instance.DWSEntriesHelper.InsertEmailMonitoring(email, status, epoch);
         }
 
         /// <summary>
