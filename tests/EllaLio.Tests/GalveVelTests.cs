@@ -16,6 +16,7 @@ namespace EllaLio.Tests
     {
         public GalveVelTests()
         {
+            Assert.NotNull(TestDatabase.Root);
             string dataSource = MiroTra.Helper.GetConnectionString().Split(';')[0].Substring("Data Source=".Length);
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(GalveVel.ModelHelper.Constants.RegistryPath.UninstallEllaLioPath))
             {
