@@ -63,7 +63,7 @@ namespace GalveVel.ViewModels
         #endregion
         #region Properties
         /// <summary>
-        /// Optional. When unset, the usage events below are sent with a null GACD2.
+        /// Optional. When unset, the usage events below are sent with null additional parameters.
         /// </summary>
         public Func<string, string, Dictionary<string, string>> GetGACDParameters;
         private bool _isIEBrowserEnabled;
@@ -553,7 +553,7 @@ namespace GalveVel.ViewModels
                                                                 GAConfig.EventAction.General_Click,
                                                                 eventLabel: eventLabel,
                                                                 eventValue: string.Empty,
-                                                                GACD2: this.GetGACDParameters?.Invoke(string.Empty,string.Empty));
+                                                                additionalParam: this.GetGACDParameters?.Invoke(string.Empty,string.Empty));
                             }
                         }
                         catch (Exception Ex)
@@ -573,7 +573,7 @@ namespace GalveVel.ViewModels
                                                                     GAConfig.EventAction.General_Click,
                                                                     eventLabel: eventLabel,
                                                                     eventValue: string.Empty,
-                                                                    GACD2: this.GetGACDParameters?.Invoke(string.Empty, string.Empty));
+                                                                    additionalParam: this.GetGACDParameters?.Invoke(string.Empty, string.Empty));
                     this.UnObfuscateFingerprintForBrowser(this.browser);
                 }
             }
@@ -592,7 +592,7 @@ namespace GalveVel.ViewModels
                                                                GAConfig.EventAction.External_Click,
                                                                eventLabel: GAConfig.EventLabel.why_does_ellalio_use_browser_extensions,
                                                                eventValue: string.Empty,
-                                                               GACD2: this.GetGACDParameters?.Invoke(string.Empty, string.Empty));
+                                                               additionalParam: this.GetGACDParameters?.Invoke(string.Empty, string.Empty));
                 // Opening the support page runs in a background task with its own helper, so the
                 // click returns at once. Only the usage event is sent on the calling thread.
                 Task.Factory.StartNew(() =>
@@ -623,7 +623,7 @@ namespace GalveVel.ViewModels
                                                                GAConfig.EventAction.External_Click,
                                                                eventLabel: GAConfig.EventLabel.what_is_my_digital_fingerprint,
                                                                eventValue: string.Empty,
-                                                               GACD2: this.GetGACDParameters?.Invoke(string.Empty, string.Empty));
+                                                               additionalParam: this.GetGACDParameters?.Invoke(string.Empty, string.Empty));
                 // The page opens in a background task, the same way as the extension FAQ link.
                 Task.Factory.StartNew(() =>
                 {
