@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using Microsoft.Win32;
+using Priroto.EllaLio;
 using Priroto.EllaLio.Helper;
 using PrivacyCore.Helper;
 using DWSEntriesHelper = Priroto.EllaLio.Helper.DWSEntriesHelper;
@@ -43,6 +45,35 @@ namespace EllaLio.Tests
             Assert.Equal(1, Convert.ToInt32(TestDatabase.Scalar("SELECT COUNT(*) FROM DWSScannedEmails")));
             Assert.Equal("new@example.com", TestDatabase.Scalar("SELECT [Email] FROM DWSEmailMonitoring"));
             Assert.Equal(1, Convert.ToInt32(TestDatabase.Scalar("SELECT COUNT(*) FROM DWSEmailMonitoring")));
+        }
+        [Fact]
+        public void ChromeProtection_BooksAFingerprintChange_AndRestoreMarksTheUserAgentRow()
+        {
+            TestDatabase.Execute("DELETE FROM EllaLioEntries");
+            TestDatabase.Execute("DELETE FROM UA_Intercept");
+            MiroTra.UA_InterceptHelper row = new MiroTra.UA_InterceptHelper();
+            row.Insert("", "1,2,3", true, false, false);
+            BrowserFingerprinting bfp = new BrowserFingerprinting();
+            string extensionId = "galvetestextension";
+
+            // Without the extension nothing changes and no change is booked.
+            Assert.False(bfp.ObfuscateChromeFingerprint(extensionId));
+            Assert.Empty(bfp.GetFingerprintChanges(10));
+
+            Directory.CreateDirectory(Path.Combine(TestDatabase.Root, "Google", "Chrome", "User Data", "Default", "Extensions", extensionId));
+            Assert.True(bfp.IsChromeExtensionEnabled(extensionId));
+            Assert.True(bfp.ObfuscateChromeFingerprint(extensionId));
+            Assert.NotEqual("", row.SelectData().UA);
+            GalveVel.Models.ObfuscationDetails change = Assert.Single(bfp.GetFingerprintChanges(10));
+            Assert.Equal(-1, change.AvatarId);
+
+            // The avatar the reports pick for the change becomes the current tracking ID's.
+            new Priroto.ModelHelper.EllaLioEntriesHelper().UpdateEllaLioEntries(change.Id, 7);
+            Assert.Equal(7, new GalveVel.ModelHelper.EllaLioHelper().GetCurrentTrackingIDDetails().AvatarID);
+
+            Assert.True(bfp.ChromeRestoreToDefault());
+            Assert.Equal("", row.SelectData().UA);
+            Assert.True(row.SelectData().IsRestore);
         }
     }
 }
