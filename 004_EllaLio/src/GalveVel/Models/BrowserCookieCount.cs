@@ -5,13 +5,13 @@ namespace GalveVel.Models
     /// </summary>
     public class BrowserCookieCount
     {
-        public long IE { get; set; }
-        public long Edge { get; set; }
-        public long Chrome { get; set; }
-        public long Firefox { get; set; }
-        public long Opera { get; set; }
+        public int IE { get; set; }
+        public int Edge { get; set; }
+        public int Chrome { get; set; }
+        public int Firefox { get; set; }
+        public int Opera { get; set; }
 
-        public long TotalCookies
+        public int TotalCookies
         {
             get { return IE + Edge + Chrome + Firefox + Opera; }
         }

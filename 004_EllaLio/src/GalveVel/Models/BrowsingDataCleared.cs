@@ -5,7 +5,7 @@ namespace GalveVel.Models
     /// </summary>
     public class BrowsingDataCleared
     {
-        public long CookiesCleared { get; set; }
-        public long CookiesClearedThisWeek { get; set; }
+        public int CookiesCleared { get; set; }
+        public int CookiesClearedThisWeek { get; set; }
     }
 }

@@ -13,7 +13,7 @@ namespace GalveVel.Models
         public int fpChangesLeft { get; set; }
         public int privacyScore { get; set; }
         public int toast { get; set; }
-        public long totalCookies { get; set; }
+        public int totalCookies { get; set; }
         public int trackingAttemptsBlocked { get; set; }
     }
 }

@@ -4,11 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Priroto.EllaLio.Model;
-using Priroto.EllaLio.Model.EllaLioService;
 using GalveVel.ViewModels;
 using GalveVel.ModelHelper;
 using static GalveVel.ModelHelper.Constants;
-using Priroto.EllaLio.Model.APIProxy;
 #endregion
 
 namespace GalveVel.Views
