@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlServerCe;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -20,16 +21,27 @@ namespace EllaLio.Tests
             Root = Path.Combine(Path.GetTempPath(), "ellalio-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Root, "Temp"));
             Environment.SetEnvironmentVariable("TEMP", Path.Combine(Root, "Temp"));
-            string connectionString = MiroTra.Helper.GetConnectionString();
-            new SqlCeEngine(connectionString).CreateDatabase();
-            string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EllaLio.sql"));
-            schema = System.Text.RegularExpressions.Regex.Replace(schema, "^--.*$", "", System.Text.RegularExpressions.RegexOptions.Multiline);
-            foreach (string statement in schema.Split(';'))
+            // The program's first-start creation: HKLM DBRelativePath is set from TEMP's parent
+            // (a value left by an earlier run is dropped first) and the schema is run in a new file.
+            ForgetRegisteredDatabase();
+            EllaLio.AppHelper.AppDatabase.EnsureDatabase();
+        }
+
+        /// <summary>
+        /// Drops HKLM DBRelativePath, as on a machine where the program never started.
+        /// </summary>
+        public static void ForgetRegisteredDatabase()
+        {
+            try
             {
-                if (statement.Trim().Length > 0)
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(GalveVel.ModelHelper.Constants.RegistryPath.UninstallEllaLioPath, true))
                 {
-                    Execute(statement);
+                    key?.DeleteValue("DBRelativePath", false);
                 }
+            }
+            catch (Exception)
+            {
+                // Not root: HKLM can't be written, the value was never set either.
             }
         }
 

@@ -24,5 +24,14 @@ namespace EllaLio.Models
             public static readonly string epochForNextIPM = "epochForNextIPM";
             public static readonly string epochAtLastIPM = "epochAtLastIPM";
         }
+
+        /// <summary>
+        /// Event types of the V2 usage callout; the name is sent as the EventType.
+        /// </summary>
+        public enum APICallType
+        {
+            install,
+            activation
+        }
     }
 }
