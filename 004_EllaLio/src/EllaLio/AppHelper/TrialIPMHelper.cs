@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -43,18 +42,6 @@ namespace EllaLio.AppHelper
             catch (Exception ex)
             {
                 PrivacyCore.PrivacyCore.Instance?.LogHelper?.Logger?.Error(ex, "TrialIPMHelper");
-            }
-        }
-
-        /// <summary>
-        /// Address of the IPM server: appSettings IPMApiUrl, else the address the code names.
-        /// </summary>
-        public static string EndUri
-        {
-            get
-            {
-                string url = ConfigurationManager.AppSettings["IPMApiUrl"];
-                return string.IsNullOrWhiteSpace(url) ? AppConstants.IPMConfig.EndUri : url.Trim();
             }
         }
 
@@ -133,7 +120,7 @@ namespace EllaLio.AppHelper
 
                         string postdata = string.Join("&", jsonData.Select(pair => pair.Key + "=" + Uri.EscapeDataString(pair.Value ?? string.Empty)));
 
-                        var request = (HttpWebRequest)WebRequest.Create(EndUri);
+                        var request = (HttpWebRequest)WebRequest.Create(AppConstants.IPMConfig.EndUri);
                         request.Method = "POST";
                         request.ContentType = "application/x-www-form-urlencoded";
                         request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
