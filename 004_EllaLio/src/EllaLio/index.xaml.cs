@@ -20,11 +20,10 @@ using CefSharp.ModelBinding;
 using CefSharp;
 using CefSharp.Event;
 using EllaLio.CefHelper;
-using EllaLio.Utility;
-using EllaLio.Resources.Locale;
 using EllaLio.CefHandler;
 using PrivacyCore;
 using PrivacyCore.Models.Enum;
+using License = PrivacyCore.Models.Enum.License;
 using PrivacyCore.Models.Constants;
 using PrivacySDK.Lic;
 using Microsoft.Win32;
@@ -35,9 +34,7 @@ using System.Threading.Tasks;
 using System.Windows.Controls.Primitives;
 using System.Web;
 using Newtonsoft.Json;
-using PrivacyCore.Plugin;
 using PrivacyCore.Helper;
-using PrivacyCore.Tracker;
 using EllaLio.AppHelper;
 using EllaLio.Models;
 using System.Timers;
@@ -525,7 +522,7 @@ namespace EllaLio
                     cefMyTracks.UpdateMyTracksTab();
                     break;
                 case "vpn":
-                    if(License == License.EliteDWS) cefVpn.UpdateVpnTab();
+                    if(License == License.EliteDWS) cefVpn.UpdateVpnTab(false);
                     break;
                 case "dws":
                     if (DwsAvailable && (License == License.EssentialsDWS || License == License.EliteDWS))

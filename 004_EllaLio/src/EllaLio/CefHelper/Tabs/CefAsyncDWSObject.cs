@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using EllaLio.AppHelper;
 using EllaLio.Models;
-using EllaLio.UserControls.Design;
 using PrivacyCore.Helper;
 
 namespace EllaLio.CefHelper.Tabs

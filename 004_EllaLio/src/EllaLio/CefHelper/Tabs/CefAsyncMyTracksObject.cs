@@ -9,6 +9,7 @@ using System.IO;
 using PrivacySDK;
 using System.Threading.Tasks;
 using PrivacyCore.Models;
+using EllaLio.Models;
 using CefSharp;
 
 namespace EllaLio.CefHelper.Tabs
@@ -403,7 +404,7 @@ namespace EllaLio.CefHelper.Tabs
         /// follows the checks below. If settings is null, the exception is logged and an empty list
         /// is returned.
         /// </summary>
-        private List<PrivacySDK.Models.Enum.BrowserAttribute> GetBrowserFingerprintingClearHistoryAttribute(PrivacyCore.Models.CookieClearingSettings settings)
+        private List<PrivacySDK.Models.Enum.BrowserAttribute> GetBrowserFingerprintingClearHistoryAttribute(CookieClearingSettings settings)
         {
             List<PrivacySDK.Models.Enum.BrowserAttribute> listSDKEnum = new List<PrivacySDK.Models.Enum.BrowserAttribute>();
             try
