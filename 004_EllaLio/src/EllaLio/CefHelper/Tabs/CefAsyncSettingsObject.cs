@@ -15,8 +15,6 @@ using System.Threading;
 using EllaLio.AppHelper;
 using EllaLio.CefHelper;
 using PrivacyCore.Models.Helpers;
-using PrivacySDK.Button;
-using PrivacySDK.Constants;
 using System.Net.NetworkInformation;
 using PrivacySDK.Lic;
 using System.Windows.Threading;
