@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MyLibrary;
 using System.IO;
-using Priroto.Domain;
 using Priroto.ModelHelper;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -16,8 +15,6 @@ using System.Diagnostics;
 using System.Net;
 using Ekc;
 using Upd;
-using Aut;
-using Sup;
 using System.Windows.Threading;
 using System.ServiceProcess;
 using SHDocVw;
@@ -29,7 +26,6 @@ using System.Management;
 using Microsoft.Win32;
 using System.Data;
 using System.Security;
-using Ekasrv;
 using System.Web;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
@@ -600,30 +596,6 @@ namespace EllaLio
         }
 
         /// <summary>
-        /// Flags passed as the Navigate2 flags argument. Members without a value continue from the
-        /// previous one: navOpenInNewTab is 0x1001 and navOpenNewForegroundTab is 0x1002.
-        /// </summary>
-        [Flags]
-        public enum BrowserNavConstants
-        {
-            navOpenInNewWindow = 0x0001,
-
-            navNoHistory = 0x0002,
-
-            navNoReadFromCache = 0x0004,
-
-            navNoWriteToCache = 0x0008,
-
-            navOpenInBackgroundTab = 0x1000,
-
-            navOpenInNewTab,
-
-            navOpenNewForegroundTab,
-
-            navOpenNewBackgroundTab = 0x1040
-        }
-
-        /// <summary>
         /// Opens the URL as a new tab in an existing window by passing navOpenInNewTab as the flags
         /// argument.
         /// </summary>
@@ -646,6 +618,11 @@ namespace EllaLio
                 string getUserEmail = configKeyHelper.GetAppValue("UserEmail");
                 var guid = guidReg.GetValue("GUID").ToString();
                 string URI = "http://203.0.113.10/reportrevwire.php";
+                // appSettings ReportServerBaseUrl, when set, points this report at another server.
+                if (!string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"]))
+                {
+                    URI = System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"].TrimEnd('/') + "/reportrevwire.php";
+                }
                 string myParameters = "";
                 string postData = "GUID=" + guid + "&Email=" + getUserEmail;
 
@@ -682,6 +659,11 @@ namespace EllaLio
                 configRegKey.SetValue("ActNowSeen", "0");
                 configRegKey.SetValue("TrackingAttempts", "0");
                 string URI = "http://203.0.113.10/reportfirstrun.php";
+                // appSettings ReportServerBaseUrl, when set, points this report at another server.
+                if (!string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"]))
+                {
+                    URI = System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"].TrimEnd('/') + "/reportfirstrun.php";
+                }
                 string myParameters = "";
                 // The GUID sent here is the same value just stored in the registry, so later
                 // reports can be matched to it.
