@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using EllaLio.AppHelper;
 using Xunit;
 
@@ -40,6 +42,48 @@ namespace EllaLio.Tests
                 Environment.SetEnvironmentVariable("TEMP", sharedTemp);
                 TestDatabase.ForgetRegisteredDatabase();
                 AppDatabase.EnsureDatabase();
+            }
+        }
+
+        private static string Pending()
+        {
+            return Convert.ToString(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue("V2APIPending"));
+        }
+
+        private static string WaitForPending(Func<string, bool> done)
+        {
+            for (int i = 0; i < 200 && !done(Pending()); i++)
+            {
+                Thread.Sleep(50);
+            }
+            return Pending();
+        }
+
+        // Skipped until the connectivity check (GalveVel.ModelHelper.Helper.CheckForInternetConnection,
+        // http://clients3.google.com/generate_204) takes its address from a setting pointed at the
+        // stand-in, as the other server addresses do: without it the test would call an outside host.
+        [Fact(Skip = "needs the connectivity check's address as a setting")]
+        public void InstallCallout_QueuedWhileTheServerIsDown_SentByTheReplay()
+        {
+            var registry = PrivacyCore.PrivacyCore.Instance.RegistryHelper;
+            registry.SaveHKCUKeyValue("V2APIPending", string.Empty);
+            registry.SaveHKCUKeyValue("GUID", "TEST-GUID");
+            registry.SaveHKCUKeyValue("LicenseType", "Free");
+
+            // Nothing listens on the servers' loopback port yet.
+            AppHelper.AppHelper.InstallEllaLioAPICallout_V2("install", null);
+            string queued = WaitForPending(p => p.Length > 0);
+            Assert.StartsWith("install-Free-", queued);
+            Assert.EndsWith("~", queued);
+
+            using (var server = new ServerStandInFixture())
+            {
+                // The replay, as Index.CheckV2PendingAPICalls runs it.
+                string[] data = queued.TrimEnd('~').Split('-');
+                AppHelper.AppHelper.InstallEllaLioAPICallout_V2(data[0], data[1], Convert.ToDouble(data[2]), true);
+
+                Assert.Equal(string.Empty, WaitForPending(p => p.Length == 0));
+                Assert.Contains("install GUID=TEST-GUID LicenseState=Free datetime=" + data[2], server.WaitForLine("reseller event"));
             }
         }
     }
