@@ -59,10 +59,7 @@ namespace EllaLio.Tests
             return Pending();
         }
 
-        // Skipped until the connectivity check (GalveVel.ModelHelper.Helper.CheckForInternetConnection,
-        // http://clients3.google.com/generate_204) takes its address from a setting pointed at the
-        // stand-in, as the other server addresses do: without it the test would call an outside host.
-        [Fact(Skip = "needs the connectivity check's address as a setting")]
+        [Fact]
         public void InstallCallout_QueuedWhileTheServerIsDown_SentByTheReplay()
         {
             var registry = PrivacyCore.PrivacyCore.Instance.RegistryHelper;

@@ -15,7 +15,8 @@ namespace GalveVel.ModelHelper
         #region Network Functions
 
         /// <summary>
-        /// To check internet connection in demand
+        /// To check internet connection in demand. appSettings ConnectivityCheckUrl may point the
+        /// check at another address.
         /// </summary>
         /// <returns></returns>
         public static bool CheckForInternetConnection()
@@ -23,7 +24,7 @@ namespace GalveVel.ModelHelper
             try
             {
                 using (var client = new WebClient())
-                using (client.OpenRead("http://clients3.google.com/generate_204"))
+                using (client.OpenRead(System.Configuration.ConfigurationManager.AppSettings["ConnectivityCheckUrl"] is string url && url.Length > 0 ? url : "http://clients3.google.com/generate_204"))
                     return true;
             }
             catch
