@@ -41,13 +41,8 @@ namespace EllaLio.Tests
         {
             DWSHelper helper = new DWSHelper();
             Assert.Equal("EmailNotFound", helper.DarkWebScanEmailStatus("bob@example.org", "", "guid-verify").status);
-            // The send goes out here with DarkWebScanVerifyEmail's form: that method first runs the
-            // internet check, whose outside address has no setting yet.
-            using (WebClient client = new WebClient())
-            {
-                client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
-                client.UploadString(DWSConstants.DWSUri + "email/verification", "Email=bob%40example.org&ActivationKey=&GUID=guid-verify");
-            }
+            string message;
+            Assert.True(helper.DarkWebScanVerifyEmail("bob@example.org", "", "guid-verify", out message));
             Assert.Equal("AwaitingVerification", helper.DarkWebScanEmailStatus("bob@example.org", "", "guid-verify").status);
 
             string mail = server.WaitForLine("mail to bob@example.org");
