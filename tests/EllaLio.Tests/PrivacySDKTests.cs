@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
@@ -130,8 +129,9 @@ namespace EllaLio.Tests
         }
 
         /// <summary>
-        /// The stand-in filter is a copy of the Mono runtime named EllaLioFilter.exe that runs a
-        /// small assembly sleeping for a minute (MONO_ENV_OPTIONS, read by the started runtime).
+        /// Under Mono the process named EllaLioFilter is a copy of the Mono runtime, running the
+        /// real EllaLioFilter.exe built beside the tests (MONO_ENV_OPTIONS, read by the started
+        /// runtime) on a port the system picks.
         /// </summary>
         [Fact]
         public void Filter_StartsOneProcess_AndStopEndsItByName()
@@ -141,14 +141,10 @@ namespace EllaLio.Tests
             string filter = Path.Combine(folder, "EllaLioFilter.exe");
             File.Copy(Process.GetCurrentProcess().MainModule.FileName, filter, true);
             Process.Start(new ProcessStartInfo("chmod", "+x \"" + filter + "\"") { UseShellExecute = false }).WaitForExit();
-            string sleeper = Path.Combine(folder, "Sleeper.exe");
-            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
-                new CompilerParameters { GenerateExecutable = true, OutputAssembly = sleeper },
-                "class Sleeper { static void Main() { System.Threading.Thread.Sleep(60000); } }");
-            Assert.Empty(compiled.Errors);
+            string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EllaLioFilter.exe") + " 0";
             PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey("NetfilterExe", filter);
 
-            Environment.SetEnvironmentVariable("MONO_ENV_OPTIONS", sleeper);
+            Environment.SetEnvironmentVariable("MONO_ENV_OPTIONS", program);
             try
             {
                 Sdk.ProcessHelper.StartFilter();
