@@ -17,6 +17,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using GalveVel.CustomControl;
 using GalveVel.Models;
+using EllaLio.Models;
 
 namespace GalveVel.ModelHelper
 {

@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using GalveVel.ModelHelper;
 using static GalveVel.ModelHelper.Constants;
+using EllaLio.Models;
 
 namespace GalveVel.ViewModels
 {
