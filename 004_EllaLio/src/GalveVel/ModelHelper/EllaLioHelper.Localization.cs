@@ -32,7 +32,7 @@ namespace GalveVel.ModelHelper
         /// </summary>
         public string GetLocalizedTrackHeader(string category, bool isBlocked)
         {
-            string key = isBlocked ? "TrackingAttemptBlocked" : "PotentialTrackingAttemptDetected";
+            string key = isBlocked ? "PotentialTrackingAttemptsBlockedBalloon" : "PotentialTrackingAttemptDetected";
             try
             {
                 if (Constants.Dictionary.LanguageDictionary != null && Constants.Dictionary.LanguageDictionary.Contains(key))
