@@ -22,6 +22,13 @@ namespace GalveVel.ModelHelper
         }
 
         /// <summary>
+        /// The Preferences (JSON) files of the Chromium browsers' default profiles.
+        /// </summary>
+        public static readonly String GoogleChromePreferenceFilePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Google\Chrome\User Data\Default\Preferences";
+        public static readonly String MicrosoftEdgePreferenceFilePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Microsoft\Edge\User Data\Default\Preferences";
+        public static readonly String OperaPreferenceFilePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Opera Software\Opera Stable\Preferences";
+
+        /// <summary>
         /// Timing and storage values for in-product messages. The epoch fields are key names under
         /// which timestamps are saved, not timestamps themselves.
         /// </summary>
@@ -703,6 +710,16 @@ namespace GalveVel.ModelHelper
         /// </summary>
         public static class ApplicationConst
         {
+            /// <summary>
+            /// String resource keys of the "restart the browser" notification: its title per
+            /// browser and its text.
+            /// </summary>
+            public static String GoogleChromeMessage = "GoogleChromeMessage";
+            public static String MozillaFirefoxMessage = "MozillaFirefoxMessage";
+            public static String OperaMessage = "OperaMessage";
+            public static String InternetExplorerMessage = "InternetExplorerMessage";
+            public static String MicrosoftEdgeMessage = "MicrosoftEdgeMessage";
+            public static String PleaseRestartBrowserMessage = "PleaseRestartBrowserMessage";
             public static String FingerprintChanged = "FingerprintChanged";
             public static String FingerprintRestored = "FingerprintRestored";
             public static String TrackingActivity = "TrackingActivity";
