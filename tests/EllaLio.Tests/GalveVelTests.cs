@@ -75,5 +75,29 @@ namespace EllaLio.Tests
             Assert.Equal("", row.SelectData().UA);
             Assert.True(row.SelectData().IsRestore);
         }
+        [Fact]
+        public void ReportsAvatar_AvoidsTheMostRecentAvatars()
+        {
+            GalveVel.ViewModels.ReportsViewModel reports = new GalveVel.ViewModels.ReportsViewModel();
+            System.Collections.Generic.List<GalveVel.Models.ObfuscationDetails> changes = new System.Collections.Generic.List<GalveVel.Models.ObfuscationDetails>();
+            // Newest first, as the fingerprint changes come: avatars 1 to 5 are the latest five,
+            // avatar 6 the oldest.
+            for (int i = 1; i <= 6; i++)
+            {
+                changes.Add(new GalveVel.Models.ObfuscationDetails { AvatarId = i, ObfuscatedDateTime = DateTime.Now.AddHours(-i) });
+            }
+            int min = GalveVel.ModelHelper.Constants.AppSettingsConfig.MinAvatarID, max = GalveVel.ModelHelper.Constants.AppSettingsConfig.MaxAvatarID;
+            try
+            {
+                GalveVel.ModelHelper.Constants.AppSettingsConfig.MinAvatarID = 1;
+                GalveVel.ModelHelper.Constants.AppSettingsConfig.MaxAvatarID = 6;
+                Assert.Equal(6, reports.GetRandomAvatarId(changes));
+            }
+            finally
+            {
+                GalveVel.ModelHelper.Constants.AppSettingsConfig.MinAvatarID = min;
+                GalveVel.ModelHelper.Constants.AppSettingsConfig.MaxAvatarID = max;
+            }
+        }
     }
 }

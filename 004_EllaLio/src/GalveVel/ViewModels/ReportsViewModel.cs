@@ -321,7 +321,7 @@ namespace GalveVel.ViewModels
                 {
                     id = rand.Next(Constants.AppSettingsConfig.MinAvatarID, Constants.AppSettingsConfig.MaxAvatarID + 1);
                     generateAttempts++;
-                    isDuplicate = trackingIdList.OrderBy(o => o.ObfuscatedDateTime).Take(Constants.AppSettingsConfig.DuplicateCheckForLastXAvatar).Any(a => a.AvatarId == id);
+                    isDuplicate = trackingIdList.OrderByDescending(o => o.ObfuscatedDateTime).Take(Constants.AppSettingsConfig.DuplicateCheckForLastXAvatar).Any(a => a.AvatarId == id);
                 } while (isDuplicate && !(generateAttempts > MAX_RANDOM_ATTEMPTS));
 
 
@@ -330,7 +330,7 @@ namespace GalveVel.ViewModels
                 {
                     for (int ii = 1; ii <= Constants.AppSettingsConfig.MaxAvatarID; ii++)
                     {
-                        if (!trackingIdList.OrderBy(o => o.ObfuscatedDateTime).Take(Constants.AppSettingsConfig.DuplicateCheckForLastXAvatar).Any(a => a.AvatarId == ii))
+                        if (!trackingIdList.OrderByDescending(o => o.ObfuscatedDateTime).Take(Constants.AppSettingsConfig.DuplicateCheckForLastXAvatar).Any(a => a.AvatarId == ii))
                         {
                             id = ii;
                             break;
