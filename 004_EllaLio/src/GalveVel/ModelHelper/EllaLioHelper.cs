@@ -22,11 +22,11 @@ namespace GalveVel.ModelHelper
         }
 
         /// <summary>
-        /// Now, in seconds since 1970 UTC.
+        /// Now, in whole seconds since 1970 UTC (callers count with it as an int).
         /// </summary>
-        public double GetCurrentEpochTime()
+        public int GetCurrentEpochTime()
         {
-            return DateTime.Now.LocalToEpochNoNull();
+            return (int)DateTime.Now.LocalToEpochNoNull();
         }
 
         /// <summary>

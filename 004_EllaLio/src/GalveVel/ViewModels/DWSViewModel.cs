@@ -16,6 +16,9 @@ using Helper = GalveVel.ModelHelper.Helper;
 using ConfigKey = GalveVel.ModelHelper.Constants.ConfigKey;
 using GAConfig = GalveVel.ModelHelper.Constants.GAConfig;
 using PurchaseURLParams = GalveVel.ModelHelper.Constants.PurchaseURLParams;
+using DWSConstants = EllaLio.AppHelper.DWSConstants;
+using DarkWebScanResult = EllaLio.Models.DarkWebScanResult;
+using DarkWebScanEmailStatusResult = EllaLio.Models.DarkWebScanEmailStatusResult;
 
 namespace GalveVel.ViewModels
 {
