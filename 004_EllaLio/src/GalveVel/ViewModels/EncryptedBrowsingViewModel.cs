@@ -149,7 +149,7 @@ namespace GalveVel.ViewModels
                     message = Convert.ToString(Dictionary.LanguageDictionary["ErrorConnectingToAnyServer"]);
                     return false;
                 }
-                string url = !string.IsNullOrEmpty(Convert.ToString(global::PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue("OverrideVPNEndpointPort"))) ? OverrideAuthenticateURL : AuthenticateURL;
+                string url = !string.IsNullOrEmpty(ellaLioHelper.GetTimenVersionField("OverrideVPNEndpointPort")) ? OverrideAuthenticateURL : AuthenticateURL;
                 string result;
                 using (WebClient client = new WebClient())
                 {
