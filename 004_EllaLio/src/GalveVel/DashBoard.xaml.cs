@@ -19,6 +19,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using GalveVel.Models;
+using VPNLocation = EllaLio.Models.VPNLocation;
 using GalveVel.ModelHelper;
 using GalveVel.ViewModels;
 using AllowedBrowsers = GalveVel.Models.AllowedBrowsers;
@@ -378,7 +379,7 @@ namespace GalveVel
         {
             try
             {
-                var userDetails = GetFreemiumUserData();
+                var userDetails = GetFreemiumUserData(0);
                 if (!string.IsNullOrWhiteSpace(userDetails.email) && ellaLioHelper.IsEmailValid(userDetails.email) && !string.IsNullOrWhiteSpace(userDetails.GUID))
                 {
                     Task.Factory.StartNew(() =>
@@ -576,7 +577,7 @@ namespace GalveVel
                                       if (vpnLocations?.Count > 0)
                                       {
                                           AppVersion = EnumHelper.EllaLioVersion.Elite;
-                                          VPNTabViewModel?.LoadVpnTabDetails();
+                                          VPNTabViewModel?.LoadVpnTabDetails(false);
                                       }
                                       // The sleep runs after the last try as well. A failed check
                                       // takes about six seconds in total.

@@ -21,6 +21,7 @@ namespace GalveVel
     using System.Windows.Resources;
     using System.Windows.Threading;
     using GalveVel.Models;
+    using RestoreBackupData = EllaLio.Models.RestoreBackupData;
     using GalveVel.ModelHelper;
     using GalveVel.ViewModels;
     using static GalveVel.ModelHelper.EnumHelper;

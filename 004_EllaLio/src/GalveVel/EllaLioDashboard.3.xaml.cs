@@ -1,4 +1,3 @@
-using Ekasrv.Basic;
 using Hardcodet.Wpf.TaskbarNotification;
 using MyLibrary;
 using NLog;
@@ -16,7 +15,6 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using GalveVel.CustomControl;
-using GalveVel.Model;
 using GalveVel.ModelHelper;
 using GalveVel.Models;
 using GalveVel.ViewModels;
@@ -716,7 +714,7 @@ namespace GalveVel
 						// non-null model.
 						return new EllaLioSettingsModel();
 					}
-				}).ContinueWith(gr, TaskScheduler.FromCurrentSynchronizationContext());
+				}).ContinueWith(LoadInitialSettingsContinuation, TaskScheduler.FromCurrentSynchronizationContext());
 			}
 			catch (Exception ex)
 			{
@@ -894,13 +892,13 @@ namespace GalveVel
 						DWSTabViewModel.EmailVerificationStatus = EmailVerificatonStatus.Empty;
 
 					if (AppVersion == EllaLioVersion.Elite)
-						VPNTabViewModel?.LoadVpnTabDetails();
+						VPNTabViewModel?.LoadVpnTabDetails(false);
 				}
 
 				// This loads the VPN details for any move to Elite, including from Basic, which
 				// the upgrade block above does not cover.
 				if (oldAppVersion != EllaLioVersion.Elite && AppVersion == EllaLioVersion.Elite)
-					VPNTabViewModel?.LoadVpnTabDetails();
+					VPNTabViewModel?.LoadVpnTabDetails(false);
 			}
 			catch (Exception ex)
 			{

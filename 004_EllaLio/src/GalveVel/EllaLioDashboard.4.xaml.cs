@@ -4,14 +4,12 @@ using System.Windows;
 using System.Windows.Interop;
 using Priroto.EllaLio;
 using System.Windows.Controls;
-using Ekasrv;
 using System.ComponentModel;
 using System.Windows.Markup;
 using Microsoft.Win32;
 using GalveVel.ModelHelper;
 using System.Threading.Tasks;
 using System.Net;
-using TOL = GalveVel.ModelHelper.Logger;
 using static GalveVel.ModelHelper.Constants;
 using Hardcodet.Wpf.TaskbarNotification;
 using System.Web.Script.Serialization;
@@ -36,43 +34,15 @@ namespace GalveVel
     /// </summary>
     public partial class EllaLioDashboard : Window, INotifyPropertyChanged
     {
-        public Ekc.KeyCheck Kc;
-        public Ekc.AutoActivation Aa;
-
-        public static TaskbarIcon notifyIcon;
         public string nextVersion;
         public Upd.UpdateCheck Uc;
-        private ResourceDictionary languageDictionary;
         private BrowserFingerprinting bfp;
-        public ModelHelper.GoogleAnalyticsHelper gaHelper;
         public bool IsUptoDate = false;
         public bool IsOpenApplicationSysTrayEventOccurs = false;
-        private ConfigKeyHelper configKeyHelper;
-        private RegistryHelper ellaLioRegistryHelper;
-        public static ModelHelper.IPMHelper ipmHelper;
         public bool IsNewInstalled
         {
             get; set;
         }
-
-        public DashboardViewModel DashboardTabViewModel
-        {
-            get; set;
-        }
-
-        public MyTracksViewModel MyTracksTabViewModel
-        {
-            get; set;
-        }
-
-        public VPNViewModel VPNTabViewModel
-        {
-            get; set;
-        }
-
-        public string CurrentScreenName { get; set; }
-
-        public string UserEmail { get; set; }
 
         private bool _HasSeenHowTo;
         public bool HasSeenHowTo
@@ -87,21 +57,6 @@ namespace GalveVel
             }
         }
 
-        private EnumHelper.EllaLioVersion _AppVersion;
-        public EnumHelper.EllaLioVersion AppVersion
-        {
-            get
-            {
-                return _AppVersion;
-            }
-            set
-            {
-                _AppVersion = value;
-            }
-        }
-
-        public int PrivacyScoreValue { get; set; }
-
         private bool _IsWindowsTen;
         public bool IsWindowsTen
         {
@@ -109,23 +64,7 @@ namespace GalveVel
             set { _IsWindowsTen = value; }
         }
 
-        private string _TotalCookies;
-        public string TotalCookies
-        {
-            get
-            {
-                return _TotalCookies;
-            }
-
-            set
-            {
-                _TotalCookies = value;
-            }
-        }
-
         public bool IsMinimizedAtStart { get; set; }
-
-        public string CurrentVersion { get; set; }
 
         private bool isCheckForUpdatesEnabled;
         public bool IsCheckForUpdatesEnabled

@@ -11,26 +11,19 @@ using System.Windows.Documents;
 using Xceed.Wpf.Toolkit.Theming;
 using GalveVel.ModelHelper;
 using System.Windows.Media.Animation;
-using StackOverflow_WPFBusyIndicatorThreading;
 using System.Windows.Forms;
 using GalaSoft.MvvmLight.Command;
-using GalveVel.Resources;
 using GalveVel.ViewModels;
 using GalveVel.Views;
 using Xceed.Wpf.Toolkit;
 using System.Windows.Interop;
-using GalveVel.ModelHelper.Interface;
-using GalveVel.ModelHelper.Constants;
-using GalveVel.ModelHelper.DAL;
+using static GalveVel.ModelHelper.Constants;
 using System.Resources;
 using System.Windows.Controls.Primitives;
-using GalveVel.ModelHelper.Enum;
-using MyLibrarySS.ShowDesktopAPI;
 using WindowsInput.Native;
 using WindowsInput;
 using System.IO;
 using MessageBox = System.Windows.MessageBox;
-using GalveVel.Upd;
 
 namespace GalveVel
 {

@@ -22,10 +22,10 @@ using System.Windows.Documents;
 using System.Windows.Interop;
 using System.Windows.Resources;
 using System.Windows.Threading;
-using GalveVel.DTOClasses;
 using GalveVel.ModelHelper;
 using GalveVel.Models;
-using GalveVel.PMDataStore;
+using RestoreBackupData = EllaLio.Models.RestoreBackupData;
+using DWSConstants = EllaLio.AppHelper.DWSConstants;
 using GalveVel.ViewModels;
 using static GalveVel.ModelHelper.Constants;
 using static GalveVel.ModelHelper.EnumHelper;
@@ -37,6 +37,11 @@ namespace GalveVel
     /// </summary>
     public partial class EllaLioDashboard : Window, INotifyPropertyChanged
     {
+        /// <summary>
+        /// Raised when a bound property of the dashboard changes.
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
+
         /// <summary>
         /// Method to update the UI based on the Product is Free
         /// </summary>

@@ -12,7 +12,7 @@ using Microsoft.Win32;
 using GalveVel.Models;
 using Priroto.EllaLio.Helper;
 using Hardcodet.Wpf.TaskbarNotification;
-using GalveVel.ModelHelper.Constants;
+using static GalveVel.ModelHelper.Constants;
 using GalveVel.ViewModels;
 using EllaLio;
 namespace GalveVel

@@ -21,7 +21,6 @@ using GalveVel.Models;
 using System.Windows.Controls.Primitives;
 using GalveVel.ModelHelper;
 using GalveVel.ViewModels;
-using GalveVel.ViewModels.Base;
 using System.Windows.Controls;
 using System.Threading;
 using System.Windows.Threading;

@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using System.Windows;
+using GalveVel.ModelHelper;
+using WhitelistHelper = PrivacyCore.Helper.WhitelistHelper;
+
+namespace GalveVel
+{
+    /// <summary>
+    /// The sites whose cookies are kept when cookies are cleared: lists the whitelist file and
+    /// adds or removes sites through PrivacyCore's WhitelistHelper.
+    /// </summary>
+    public partial class EllaLio_CookieWhitelistPopup : Window
+    {
+        private readonly WhitelistHelper whitelistHelper = new WhitelistHelper();
+
+        /// <summary>
+        /// Shows the whitelisted sites.
+        /// </summary>
+        public EllaLio_CookieWhitelistPopup(EllaLioDashboard dashboard, ResourceDictionary languageDictionary)
+        {
+            InitializeComponent();
+            LoadWhitelist();
+        }
+
+        /// <summary>
+        /// Fills the list with the file's sites (the part before "|").
+        /// </summary>
+        private void LoadWhitelist()
+        {
+            try
+            {
+                lstWhitelist.ItemsSource = whitelistHelper.GetCookieWhitelistFromFile().Select(line => line.Split('|')[0].Trim()).ToList();
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteLogEntries(ex, "EllaLio_CookieWhitelistPopup => LoadWhitelist", "Error");
+            }
+        }
+
+        /// <summary>
+        /// Adds the typed site; an invalid or listed one is refused with a message.
+        /// </summary>
+        private void btnAdd_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                whitelistHelper.AddCookieWhitelistEntry(txtDomain.Text, out bool added);
+                if (added)
+                {
+                    txtDomain.Clear();
+                    LoadWhitelist();
+                }
+                else
+                {
+                    MessageBox.Show(this, "Enter a site that is not yet listed, such as example.com.", Title);
+                }
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteLogEntries(ex, "EllaLio_CookieWhitelistPopup => btnAdd_Click", "Error");
+            }
+        }
+
+        /// <summary>
+        /// Removes the selected site.
+        /// </summary>
+        private void btnRemove_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (lstWhitelist.SelectedItem is string site)
+                {
+                    whitelistHelper.DeleteCookieWhitelistEntry(site, out bool removed);
+                    LoadWhitelist();
+                }
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteLogEntries(ex, "EllaLio_CookieWhitelistPopup => btnRemove_Click", "Error");
+            }
+        }
+
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+    }
+}

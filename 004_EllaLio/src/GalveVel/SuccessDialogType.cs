@@ -1,0 +1,10 @@
+namespace GalveVel
+{
+    /// <summary>
+    /// The feature a success dialog announces.
+    /// </summary>
+    public enum SuccessDialogType
+    {
+        DarkWebScan
+    }
+}
