@@ -97,7 +97,11 @@ namespace GalveVel
         /// </summary>
         public bool IsUserEmailAvailable
         {
-            get { return !string.IsNullOrWhiteSpace(configKeyHelper?.GetAppValue(ConfigKey.UserEmail)) && configKeyHelper.GetAppValue(ConfigKey.UserEmail) != "null"; }
+            get
+            {
+                string email = configKeyHelper?.GetAppValue(ConfigKey.UserEmail);
+                return !string.IsNullOrWhiteSpace(email) && email != "null";
+            }
         }
 
         /// <summary>
