@@ -316,6 +316,7 @@ namespace GalveVel
 
             InitializeComponent();
             SetLanguageDictionary();
+            Dictionary.LanguageDictionary = languageDictionary;
             try
             {
                 UserEmail = configKeyHelper.GetAppValue(ConfigKey.UserEmail);

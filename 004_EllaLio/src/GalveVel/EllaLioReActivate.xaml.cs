@@ -33,7 +33,7 @@ namespace GalveVel
                 string key = txtActivationKey.Text.Trim();
                 if (string.IsNullOrEmpty(key))
                 {
-                    txtError.Text = "Please enter your activation key.";
+                    txtError.Text = Convert.ToString(dashboard?.TryFindResource("PleaseEnterActivationKeyToContinue") ?? "Please enter an activation key to continue.");
                     return;
                 }
                 if (dashboard?.Aa == null || dashboard.Kc == null || !dashboard.Aa.AutoActivate(dashboard.Kc, key))

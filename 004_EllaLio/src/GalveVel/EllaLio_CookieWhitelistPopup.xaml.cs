@@ -20,6 +20,8 @@ namespace GalveVel
         public EllaLio_CookieWhitelistPopup(EllaLioDashboard dashboard, ResourceDictionary languageDictionary)
         {
             InitializeComponent();
+            if (languageDictionary != null && languageDictionary.Contains("EnterAWebsiteToWhitelist"))
+                lblDomain.Text = Convert.ToString(languageDictionary["EnterAWebsiteToWhitelist"]);
             LoadWhitelist();
         }
 

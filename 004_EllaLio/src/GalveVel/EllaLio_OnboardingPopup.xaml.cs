@@ -56,7 +56,9 @@ namespace GalveVel
                 }
                 else
                 {
-                    Title = txtTitle.Text = "How " + step + " work";
+                    string titleKey = step == "tracking alerts" ? "Onbrd_HowTrackingAlertswork"
+                        : step == "browser protection" ? "Onbrd_HowBrowserProtectionworks" : "Onbrd_HowCookieClearingworks";
+                    Title = txtTitle.Text = Convert.ToString(dashboard?.TryFindResource(titleKey) ?? "How " + step + " works");
                     txtMessage.Text = step == "tracking alerts" ? "EllaLio watches the sites you visit and alerts you when one tries to track you."
                         : step == "browser protection" ? "EllaLio changes the fingerprint your browsers show to sites, so trackers cannot recognise you."
                         : "EllaLio clears your browsers' cookies on the schedule you choose, keeping the sites you whitelist.";

@@ -47,6 +47,7 @@ namespace GalveVel
         private readonly KeyCheck Kc;
         private readonly AutoActivation Aa;
         private readonly ConfigKeyHelper configKeyHelper = new ConfigKeyHelper();
+        private readonly ResourceDictionary languageDictionary;
 
         /// <summary>
         /// True when the screen is opened to unlock the full version.
@@ -67,6 +68,7 @@ namespace GalveVel
             InitializeComponent();
             this.Kc = Kc;
             this.Aa = Aa;
+            this.languageDictionary = languageDictionary;
             UserEmail = new ScreenField(visible => lblEmail.Visibility = txtEmail.Visibility = visible ? Visibility.Visible : Visibility.Collapsed);
             if (isActivation)
                 TabItemScreen5.Visibility = Visibility.Collapsed;
@@ -82,7 +84,7 @@ namespace GalveVel
             {
                 if (!Helper.IsEmailValid(txtFreeEmail.Text.Trim()))
                 {
-                    MessageBox.Show(this, "Please enter a valid e-mail address.", Title);
+                    MessageBox.Show(this, Text("PleaseEnterAValidEmailAddress", "Please enter a valid e-mail address."), Title);
                     return;
                 }
                 configKeyHelper.Update(Constants.ConfigKey.UserEmail, txtFreeEmail.Text.Trim());
@@ -113,12 +115,12 @@ namespace GalveVel
                 string email = txtEmail.Text.Trim();
                 if (string.IsNullOrEmpty(key))
                 {
-                    txtError.Text = "Please enter your activation key.";
+                    txtError.Text = Text("PleaseEnterActivationKeyToContinue", "Please enter an activation key to continue.");
                     return;
                 }
                 if (UserEmail.IsVisible && !Helper.IsEmailValid(email))
                 {
-                    txtError.Text = "Please enter a valid e-mail address.";
+                    txtError.Text = Text("PleaseEnterAValidEmailAddress", "Please enter a valid e-mail address.");
                     return;
                 }
                 if (Aa == null || Kc == null || !Aa.AutoActivate(Kc, key))
@@ -139,6 +141,14 @@ namespace GalveVel
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = false;
+        }
+
+        /// <summary>
+        /// The language's text for a key, or the fallback when the language has none.
+        /// </summary>
+        private string Text(string key, string fallback)
+        {
+            return languageDictionary != null && languageDictionary.Contains(key) ? Convert.ToString(languageDictionary[key]) : fallback;
         }
     }
 }
