@@ -19,11 +19,17 @@ namespace GalveVel
             txtErrorCode.Text = errorCode;
         }
 
+        /// <summary>
+        /// Closes with true.
+        /// </summary>
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
         }
 
+        /// <summary>
+        /// Closes with false.
+        /// </summary>
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = false;

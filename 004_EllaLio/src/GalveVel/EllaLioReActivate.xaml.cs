@@ -49,6 +49,9 @@ namespace GalveVel
             }
         }
 
+        /// <summary>
+        /// Closes with false.
+        /// </summary>
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = false;

@@ -18,11 +18,17 @@ namespace GalveVel
             txtMessage.Text = "Another e-mail address has already been verified. Verify this address instead? The address verified before will no longer be monitored.";
         }
 
+        /// <summary>
+        /// Closes with true.
+        /// </summary>
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
         }
 
+        /// <summary>
+        /// Closes with false.
+        /// </summary>
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = false;

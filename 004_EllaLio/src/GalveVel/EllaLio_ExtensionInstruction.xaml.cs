@@ -47,6 +47,9 @@ namespace GalveVel
             }
         }
 
+        /// <summary>
+        /// Closes with true.
+        /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;

@@ -31,6 +31,9 @@ namespace GalveVel
             txtBrowser.Visibility = Visibility.Visible;
         }
 
+        /// <summary>
+        /// Closes with true.
+        /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;

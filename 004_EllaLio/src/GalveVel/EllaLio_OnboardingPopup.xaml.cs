@@ -99,12 +99,18 @@ namespace GalveVel
             DialogResult = true;
         }
 
+        /// <summary>
+        /// Records SecondaryButtonClicked and closes with true.
+        /// </summary>
         private void btnSecondary_Click(object sender, RoutedEventArgs e)
         {
             DlgResult = AlertDialogResult.SecondaryButtonClicked;
             DialogResult = true;
         }
 
+        /// <summary>
+        /// Records CloseClicked and closes with false.
+        /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             DlgResult = AlertDialogResult.CloseClicked;

@@ -32,6 +32,9 @@ namespace GalveVel
                 DialogResult = true;
         }
 
+        /// <summary>
+        /// Closes with false.
+        /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = false;

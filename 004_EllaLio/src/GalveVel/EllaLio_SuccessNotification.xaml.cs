@@ -38,18 +38,27 @@ namespace GalveVel
             }
         }
 
+        /// <summary>
+        /// Records PrimaryButtonClicked and closes with true.
+        /// </summary>
         private void btnPrimary_Click(object sender, RoutedEventArgs e)
         {
             Result = AlertDialogResult.PrimaryButtonClicked;
             DialogResult = true;
         }
 
+        /// <summary>
+        /// Records SecondaryButtonClicked and closes with false.
+        /// </summary>
         private void btnSecondary_Click(object sender, RoutedEventArgs e)
         {
             Result = AlertDialogResult.SecondaryButtonClicked;
             DialogResult = false;
         }
 
+        /// <summary>
+        /// Records CloseClicked and closes with false.
+        /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             Result = AlertDialogResult.CloseClicked;

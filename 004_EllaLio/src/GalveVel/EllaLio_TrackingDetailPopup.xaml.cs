@@ -40,12 +40,18 @@ namespace GalveVel
             }
         }
 
+        /// <summary>
+        /// Records PrimaryButtonClicked and closes with true.
+        /// </summary>
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             DlgResult = AlertDialogResult.PrimaryButtonClicked;
             DialogResult = true;
         }
 
+        /// <summary>
+        /// Records CloseClicked and closes with false.
+        /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             DlgResult = AlertDialogResult.CloseClicked;

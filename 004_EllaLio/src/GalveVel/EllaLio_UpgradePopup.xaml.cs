@@ -19,11 +19,17 @@ namespace GalveVel
             btnCancel.Visibility = showCancel ? Visibility.Visible : Visibility.Collapsed;
         }
 
+        /// <summary>
+        /// Closes with true.
+        /// </summary>
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
         }
 
+        /// <summary>
+        /// Closes with false.
+        /// </summary>
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = false;

@@ -96,6 +96,9 @@ namespace GalveVel
             }
         }
 
+        /// <summary>
+        /// Shows the activation tab.
+        /// </summary>
         private void btnGoToActivation_Click(object sender, RoutedEventArgs e)
         {
             TabItemScreen6.IsSelected = true;
@@ -138,6 +141,9 @@ namespace GalveVel
             }
         }
 
+        /// <summary>
+        /// Closes with false.
+        /// </summary>
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = false;
