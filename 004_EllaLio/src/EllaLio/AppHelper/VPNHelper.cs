@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Management;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Text;
@@ -28,9 +27,8 @@ namespace EllaLio.AppHelper
     public class VPNHelper
     {
         /// <summary>
-        /// The VPN service's endpoint list and certificate addresses.
+        /// The VPN service's certificate address (the endpoint list is GalveVel's VPNHelper's).
         /// </summary>
-        private const string ClustersURL = "https://api.vpnservice.example:3000/get_clusters";
         private const string AuthenticateURL = "https://api.vpnservice.example:3000/authenticate_account";
 
         private readonly CefAsyncVPNObject CefVpn;
@@ -69,29 +67,10 @@ namespace EllaLio.AppHelper
                     return vpnEndpoints;
                 }
 
-                string result;
-                using (WebClient client = new WebClient())
+                var locations = GalveVel.ModelHelper.VPNHelper.GetVPNClusters(activationKey, true, out bool isToShowUpgrade);
+                if (locations.Count > 0)
                 {
-                    var parameters = new NameValueCollection
-                    {
-                        { "activation_key", activationKey },
-                        { "uuid", GetHardwareID() }
-                    };
-                    result = Encoding.UTF8.GetString(client.UploadValues(ClustersURL, "POST", parameters));
-                }
-
-                if (result.TrimStart().StartsWith("["))
-                {
-                    var locations = JsonConvert.DeserializeObject<List<VPNLocation>>(result);
-                    if (locations?.Count > 0)
-                    {
-                        vpnEndpoints = locations;
-                    }
-                }
-                else
-                {
-                    var failure = JsonConvert.DeserializeObject<VPNLocationFailure>(result);
-                    PrivacyCore.PrivacyCore.Instance?.LogHelper?.Logger?.Info("VPN endpoints not loaded: " + failure?.status + " " + failure?.message);
+                    vpnEndpoints = locations;
                 }
 
                 if (autoConnectLookup && vpnEndpoints.Count > 0 && Index.License == PrivacyCore.Models.Enum.License.EliteDWS)
@@ -227,7 +206,7 @@ namespace EllaLio.AppHelper
                     var parameters = new NameValueCollection
                     {
                         { "activation_key", activationKey },
-                        { "uuid", GetHardwareID() },
+                        { "uuid", GalveVel.ModelHelper.VPNHelper.GetHardwareID() },
                         { "ip", endpointIP }
                     };
                     result = Encoding.UTF8.GetString(client.UploadValues(AuthenticateURL, "POST", parameters));
@@ -355,29 +334,6 @@ namespace EllaLio.AppHelper
             {
                 PrivacyCore.PrivacyCore.Instance?.LogHelper?.Logger?.Error(ex, "DisconnectDeleteCertificate");
             }
-        }
-
-        /// <summary>
-        /// The machine's hardware UUID (WMI Win32_ComputerSystemProduct), sent as the VPN uuid;
-        /// empty when it can't be read.
-        /// </summary>
-        private static string GetHardwareID()
-        {
-            try
-            {
-                using (var searcher = new ManagementObjectSearcher("SELECT UUID FROM Win32_ComputerSystemProduct"))
-                {
-                    foreach (ManagementObject item in searcher.Get())
-                    {
-                        return Convert.ToString(item["UUID"]);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                PrivacyCore.PrivacyCore.Instance?.LogHelper?.Logger?.Warn(ex, "GetHardwareID");
-            }
-            return string.Empty;
         }
     }
 }
