@@ -43,29 +43,13 @@ namespace GalveVel.ModelHelper
         }
 
         /// <summary>
-        /// Removes every token, so IE sends its own user agent again.
+        /// Removes every token, so IE sends its own user agent again (PrivacySDK does that work).
         /// </summary>
         public void deleteAllUseragentsForIE()
         {
-            try
-            {
-                using (RegistryKey key = OpenPostPlatform())
-                {
-                    foreach (string name in key.GetValueNames())
-                    {
-                        key.DeleteValue(name);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Helper.WriteLogEntries(ex, "deleteAllUseragentsForIE");
-            }
+            PrivacySDK.PrivacySDK.Instance.BrowserExtensionHelper.IERestoreToDefault();
         }
 
-        /// <summary>
-        /// Opens the key writable, creating it when missing.
-        /// </summary>
         private static RegistryKey OpenPostPlatform()
         {
             return Registry.CurrentUser.OpenSubKey(PostPlatformKey, true) ?? Registry.CurrentUser.CreateSubKey(PostPlatformKey);
