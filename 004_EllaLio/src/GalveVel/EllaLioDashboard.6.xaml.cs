@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using GalveVel.Models;
 using System.Windows.Markup;
 using System.Windows.Documents;
-using Xceed.Wpf.Toolkit.Theming;
 using GalveVel.ModelHelper;
 using System.Windows.Media.Animation;
 using System.Windows.Forms;
@@ -20,8 +19,6 @@ using System.Windows.Interop;
 using static GalveVel.ModelHelper.Constants;
 using System.Resources;
 using System.Windows.Controls.Primitives;
-using WindowsInput.Native;
-using WindowsInput;
 using System.IO;
 using MessageBox = System.Windows.MessageBox;
 
