@@ -61,12 +61,15 @@ namespace EllaLio.Tests
         [Fact]
         public void TrackingHelper_ReturnsNLatest_DeletesByType()
         {
-            TestDatabase.Execute("DELETE FROM TrackingHistory");
+            TestDatabase.Execute("DELETE FROM EllaLioEntries");
             TestDatabase.Execute("DELETE FROM ObfuscationHistory");
+            // The attempts are the filter's rows; a row without a child URL is no attempt.
+            var filter = new PFNetFilterCS.EllaLioEntriesHelper();
             foreach (string source in new[] { "a.example", "b.example", "c.example" })
             {
-                TestDatabase.Execute("INSERT INTO TrackingHistory ([Source], [Type], [Epoch]) VALUES ('" + source + "', 'tracker', 1600000000)");
+                filter.Insert(DateTime.Now, source, source + "/tracker.js");
             }
+            filter.Insert(DateTime.Now, "", "");
             TestDatabase.Execute("INSERT INTO ObfuscationHistory ([Browser], [TrackingID], [Epoch]) VALUES ('GoogleChrome', 'id-1', 1600000000)");
             TrackingHelper tracking = Core.Instance.TrackingHelper;
 
@@ -75,10 +78,14 @@ namespace EllaLio.Tests
             Assert.Equal(2, tracking.GetLatestTrackingActivityCount(latest[1].Id - 1, out var newest, out bool step2));
             Assert.Equal("c.example", newest.Source);
             Assert.True(step2);
+            Assert.Equal(3, tracking.GetTrackersMinutesBefore(5).Count);
+            Core.Instance.ConfigHelper.ResetTrackingAttempt();
+            Assert.Equal("3", Core.Instance.ConfigHelper.GetValue(ConfigKey.TrackingAttemptsBlocked_Today));
 
             Assert.True(tracking.DeleteHistoryRecords(100000, "PotentialTracking", out int deleted));
             Assert.Equal(3, deleted);
             Assert.Empty(tracking.GetNTrackers(10));
+            Assert.Equal(1, Convert.ToInt32(TestDatabase.Scalar("SELECT COUNT(*) FROM EllaLioEntries")));
             Assert.Single(tracking.GetLastNObfuscationHistory(10));
             Assert.False(tracking.DeleteHistoryRecords(100000, "other", out deleted));
         }

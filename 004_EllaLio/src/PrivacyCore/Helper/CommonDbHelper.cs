@@ -16,23 +16,26 @@ namespace PrivacyCore.Helper
         private const int KeepDays = 400;
 
         /// <summary>
-        /// Deletes tracking and obfuscation history older than KeepDays. False on error.
+        /// Deletes the tracking attempts (EllaLioEntries rows with a child URL) and the
+        /// obfuscation history older than KeepDays. False on error.
         /// </summary>
         public bool ClearOldRecords()
         {
             try
             {
-                double before = DateTime.Now.AddDays(-KeepDays).LocalToEpochNoNull();
+                DateTime before = DateTime.Now.AddDays(-KeepDays);
                 using (SqlCeConnection connection = new SqlCeConnection(GalveVel.ModelHelper.Helper.GetConnectionString()))
                 {
                     connection.Open();
-                    foreach (string table in new[] { "[TrackingHistory]", "[ObfuscationHistory]" })
+                    using (SqlCeCommand command = new SqlCeCommand("DELETE FROM [EllaLioEntries] WHERE [ChildURL] IS NOT NULL AND [ChildURL] <> '' AND [EllaLioEntryDate] < @before", connection))
                     {
-                        using (SqlCeCommand command = new SqlCeCommand("DELETE FROM " + table + " WHERE [Epoch] < @before", connection))
-                        {
-                            command.Parameters.AddWithValue("@before", before);
-                            command.ExecuteNonQuery();
-                        }
+                        command.Parameters.AddWithValue("@before", before);
+                        command.ExecuteNonQuery();
+                    }
+                    using (SqlCeCommand command = new SqlCeCommand("DELETE FROM [ObfuscationHistory] WHERE [Epoch] < @before", connection))
+                    {
+                        command.Parameters.AddWithValue("@before", before.LocalToEpochNoNull());
+                        command.ExecuteNonQuery();
                     }
                 }
                 return true;

@@ -98,7 +98,7 @@ namespace PrivacyCore.Helper
 
         /// <summary>
         /// Sets the blocked-tracking counters of today, this week, this month and this year to
-        /// the attempts the tracking history holds since each began (local time), so a counter
+        /// the tracking attempts the filter recorded since each began (local time), so a counter
         /// starts again at 0 when its period turns over.
         /// </summary>
         public void ResetTrackingAttempt()
@@ -108,10 +108,10 @@ namespace PrivacyCore.Helper
                 DateTime today = DateTime.Today;
                 int sinceWeekStart = ((int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
                 TrackingHelper tracking = global::PrivacyCore.PrivacyCore.Instance.TrackingHelper;
-                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Today, tracking.CountTrackersSince(today.LocalToEpochNoNull()).String());
-                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Week, tracking.CountTrackersSince(today.AddDays(-sinceWeekStart).LocalToEpochNoNull()).String());
-                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Month, tracking.CountTrackersSince(new DateTime(today.Year, today.Month, 1).LocalToEpochNoNull()).String());
-                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Year, tracking.CountTrackersSince(new DateTime(today.Year, 1, 1).LocalToEpochNoNull()).String());
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Today, tracking.CountTrackersSince(today).String());
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Week, tracking.CountTrackersSince(today.AddDays(-sinceWeekStart)).String());
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Month, tracking.CountTrackersSince(new DateTime(today.Year, today.Month, 1)).String());
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Year, tracking.CountTrackersSince(new DateTime(today.Year, 1, 1)).String());
             }
             catch (Exception ex)
             {

@@ -7,12 +7,14 @@ using PrivacyCore.Models.Helpers;
 namespace PrivacyCore.Helper
 {
     /// <summary>
-    /// The tracking history (TrackingHistory: attempts the filter blocked) and the obfuscation
-    /// history (ObfuscationHistory: tracking ID changes) of the shared database.
+    /// The tracking attempts the filter records (EllaLioEntries rows with a child URL, as
+    /// Priroto's EllaLioEntriesHelper reads them) and the obfuscation history
+    /// (ObfuscationHistory: tracking ID changes) of the shared database.
     /// </summary>
     public class TrackingHelper
     {
-        private const string TrackingColumns = "[Id], [Source], [Browser], [Type], [Epoch]";
+        private const string TrackingRows = "([ChildURL] IS NOT NULL AND [ChildURL] <> '')";
+        private const string TrackingColumns = "[Id], [ParentURL], [TrackingCategory], [EllaLioEntryDate]";
         private const string ObfuscationColumns = "[Id], [Browser], [TrackingID], [TrackerCount], [Epoch]";
 
         /// <summary>
@@ -22,7 +24,7 @@ namespace PrivacyCore.Helper
         {
             try
             {
-                return ReadTrackings("SELECT TOP (@n) " + TrackingColumns + " FROM [TrackingHistory] ORDER BY [Id] DESC", "@n", n);
+                return ReadTrackings("SELECT TOP (@n) " + TrackingColumns + " FROM [EllaLioEntries] WHERE " + TrackingRows + " ORDER BY [Id] DESC", "@n", n);
             }
             catch (Exception ex)
             {
@@ -78,7 +80,7 @@ namespace PrivacyCore.Helper
             isStep2Required = false;
             try
             {
-                int count = Convert.ToInt32(Scalar("SELECT COUNT(*) FROM [TrackingHistory] WHERE [Id] > @id", "@id", lastShownId));
+                int count = Convert.ToInt32(Scalar("SELECT COUNT(*) FROM [EllaLioEntries] WHERE [Id] > @id AND " + TrackingRows, "@id", lastShownId));
                 if (count > 0)
                 {
                     latest = GetNTrackers(1)[0];
@@ -100,8 +102,7 @@ namespace PrivacyCore.Helper
         {
             try
             {
-                double since = DateTime.Now.AddMinutes(-minutes).LocalToEpochNoNull();
-                return ReadTrackings("SELECT " + TrackingColumns + " FROM [TrackingHistory] WHERE [Epoch] >= @since ORDER BY [Id] DESC", "@since", since);
+                return ReadTrackings("SELECT " + TrackingColumns + " FROM [EllaLioEntries] WHERE " + TrackingRows + " AND [EllaLioEntryDate] >= @since ORDER BY [Id] DESC", "@since", DateTime.Now.AddMinutes(-minutes));
             }
             catch (Exception ex)
             {
@@ -141,7 +142,7 @@ namespace PrivacyCore.Helper
 
         /// <summary>
         /// Deletes up to limit of the latest records of one history: "potentialtracking" the
-        /// tracking history, "fingerprintchange" the obfuscation history (any case). deleted is
+        /// tracking attempts, "fingerprintchange" the obfuscation history (any case). deleted is
         /// the number of rows removed; false for another type or on error.
         /// </summary>
         public bool DeleteHistoryRecords(int limit, string type, out int deleted)
@@ -150,13 +151,16 @@ namespace PrivacyCore.Helper
             try
             {
                 string table;
+                string rows;
                 switch ((type ?? string.Empty).Trim().ToLowerInvariant())
                 {
                     case "potentialtracking":
-                        table = "[TrackingHistory]";
+                        table = "[EllaLioEntries]";
+                        rows = TrackingRows;
                         break;
                     case "fingerprintchange":
                         table = "[ObfuscationHistory]";
+                        rows = "1 = 1";
                         break;
                     default:
                         return false;
@@ -165,7 +169,7 @@ namespace PrivacyCore.Helper
                 {
                     connection.Open();
                     int lowestId = -1;
-                    using (SqlCeCommand select = new SqlCeCommand("SELECT TOP (@limit) [Id] FROM " + table + " ORDER BY [Id] DESC", connection))
+                    using (SqlCeCommand select = new SqlCeCommand("SELECT TOP (@limit) [Id] FROM " + table + " WHERE " + rows + " ORDER BY [Id] DESC", connection))
                     {
                         select.Parameters.AddWithValue("@limit", limit);
                         using (SqlCeDataReader reader = select.ExecuteReader())
@@ -180,7 +184,7 @@ namespace PrivacyCore.Helper
                     {
                         return true;
                     }
-                    using (SqlCeCommand delete = new SqlCeCommand("DELETE FROM " + table + " WHERE [Id] >= @id", connection))
+                    using (SqlCeCommand delete = new SqlCeCommand("DELETE FROM " + table + " WHERE [Id] >= @id AND " + rows, connection))
                     {
                         delete.Parameters.AddWithValue("@id", lowestId);
                         deleted = delete.ExecuteNonQuery();
@@ -196,11 +200,11 @@ namespace PrivacyCore.Helper
         }
 
         /// <summary>
-        /// The number of tracking attempts at or after the given epoch (seconds since 1970 UTC).
+        /// The number of tracking attempts at or after the given local time.
         /// </summary>
-        internal int CountTrackersSince(double epoch)
+        internal int CountTrackersSince(DateTime since)
         {
-            return Convert.ToInt32(Scalar("SELECT COUNT(*) FROM [TrackingHistory] WHERE [Epoch] >= @since", "@since", epoch));
+            return Convert.ToInt32(Scalar("SELECT COUNT(*) FROM [EllaLioEntries] WHERE " + TrackingRows + " AND [EllaLioEntryDate] >= @since", "@since", since));
         }
 
         private static object Scalar(string sql, string parameter, object value)
@@ -232,10 +236,9 @@ namespace PrivacyCore.Helper
                         list.Add(new Trackings
                         {
                             Id = Convert.ToInt32(reader["Id"]),
-                            Source = Convert.ToString(reader["Source"]),
-                            Browser = Convert.ToString(reader["Browser"]),
-                            Type = Convert.ToString(reader["Type"]),
-                            Epoch = Convert.ToDouble(reader["Epoch"])
+                            Source = Convert.ToString(reader["ParentURL"]),
+                            Type = Convert.ToString(reader["TrackingCategory"]),
+                            Epoch = Convert.ToDateTime(reader["EllaLioEntryDate"]).LocalToEpochNoNull()
                         });
                     }
                 }

@@ -1,15 +1,14 @@
 namespace PrivacyCore.Models.Helpers
 {
     /// <summary>
-    /// One row of the tracking history (table TrackingHistory): a tracking attempt the filter
-    /// blocked.
+    /// One tracking attempt the filter recorded: an EllaLioEntries row with a child URL.
     /// </summary>
     public class Trackings
     {
         public int Id { get; set; }
 
         /// <summary>
-        /// The address the attempt came from.
+        /// The page the attempt was seen on (ParentURL).
         /// </summary>
         public string Source { get; set; }
 
