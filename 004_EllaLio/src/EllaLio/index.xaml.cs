@@ -1002,7 +1002,7 @@ namespace EllaLio
             {
                 if (browser.HasValue)
                 {
-                    cefBrowsers.ObfuscateTrackingID(browser.ToString(), true);
+                    cefBrowsers.ObfuscateTrackingID(browser.String(), true);
                 }
             }
             catch (Exception ex)

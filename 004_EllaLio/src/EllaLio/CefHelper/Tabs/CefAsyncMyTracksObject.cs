@@ -553,7 +553,7 @@ namespace EllaLio.CefHelper.Tabs
                 {
                     string procpath;
                     bool isbrowserrunning = PrivacyCore.PrivacyCore.Instance.BrowserHelper.IsBrowserAlreadyRunning(PrivacyCore.Models.Enum.Browsers.GoogleChrome, out procpath);
-                    string browser = PrivacyCore.Models.Enum.Browsers.GoogleChrome.ToString();
+                    string browser = PrivacyCore.Models.Enum.Browsers.GoogleChrome.String();
                     if (!isbrowserrunning)
                     {
                         // Clearing runs in the background so the timer tick returns at once.
@@ -613,7 +613,7 @@ namespace EllaLio.CefHelper.Tabs
 
                     string procpath;
                     bool isbrowserrunning = PrivacyCore.PrivacyCore.Instance.BrowserHelper.IsBrowserAlreadyRunning(PrivacyCore.Models.Enum.Browsers.MozillaFirefox, out procpath);
-                    string browser = PrivacyCore.Models.Enum.Browsers.MozillaFirefox.ToString();
+                    string browser = PrivacyCore.Models.Enum.Browsers.MozillaFirefox.String();
                     if (!isbrowserrunning)
                     {
                         Task.Factory.StartNew(() =>
