@@ -38,7 +38,8 @@ namespace EllaLio.Tests
             Assert.Equal(1, Convert.ToInt32(TestDatabase.Scalar("SELECT COUNT(*) FROM CONFIG WHERE [Key] = 'OnBoardingSteps'")));
             var values = config.GetValues(new[] { ConfigKey.OnBoardingSteps, ConfigKey.TrackingAttemptInterval, "NoSuchKey" });
             Assert.Equal("sixhour", values[ConfigKey.TrackingAttemptInterval]);
-            Assert.False(values.ContainsKey("NoSuchKey"));
+            // Every asked key is there (Index.BackupData indexes the result), a missing one null.
+            Assert.Null(values["NoSuchKey"]);
             // Callers turn a missing value into 0 with Convert.ToInt32, which needs null, not "".
             Assert.Null(config.GetValue("NoSuchKey"));
         }

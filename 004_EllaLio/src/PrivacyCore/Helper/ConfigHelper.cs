@@ -58,8 +58,9 @@ namespace PrivacyCore.Helper
         }
 
         /// <summary>
-        /// The values of the given keys in one read. Keys without a row are left out; when the
-        /// table cannot be read every key is there with a null value.
+        /// The values of the given keys in one read. Every key is there: one without a row (or
+        /// every key, when the table cannot be read) with a null value, as callers such as
+        /// Index.BackupData index the result directly.
         /// </summary>
         public Dictionary<string, string> GetValues(string[] keys)
         {
@@ -70,7 +71,13 @@ namespace PrivacyCore.Helper
                 {
                     values[key] = null;
                 }
-                configKeyHelper.GetAppConfingItemValues(ref values);
+                // ConfigKeyHelper hands back only the keys it found.
+                Dictionary<string, string> found = new Dictionary<string, string>(values);
+                configKeyHelper.GetAppConfingItemValues(ref found);
+                foreach (KeyValuePair<string, string> pair in found)
+                {
+                    values[pair.Key] = pair.Value;
+                }
             }
             catch (Exception ex)
             {
