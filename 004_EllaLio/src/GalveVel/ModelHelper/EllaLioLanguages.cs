@@ -12,7 +12,7 @@ namespace GalveVel.ModelHelper
         Japanese = 1041,
         Russian = 1049,
         Chinese = 2052,
-        Spanish = 3082,
+        Spanish = 1034,
         Italian = 1040,
         Dutch = 1043,
         Polish = 1045

@@ -12,7 +12,7 @@ namespace PrivacyCore.Models.Enum
         JPN = 1041,
         RUS = 1049,
         CHN = 2052,
-        ESP = 3082,
+        ESP = 1034,
         ITA = 1040,
         NLD = 1043,
         POL = 1045
