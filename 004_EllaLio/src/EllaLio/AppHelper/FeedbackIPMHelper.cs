@@ -18,6 +18,12 @@ namespace EllaLio.AppHelper
         /// </summary>
         public static readonly string epochForNextFeedbackIPM = "epochForNextFeedbackIPM";
 
+        /// <summary>
+        /// The longest wait a DispatcherTimer takes (Int32.MaxValue ms, about 24.8 days); the
+        /// feedback server asks for longer ones (30 days).
+        /// </summary>
+        private const double MaxTimerSeconds = int.MaxValue / 1000;
+
         private readonly Index MainForm;
 
         private readonly CefAsyncCommonObject CefCommon;
@@ -50,14 +56,15 @@ namespace EllaLio.AppHelper
         }
 
         /// <summary>
-        /// Sets the timer to the due time stored in the registry.
+        /// Sets the timer to the due time stored in the registry; a due time further off than the
+        /// timer can wait is waited for in steps of MaxTimerSeconds.
         /// </summary>
         public void SyncFeedbackTimer()
         {
             try
             {
                 feedbackTimer.Stop();
-                feedbackTimer.Interval = TimeSpan.FromSeconds(GetSecondsUntilNextFeedbackIPM());
+                feedbackTimer.Interval = TimeSpan.FromSeconds(Math.Min(GetSecondsUntilNextFeedbackIPM(), MaxTimerSeconds));
                 feedbackTimer.Start();
             }
             catch (Exception ex)
@@ -98,14 +105,21 @@ namespace EllaLio.AppHelper
         }
 
         /// <summary>
-        /// Opens the pop-up. The timer is set to try again after AfterWait, so a page that never
-        /// comes up is retried; a page that does come up stops it (InitializeIPMSize).
+        /// Opens the pop-up once the due time has come (else waits on for it). The timer is set to
+        /// try again after AfterWait, so a page that never comes up is retried; a page that does
+        /// come up stops it (InitializeIPMSize).
         /// </summary>
         private void FeedbackTimer_Tick(object sender, EventArgs e)
         {
             try
             {
                 feedbackTimer.Stop();
+                double.TryParse(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue(epochForNextFeedbackIPM).String(), out double dueEpoch);
+                if (dueEpoch > AppHelper.CurrentEpochTime())
+                {
+                    SyncFeedbackTimer();
+                    return;
+                }
                 feedbackTimer.Interval = TimeSpan.FromSeconds(AppConstants.IPMConfig.AfterWait);
                 feedbackTimer.Start();
                 var notification = new FeedbackIPMNotification(MainForm, this, CefCommon, Models.Enum.NotificationType.None, string.Empty);
