@@ -184,9 +184,9 @@ namespace PrivacySDK.Lic
 
         /// <summary>
         /// Activates activationKey on the key server for email. Returns string.Empty on success,
-        /// with license the new licence and the key stored in HKCU ActivationKey; otherwise the
-        /// key server's message, with license left at currentLicense. source names the screen
-        /// that asked (for the log).
+        /// with license the new licence and the key and e-mail stored in HKCU ActivationKey and
+        /// UserEmail (which Index reads at the next start); otherwise the key server's message,
+        /// with license left at currentLicense. source names the screen that asked (for the log).
         /// </summary>
         public static string LicenseActivate(string email, string activationKey, string source, License currentLicense, out License license)
         {
@@ -216,6 +216,7 @@ namespace PrivacySDK.Lic
                     }
                 }
                 PrivacyCore.PrivacyCore.Instance.RegistryHelper.SaveHKCUKeyValue(ConfigKey.ActivationKey, activationKey.Trim());
+                SaveEmail(email);
                 license = GetLicense();
                 return string.Empty;
             }
@@ -228,8 +229,8 @@ namespace PrivacySDK.Lic
 
         /// <summary>
         /// Starts the free trial on the key server (trial mode). True with newLicense the trial's
-        /// licence when it runs; false, with newLicense left at currentLicense and the key
-        /// server's message logged, when it is refused.
+        /// licence and email stored in HKCU UserEmail when it runs; false, with newLicense left at
+        /// currentLicense and the key server's message logged, when it is refused.
         /// </summary>
         public static bool TrialActivate(string email, string source, License currentLicense, out License newLicense)
         {
@@ -251,12 +252,24 @@ namespace PrivacySDK.Lic
                     return false;
                 }
                 newLicense = license;
+                SaveEmail(email);
                 return true;
             }
             catch (Exception ex)
             {
                 PrivacyCore.PrivacyCore.Instance?.LogHelper?.Logger?.Error(ex);
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the e-mail the licence was taken for (HKCU UserEmail); a blank one changes nothing.
+        /// </summary>
+        private static void SaveEmail(string email)
+        {
+            if (!string.IsNullOrWhiteSpace(email))
+            {
+                PrivacyCore.PrivacyCore.Instance.RegistryHelper.SaveHKCUKeyValue(ConfigKey.UserEmail, email.Trim());
             }
         }
 
