@@ -58,8 +58,9 @@ namespace PrivacyCore.Helper
         }
 
         /// <summary>
-        /// The values of the given keys in one read. Keys without a row are left out; when the
-        /// table cannot be read every key is there with a null value.
+        /// The values of the given keys in one read. Every key is there: one without a row (or
+        /// every key, when the table cannot be read) with a null value, as callers such as
+        /// Index.BackupData index the result directly.
         /// </summary>
         public Dictionary<string, string> GetValues(string[] keys)
         {
@@ -70,7 +71,13 @@ namespace PrivacyCore.Helper
                 {
                     values[key] = null;
                 }
-                configKeyHelper.GetAppConfingItemValues(ref values);
+                // ConfigKeyHelper hands back only the keys it found.
+                Dictionary<string, string> found = new Dictionary<string, string>(values);
+                configKeyHelper.GetAppConfingItemValues(ref found);
+                foreach (KeyValuePair<string, string> pair in found)
+                {
+                    values[pair.Key] = pair.Value;
+                }
             }
             catch (Exception ex)
             {
@@ -98,7 +105,7 @@ namespace PrivacyCore.Helper
 
         /// <summary>
         /// Sets the blocked-tracking counters of today, this week, this month and this year to
-        /// the attempts the tracking history holds since each began (local time), so a counter
+        /// the tracking attempts the filter recorded since each began (local time), so a counter
         /// starts again at 0 when its period turns over.
         /// </summary>
         public void ResetTrackingAttempt()
@@ -108,10 +115,10 @@ namespace PrivacyCore.Helper
                 DateTime today = DateTime.Today;
                 int sinceWeekStart = ((int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
                 TrackingHelper tracking = global::PrivacyCore.PrivacyCore.Instance.TrackingHelper;
-                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Today, tracking.CountTrackersSince(today.LocalToEpochNoNull()).String());
-                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Week, tracking.CountTrackersSince(today.AddDays(-sinceWeekStart).LocalToEpochNoNull()).String());
-                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Month, tracking.CountTrackersSince(new DateTime(today.Year, today.Month, 1).LocalToEpochNoNull()).String());
-                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Year, tracking.CountTrackersSince(new DateTime(today.Year, 1, 1).LocalToEpochNoNull()).String());
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Today, tracking.CountTrackersSince(today).String());
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Week, tracking.CountTrackersSince(today.AddDays(-sinceWeekStart)).String());
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Month, tracking.CountTrackersSince(new DateTime(today.Year, today.Month, 1)).String());
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Year, tracking.CountTrackersSince(new DateTime(today.Year, 1, 1)).String());
             }
             catch (Exception ex)
             {
