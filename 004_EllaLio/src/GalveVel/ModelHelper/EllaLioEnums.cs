@@ -2,7 +2,8 @@ namespace GalveVel.ModelHelper
 {
     /// <summary>
     /// How often a potential tracking attempt is announced: by time (a timer), on every Nth
-    /// attempt, or never. Stored in Config TrackingAttemptInterval by name.
+    /// attempt, or never. Stored in Config TrackingAttemptInterval by name. The per-attempt
+    /// options are the attempt count times 1000 (DashboardViewModel divides by 1000 for the count).
     /// </summary>
     public enum TrackingAttemptFrequency
     {
@@ -10,12 +11,12 @@ namespace GalveVel.ModelHelper
         EveryHour,
         EveryFourHours,
         EverySixHours,
-        EveryOneAttempt,
-        EveryTenAttempts,
-        EveryTwentyAttempts,
-        EveryThirtyAttempts,
-        EveryFiftyAttempts,
-        EveryHundredAttempts,
+        EveryOneAttempt = 1000,
+        EveryTenAttempts = 10000,
+        EveryTwentyAttempts = 20000,
+        EveryThirtyAttempts = 30000,
+        EveryFiftyAttempts = 50000,
+        EveryHundredAttempts = 100000,
         Never
     }
 
