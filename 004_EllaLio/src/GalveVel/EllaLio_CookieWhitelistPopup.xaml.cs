@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using GalveVel.ModelHelper;
@@ -7,8 +9,8 @@ using WhitelistHelper = PrivacyCore.Helper.WhitelistHelper;
 namespace GalveVel
 {
     /// <summary>
-    /// The sites whose cookies are kept when cookies are cleared: lists the whitelist file and
-    /// adds or removes sites through PrivacyCore's WhitelistHelper.
+    /// The sites whose cookies are kept when cookies are cleared: lists the whitelist file, adds
+    /// sites to it and removes them through PrivacyCore's WhitelistHelper.
     /// </summary>
     public partial class EllaLio_CookieWhitelistPopup : Window
     {
@@ -41,15 +43,24 @@ namespace GalveVel
         }
 
         /// <summary>
-        /// Adds the typed site; an invalid or listed one is refused with a message.
+        /// Adds the typed site as a line of its own, the form WhitelistSetting writes and
+        /// ClearBrowsingHistory matches cookies against (no "|epoch" after it); a site with a
+        /// space, without a dot, shorter than four characters or already listed is refused with a
+        /// message.
         /// </summary>
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                whitelistHelper.AddCookieWhitelistEntry(txtDomain.Text, out bool added);
+                string site = txtDomain.Text.Trim();
+                string path = whitelistHelper.GetCookieWhitelistPath();
+                List<string> lines = File.ReadAllLines(path).Where(line => !string.IsNullOrWhiteSpace(line)).ToList();
+                bool added = site.Length >= 4 && site.Contains(".") && !site.Contains(" ")
+                    && !lines.Any(line => string.Equals(line.Split('|')[0].Trim(), site, StringComparison.OrdinalIgnoreCase));
                 if (added)
                 {
+                    lines.Add(site);
+                    File.WriteAllLines(path, lines);
                     txtDomain.Clear();
                     LoadWhitelist();
                 }
