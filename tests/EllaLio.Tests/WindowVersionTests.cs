@@ -25,15 +25,16 @@ namespace EllaLio.Tests
             helper.Insert(now.AddMinutes(-2), "http://page.test/", "http://tracker.test/a.js");
             helper.Insert(now.AddMinutes(-1), "http://page.test/", "http://tracker.test/b.js");
             helper.Insert(now, "", "");
+            helper.Insert(now, "", "");
 
             Assert.Equal(2, helper.GetTrackingCount());
-            Assert.Single(helper.GetFGList());
+            Assert.Equal(2, helper.GetFGList().Count);
             var tracking = helper.GetEllaLioList();
             Assert.Equal(new[] { "http://tracker.test/b.js", "http://tracker.test/a.js" }, tracking.Select(t => t.ChildUrl));
             Assert.Equal("tracker.test", tracking[0].ChildShortUrl);
             var all = helper.GetAllActivityList();
-            Assert.Equal(new[] { false, true, true }, all.Select(a => a.Istracking));
-            Assert.Equal(new[] { true, false, false }, all.Select(a => a.IsFG));
+            Assert.Equal(new[] { false, false, true, true }, all.Select(a => a.Istracking));
+            Assert.Equal(new[] { true, true, false, false }, all.Select(a => a.IsFG));
             Assert.Equal(2, helper.Select().Split(new[] { "***" }, StringSplitOptions.RemoveEmptyEntries).Length);
 
             int firstId = tracking[1].Id;

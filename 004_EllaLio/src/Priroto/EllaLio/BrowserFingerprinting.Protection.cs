@@ -128,8 +128,7 @@ namespace Priroto.EllaLio
         }
 
         /// <summary>
-        /// Adds a fingerprint change row (no page, no child URL) to EllaLioEntries, at most one
-        /// an hour as the filter's helper keeps them.
+        /// Adds a fingerprint change row (no page, no child URL) to EllaLioEntries.
         /// </summary>
         private static bool BookChange()
         {

@@ -7,16 +7,47 @@ namespace Priroto.ModelHelper
 {
     /// <summary>
     /// Reads and clears the EllaLioEntries table for the window version. It builds on the filter's
-    /// helper (PFNetFilterCS), which inserts the rows, at most once per pair per clock hour, and
-    /// uses its connection. Rows with a child URL are tracking attempts (page and script pair);
-    /// rows with neither URL are fingerprint changes, which MainWindow.NotifyMe inserts. Lists
-    /// come newest first.
+    /// helper (PFNetFilterCS), which inserts the page/script pairs, at most once per pair per
+    /// clock hour, and uses its connection. Rows with a child URL are tracking attempts (page and
+    /// script pair); rows with neither URL are fingerprint changes, which MainWindow.NotifyMe
+    /// inserts, one row for each change. Lists come newest first.
     /// </summary>
     public class EllaLioEntriesHelper : PFNetFilterCS.EllaLioEntriesHelper
     {
         private const string TrackingRows = "([ChildURL] IS NOT NULL AND [ChildURL] <> '')";
         private const string FingerprintRows = "(([ParentURL] IS NULL OR [ParentURL] = '') AND ([ChildURL] IS NULL OR [ChildURL] = ''))";
         private const string Columns = "[Id],[EllaLioEntryDate],[ParentURL],[ChildURL],[EllaLioEntryDateLong],[TrackingScore],[TrackingCategory]";
+
+        /// <summary>
+        /// Adds a row. A fingerprint change (neither URL) is added each time, since each change
+        /// is one of its own; a page/script pair goes to the filter's helper, at most once per
+        /// pair per clock hour.
+        /// </summary>
+        public new bool Insert(DateTime ellaLioEntryDate, string parentUrl, string childUrl)
+        {
+            if (!string.IsNullOrEmpty(parentUrl) || !string.IsNullOrEmpty(childUrl))
+            {
+                return base.Insert(ellaLioEntryDate, parentUrl, childUrl);
+            }
+            try
+            {
+                using (SqlCeConnection connection = new SqlCeConnection(connectionString))
+                using (SqlCeCommand command = new SqlCeCommand("INSERT INTO EllaLioEntries ([EllaLioEntryDate],[ParentURL],[ChildURL],[EllaLioEntryDateLong]) VALUES (@ellaLioEntryDate, @parentUrl, @childUrl, @EllaLioEntryDateLong)", connection))
+                {
+                    command.Parameters.AddWithValue("@ellaLioEntryDate", ellaLioEntryDate);
+                    command.Parameters.AddWithValue("@parentUrl", (object)parentUrl ?? DBNull.Value);
+                    command.Parameters.AddWithValue("@childUrl", (object)childUrl ?? DBNull.Value);
+                    command.Parameters.AddWithValue("@EllaLioEntryDateLong", ellaLioEntryDate.ToString("yyyy/MM/dd hh:mm:ss.fff"));
+                    connection.Open();
+                    return command.ExecuteNonQuery() > 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                GalveVel.ModelHelper.Helper.WriteLogEntries(ex, "EllaLioEntriesHelper => Insert");
+                return false;
+            }
+        }
 
         /// <summary>
         /// Deletes every row.
