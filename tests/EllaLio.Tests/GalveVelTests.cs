@@ -76,6 +76,24 @@ namespace EllaLio.Tests
             Assert.True(row.SelectData().IsRestore);
         }
         [Fact]
+        public void TrackingCounters_CountTheFiltersRows_AndTheCurrentIdCountsSinceTheLatestChange()
+        {
+            TestDatabase.Execute("DELETE FROM EllaLioEntries");
+            Priroto.ModelHelper.EllaLioEntriesHelper entries = new Priroto.ModelHelper.EllaLioEntriesHelper();
+            entries.Insert(DateTime.Today.AddYears(-1), "http://page.test/", "http://tracker.test/old.js");
+            entries.Insert(DateTime.Today.AddSeconds(1), "http://page.test/", "http://tracker.test/a.js");
+            entries.Insert(DateTime.Today.AddSeconds(2), "", "");
+            entries.Insert(DateTime.Today.AddSeconds(3), "http://page.test/", "http://tracker.test/b.js");
+
+            GalveVel.ModelHelper.EllaLioHelper helper = new GalveVel.ModelHelper.EllaLioHelper();
+            helper.ResetTrackingAttempt();
+            GalveVel.Models.TrackingAttempt count = helper.GetTrackingAttemptCount();
+            Assert.Equal(3, count.TrackingAttemptsBlocked_Total);
+            Assert.Equal(2, count.TrackingAttemptsBlocked_Today);
+            Assert.Equal(1, helper.GetCurrentTrackingIDDetails().CurrentIdTrackers);
+        }
+
+        [Fact]
         public void ReportsAvatar_AvoidsTheMostRecentAvatars()
         {
             GalveVel.ViewModels.ReportsViewModel reports = new GalveVel.ViewModels.ReportsViewModel();

@@ -3,6 +3,7 @@ using Microsoft.Win32;
 using PrivacyCore.Helper;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ConfigKey = GalveVel.ModelHelper.Constants.ConfigKey;
@@ -11,8 +12,8 @@ namespace GalveVel.ModelHelper
 {
     /// <summary>
     /// What the GalveVel screens ask about the program's state: counters and flags kept in the
-    /// CONFIG table (through PrivacyCore's ConfigHelper), the tracking and fingerprint rows
-    /// (through Priroto.EllaLio.BrowserFingerprinting), the registry, epochs, links and sizes.
+    /// CONFIG table (through PrivacyCore's ConfigHelper), the tracking and fingerprint rows of
+    /// EllaLioEntries, the registry, epochs, links and sizes.
     /// </summary>
     public partial class EllaLioHelper
     {
@@ -153,11 +154,40 @@ namespace GalveVel.ModelHelper
         }
 
         /// <summary>
-        /// Brings the blocked-tracking counters of today, week, month and year up to date.
+        /// Brings the tracking counters up to date from the tracking rows the filter keeps in
+        /// EllaLioEntries: in all, this year, month, week (from the culture's first day) and
+        /// today. The dashboard reads them back through GetTrackingAttemptCount.
         /// </summary>
         public void ResetTrackingAttempt()
         {
-            Config.ResetTrackingAttempt();
+            try
+            {
+                DateTime today = DateTime.Today;
+                int sinceWeekStart = ((int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
+                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Total, Convert.ToString(CountTrackingSince(DateTime.MinValue)));
+                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Year, Convert.ToString(CountTrackingSince(new DateTime(today.Year, 1, 1))));
+                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Month, Convert.ToString(CountTrackingSince(new DateTime(today.Year, today.Month, 1))));
+                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Week, Convert.ToString(CountTrackingSince(today.AddDays(-sinceWeekStart))));
+                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Today, Convert.ToString(CountTrackingSince(today)));
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteLogEntries(ex, "EllaLioHelper => ResetTrackingAttempt");
+            }
+        }
+
+        /// <summary>
+        /// The tracking rows (those with a child URL) of EllaLioEntries dated from since on.
+        /// </summary>
+        private static int CountTrackingSince(DateTime since)
+        {
+            using (System.Data.SqlServerCe.SqlCeConnection connection = new System.Data.SqlServerCe.SqlCeConnection(Helper.GetConnectionString()))
+            using (System.Data.SqlServerCe.SqlCeCommand command = new System.Data.SqlServerCe.SqlCeCommand("SELECT COUNT(*) FROM EllaLioEntries WHERE [ChildURL] IS NOT NULL AND [ChildURL] <> '' AND [EllaLioEntryDate] >= @since", connection))
+            {
+                command.Parameters.AddWithValue("@since", since);
+                connection.Open();
+                return Convert.ToInt32(command.ExecuteScalar());
+            }
         }
 
         /// <summary>
@@ -222,7 +252,7 @@ namespace GalveVel.ModelHelper
 
         /// <summary>
         /// The current tracking ID: the avatar of the latest fingerprint change (avatar 1 and no
-        /// name before the first) and the trackers blocked since it was made.
+        /// name before the first) and the tracking rows of EllaLioEntries since it was made.
         /// </summary>
         public TrackingIDDetails GetCurrentTrackingIDDetails()
         {
@@ -235,7 +265,14 @@ namespace GalveVel.ModelHelper
                 if (latest.AvatarName != "-999")
                     details.AvatarName = latest.AvatarName;
             }
-            details.CurrentIdTrackers = ToInt(Config.GetValues(new[] { ConfigKey.TrackingAttemptsBlocked_CurrentID }), ConfigKey.TrackingAttemptsBlocked_CurrentID);
+            try
+            {
+                details.CurrentIdTrackers = CountTrackingSince(latest != null ? latest.ObfuscatedDateTime : DateTime.MinValue);
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteLogEntries(ex, "EllaLioHelper => GetCurrentTrackingIDDetails");
+            }
             return details;
         }
 
