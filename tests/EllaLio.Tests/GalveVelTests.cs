@@ -94,6 +94,24 @@ namespace EllaLio.Tests
         }
 
         [Fact]
+        public void VpnDisconnect_RemovesTheCertificateTheViewStartsOpenVpnWith()
+        {
+            string folder = Path.Combine(Directory.GetCurrentDirectory(), "openvpn");
+            string cert = Path.Combine(folder, "x86", "ellalio.ovpn");
+            Directory.CreateDirectory(Path.GetDirectoryName(cert));
+            File.WriteAllText(cert, "client");
+            try
+            {
+                new GalveVel.ViewModels.EncryptedBrowsingViewModel().DisconnectVPN();
+                Assert.False(File.Exists(cert));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void ReportsAvatar_AvoidsTheMostRecentAvatars()
         {
             GalveVel.ViewModels.ReportsViewModel reports = new GalveVel.ViewModels.ReportsViewModel();

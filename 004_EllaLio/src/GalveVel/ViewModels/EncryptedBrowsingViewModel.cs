@@ -19,7 +19,7 @@ namespace GalveVel.ViewModels
 {
     /// <summary>
     /// The encrypted browsing (OpenVPN) tab: the endpoints the activation key may use, the
-    /// certificate for the chosen one (openvpn\x86\client.ovpn beside the program, which the view
+    /// certificate for the chosen one (openvpn\x86\ellalio.ovpn beside the program, which the view
     /// starts the client with), the connection state and the data sent through the tunnel in this
     /// session (MB, sampled from the TAP adapter) and in all (CONFIG TotalDataEncrypted).
     /// </summary>
@@ -133,7 +133,7 @@ namespace GalveVel.ViewModels
         }
 
         /// <summary>
-        /// Asks the VPN service for the endpoint's certificate and writes it as client.ovpn. On a
+        /// Asks the VPN service for the endpoint's certificate and writes it as ellalio.ovpn. On a
         /// refusal the key is cleared where the service says it is no longer good, and title and
         /// message say why.
         /// </summary>
@@ -170,7 +170,7 @@ namespace GalveVel.ViewModels
                 {
                     string folder = Directory.GetCurrentDirectory() + "\\openvpn\\x86";
                     Directory.CreateDirectory(folder);
-                    File.WriteAllText(folder + "\\client.ovpn", cert, new UTF8Encoding(true));
+                    File.WriteAllText(folder + "\\ellalio.ovpn", cert, new UTF8Encoding(true));
                     return true;
                 }
 
@@ -219,7 +219,7 @@ namespace GalveVel.ViewModels
                 }
                 transmissionTimer?.Dispose();
                 transmissionTimer = null;
-                string cert = Directory.GetCurrentDirectory() + "\\openvpn\\x86\\client.ovpn";
+                string cert = Directory.GetCurrentDirectory() + "\\openvpn\\x86\\ellalio.ovpn";
                 if (File.Exists(cert))
                     File.Delete(cert);
                 IsVPNConnected = false;
