@@ -164,7 +164,7 @@ namespace GalveVel.ModelHelper
             {
                 DateTime today = DateTime.Today;
                 int sinceWeekStart = ((int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
-                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Total, Convert.ToString(CountTrackingSince(DateTime.MinValue)));
+                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Total, Convert.ToString(CountTrackingSince(null)));
                 Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Year, Convert.ToString(CountTrackingSince(new DateTime(today.Year, 1, 1))));
                 Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Month, Convert.ToString(CountTrackingSince(new DateTime(today.Year, today.Month, 1))));
                 Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Week, Convert.ToString(CountTrackingSince(today.AddDays(-sinceWeekStart))));
@@ -177,14 +177,16 @@ namespace GalveVel.ModelHelper
         }
 
         /// <summary>
-        /// The tracking rows (those with a child URL) of EllaLioEntries dated from since on.
+        /// The tracking rows (those with a child URL) of EllaLioEntries dated from since on; all of
+        /// them when since is null.
         /// </summary>
-        private static int CountTrackingSince(DateTime since)
+        private static int CountTrackingSince(DateTime? since)
         {
             using (System.Data.SqlServerCe.SqlCeConnection connection = new System.Data.SqlServerCe.SqlCeConnection(Helper.GetConnectionString()))
-            using (System.Data.SqlServerCe.SqlCeCommand command = new System.Data.SqlServerCe.SqlCeCommand("SELECT COUNT(*) FROM EllaLioEntries WHERE [ChildURL] IS NOT NULL AND [ChildURL] <> '' AND [EllaLioEntryDate] >= @since", connection))
+            using (System.Data.SqlServerCe.SqlCeCommand command = new System.Data.SqlServerCe.SqlCeCommand("SELECT COUNT(*) FROM EllaLioEntries WHERE [ChildURL] IS NOT NULL AND [ChildURL] <> ''" + (since.HasValue ? " AND [EllaLioEntryDate] >= @since" : string.Empty), connection))
             {
-                command.Parameters.AddWithValue("@since", since);
+                if (since.HasValue)
+                    command.Parameters.AddWithValue("@since", since.Value);
                 connection.Open();
                 return Convert.ToInt32(command.ExecuteScalar());
             }
@@ -267,7 +269,7 @@ namespace GalveVel.ModelHelper
             }
             try
             {
-                details.CurrentIdTrackers = CountTrackingSince(latest != null ? latest.ObfuscatedDateTime : DateTime.MinValue);
+                details.CurrentIdTrackers = CountTrackingSince(latest != null ? latest.ObfuscatedDateTime : (DateTime?)null);
             }
             catch (Exception ex)
             {
