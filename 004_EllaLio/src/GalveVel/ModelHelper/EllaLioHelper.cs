@@ -155,41 +155,12 @@ namespace GalveVel.ModelHelper
 
         /// <summary>
         /// Brings the tracking counters up to date from the tracking rows the filter keeps in
-        /// EllaLioEntries: in all, this year, month, week (from the culture's first day) and
-        /// today. The dashboard reads them back through GetTrackingAttemptCount.
+        /// EllaLioEntries (PrivacyCore does that work). The dashboard reads them back through
+        /// GetTrackingAttemptCount.
         /// </summary>
         public void ResetTrackingAttempt()
         {
-            try
-            {
-                DateTime today = DateTime.Today;
-                int sinceWeekStart = ((int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
-                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Total, Convert.ToString(CountTrackingSince(null)));
-                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Year, Convert.ToString(CountTrackingSince(new DateTime(today.Year, 1, 1))));
-                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Month, Convert.ToString(CountTrackingSince(new DateTime(today.Year, today.Month, 1))));
-                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Week, Convert.ToString(CountTrackingSince(today.AddDays(-sinceWeekStart))));
-                Config.UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Today, Convert.ToString(CountTrackingSince(today)));
-            }
-            catch (Exception ex)
-            {
-                Helper.WriteLogEntries(ex, "EllaLioHelper => ResetTrackingAttempt");
-            }
-        }
-
-        /// <summary>
-        /// The tracking rows (those with a child URL) of EllaLioEntries dated from since on; all of
-        /// them when since is null.
-        /// </summary>
-        private static int CountTrackingSince(DateTime? since)
-        {
-            using (System.Data.SqlServerCe.SqlCeConnection connection = new System.Data.SqlServerCe.SqlCeConnection(Helper.GetConnectionString()))
-            using (System.Data.SqlServerCe.SqlCeCommand command = new System.Data.SqlServerCe.SqlCeCommand("SELECT COUNT(*) FROM EllaLioEntries WHERE [ChildURL] IS NOT NULL AND [ChildURL] <> ''" + (since.HasValue ? " AND [EllaLioEntryDate] >= @since" : string.Empty), connection))
-            {
-                if (since.HasValue)
-                    command.Parameters.AddWithValue("@since", since.Value);
-                connection.Open();
-                return Convert.ToInt32(command.ExecuteScalar());
-            }
+            Config.ResetTrackingAttempt();
         }
 
         /// <summary>
@@ -269,7 +240,7 @@ namespace GalveVel.ModelHelper
             }
             try
             {
-                details.CurrentIdTrackers = CountTrackingSince(latest != null ? latest.ObfuscatedDateTime : (DateTime?)null);
+                details.CurrentIdTrackers = PrivacyCore.PrivacyCore.Instance.TrackingHelper.CountTrackersSince(latest != null ? latest.ObfuscatedDateTime : (DateTime?)null);
             }
             catch (Exception ex)
             {

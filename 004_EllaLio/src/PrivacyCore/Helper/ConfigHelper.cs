@@ -104,9 +104,9 @@ namespace PrivacyCore.Helper
         }
 
         /// <summary>
-        /// Sets the blocked-tracking counters of today, this week, this month and this year to
-        /// the tracking attempts the filter recorded since each began (local time), so a counter
-        /// starts again at 0 when its period turns over.
+        /// Sets the blocked-tracking counters (in all, and of today, this week, this month and
+        /// this year) to the tracking attempts the filter recorded since each began (local time),
+        /// so a counter starts again at 0 when its period turns over.
         /// </summary>
         public void ResetTrackingAttempt()
         {
@@ -115,6 +115,7 @@ namespace PrivacyCore.Helper
                 DateTime today = DateTime.Today;
                 int sinceWeekStart = ((int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
                 TrackingHelper tracking = global::PrivacyCore.PrivacyCore.Instance.TrackingHelper;
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Total, tracking.CountTrackersSince(null).String());
                 UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Today, tracking.CountTrackersSince(today).String());
                 UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Week, tracking.CountTrackersSince(today.AddDays(-sinceWeekStart)).String());
                 UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Month, tracking.CountTrackersSince(new DateTime(today.Year, today.Month, 1)).String());

@@ -200,11 +200,16 @@ namespace PrivacyCore.Helper
         }
 
         /// <summary>
-        /// The number of tracking attempts at or after the given local time.
+        /// The number of tracking attempts at or after the given local time; all of them when
+        /// since is null.
         /// </summary>
-        internal int CountTrackersSince(DateTime since)
+        internal int CountTrackersSince(DateTime? since)
         {
-            return Convert.ToInt32(Scalar("SELECT COUNT(*) FROM [EllaLioEntries] WHERE " + TrackingRows + " AND [EllaLioEntryDate] >= @since", "@since", since));
+            if (!since.HasValue)
+            {
+                return Convert.ToInt32(Scalar("SELECT COUNT(*) FROM [EllaLioEntries] WHERE " + TrackingRows, null, null));
+            }
+            return Convert.ToInt32(Scalar("SELECT COUNT(*) FROM [EllaLioEntries] WHERE " + TrackingRows + " AND [EllaLioEntryDate] >= @since", "@since", since.Value));
         }
 
         private static object Scalar(string sql, string parameter, object value)
