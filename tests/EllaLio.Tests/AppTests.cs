@@ -32,6 +32,9 @@ namespace EllaLio.Tests
                 Assert.StartsWith("Data Source=" + path + ";", MiroTra.Helper.GetConnectionString());
                 var config = new MiroTra.ConfigKeyHelper();
                 Assert.True(config.Insert("FirstStart", "kept"));
+                // The settings the screens only update are there from the first start.
+                Assert.True(new Priroto.ModelHelper.ConfigKeyHelper().Update(GalveVel.ModelHelper.Constants.ConfigKey.UserEmail, "user@mail.test"));
+                Assert.Equal("user@mail.test", config.GetAppValue("UserEmail"));
 
                 // A second start keeps the file and what it holds.
                 AppDatabase.EnsureDatabase();

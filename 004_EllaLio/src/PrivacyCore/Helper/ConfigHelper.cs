@@ -39,8 +39,8 @@ namespace PrivacyCore.Helper
         };
 
         /// <summary>
-        /// The value stored under the key; null when there is no such row or the table cannot be
-        /// read.
+        /// The value stored under the key; null when it is empty, there is no such row or the table
+        /// cannot be read.
         /// </summary>
         public string GetValue(string key)
         {
@@ -58,9 +58,9 @@ namespace PrivacyCore.Helper
         }
 
         /// <summary>
-        /// The values of the given keys in one read. Every key is there: one without a row (or
-        /// every key, when the table cannot be read) with a null value, as callers such as
-        /// Index.BackupData index the result directly.
+        /// The values of the given keys in one read. Every key is there: one without a value (no
+        /// row, or the empty value the schema seeds it with; every key, when the table cannot be
+        /// read) with a null value, as callers such as Index.BackupData index the result directly.
         /// </summary>
         public Dictionary<string, string> GetValues(string[] keys)
         {
@@ -76,7 +76,7 @@ namespace PrivacyCore.Helper
                 configKeyHelper.GetAppConfingItemValues(ref found);
                 foreach (KeyValuePair<string, string> pair in found)
                 {
-                    values[pair.Key] = pair.Value;
+                    values[pair.Key] = string.IsNullOrEmpty(pair.Value) ? null : pair.Value;
                 }
             }
             catch (Exception ex)
