@@ -88,12 +88,14 @@ namespace PrivacyCore.Helper
 
         /// <summary>
         /// Stores the value under the key, adding the row when there is none. False when
-        /// neither the update nor the insert took.
+        /// neither the update nor the insert took. A null value is stored as "", which GetValue
+        /// reads as none: SQL Server Compact refuses a parameter whose value is null.
         /// </summary>
         public bool UpdateValueByKey(string key, string value)
         {
             try
             {
+                value = value ?? string.Empty;
                 return configKeyHelper.Update(key, value) || configKeyHelper.Insert(key, value);
             }
             catch (Exception ex)
