@@ -66,6 +66,12 @@ namespace EllaLio.Tests
                     }
                 }
             });
+            // Both fetches must fall in one clock hour.
+            DateTime now = DateTime.Now;
+            if (now.Minute == 59 && now.Second > 50)
+            {
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(61 - now.Second));
+            }
             NetFilter.FilterDriver driver = EllaLioFilter.Program.Start(new[] { "0" });
             try
             {
