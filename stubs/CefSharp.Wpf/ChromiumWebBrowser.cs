@@ -1,7 +1,6 @@
 // Stand-in for CefSharp.Wpf's ChromiumWebBrowser: a WPF control with no Chromium engine behind it and no page
-// rendered. It does what a caller can see: the browser becomes initialized once the control is loaded, Load
-// records the address and raises the loading events, scripts are recorded by the main frame, and the
-// JavascriptObjectRepository keeps the bound objects.
+// rendered. It does what a caller can see: the browser becomes initialized once the control is loaded, and Load
+// records the address and raises the loading events.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -17,18 +16,14 @@ namespace CefSharp.Wpf
             DependencyProperty.RegisterReadOnly(nameof(IsBrowserInitialized), typeof(bool), typeof(ChromiumWebBrowser), new PropertyMetadata(false));
 
         private StandInBrowser browser;
+        private string address;
         private bool disposed;
 
         /// <summary>
-        /// Creates the control; the engine is started with default settings when the program did not start it.
+        /// Creates the control; the program starts the engine (Cef.Initialize) before.
         /// </summary>
         public ChromiumWebBrowser()
         {
-            if (!Cef.IsInitialized)
-            {
-                Cef.Initialize(new CefSettings());
-            }
-
             JavascriptObjectRepository = new JavascriptObjectRepository();
             Loaded += OnLoaded;
         }
@@ -38,28 +33,43 @@ namespace CefSharp.Wpf
         /// </summary>
         public event DependencyPropertyChangedEventHandler IsBrowserInitializedChanged;
 
-        /// <inheritdoc/>
+        /// <summary>
+        /// Raised when a load starts and when it ends.
+        /// </summary>
         public event EventHandler<LoadingStateChangedEventArgs> LoadingStateChanged;
 
-        /// <inheritdoc/>
-        public event EventHandler<LoadErrorEventArgs> LoadError;
+        /// <summary>
+        /// Raised when a load fails.
+        /// </summary>
+        public event EventHandler<LoadErrorEventArgs> LoadError
+        {
+            add { }
+            remove { }
+        }
 
-        /// <inheritdoc/>
+        /// <summary>
+        /// Objects the page can bind to.
+        /// </summary>
         public IJavascriptObjectRepository JavascriptObjectRepository { get; }
 
-        /// <inheritdoc/>
+        /// <summary>
+        /// True once the underlying browser exists.
+        /// </summary>
         public bool IsBrowserInitialized => (bool)GetValue(IsBrowserInitializedPropertyKey.DependencyProperty);
 
-        /// <inheritdoc/>
-        public string Address { get; private set; }
-
-        /// <inheritdoc/>
+        /// <summary>
+        /// Handler of the page's context menu.
+        /// </summary>
         public IContextMenuHandler MenuHandler { get; set; }
 
-        /// <inheritdoc/>
+        /// <summary>
+        /// Handler of pop-ups and of the browser's creation and closing.
+        /// </summary>
         public ILifeSpanHandler LifeSpanHandler { get; set; }
 
-        /// <inheritdoc/>
+        /// <summary>
+        /// Handler of drags and of the page's draggable regions.
+        /// </summary>
         public IDragHandler DragHandler { get; set; }
 
         /// <inheritdoc/>
@@ -79,7 +89,7 @@ namespace CefSharp.Wpf
                 throw new ObjectDisposedException(nameof(ChromiumWebBrowser));
             }
 
-            Address = url;
+            address = url;
             if (browser != null)
             {
                 Navigate();
@@ -118,12 +128,12 @@ namespace CefSharp.Wpf
                 return;
             }
 
-            browser = new StandInBrowser(false);
+            browser = new StandInBrowser();
             LifeSpanHandler?.OnAfterCreated(this, browser);
             SetInitialized(true);
 
             // An address given before the browser existed loads now.
-            if (browser != null && !string.IsNullOrEmpty(Address) && ((StandInFrame)browser.MainFrame).Url != Address)
+            if (browser != null && !string.IsNullOrEmpty(address) && ((StandInFrame)browser.MainFrame).Url != address)
             {
                 Navigate();
             }
@@ -144,9 +154,9 @@ namespace CefSharp.Wpf
         private void Navigate()
         {
             var current = browser;
-            LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(current, true));
-            ((StandInFrame)current.MainFrame).Url = Address;
-            LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(current, false));
+            LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(true));
+            ((StandInFrame)current.MainFrame).Url = address;
+            LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(false));
         }
     }
 }

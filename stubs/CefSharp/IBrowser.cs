@@ -1,6 +1,4 @@
-// Stand-in for CefSharp's IBrowser and IFrame, with a plain in-memory browser and frame (no engine, no page).
-using System.Collections.Generic;
-
+// Stand-in for CefSharp's IBrowser and IFrame, with a plain browser and frame (no engine, no page).
 namespace CefSharp
 {
     /// <summary>
@@ -25,76 +23,36 @@ namespace CefSharp
     public interface IFrame
     {
         /// <summary>
-        /// True for the top-level frame.
-        /// </summary>
-        bool IsMain { get; }
-
-        /// <summary>
-        /// The address shown in the frame.
-        /// </summary>
-        string Url { get; }
-
-        /// <summary>
         /// Runs script in the frame without waiting for a result.
         /// </summary>
         void ExecuteJavaScriptAsync(string code);
     }
 
     /// <summary>
-    /// Plain stand-in for a Chromium browser: it has one main frame and no page.
+    /// Plain stand-in for a Chromium browser: it has one main frame and no page; the stand-in makes no pop-ups.
     /// </summary>
     public class StandInBrowser : IBrowser
     {
-        /// <summary>
-        /// Creates a browser; pop-ups are never made by the stand-in, so isPopup is false for controls.
-        /// </summary>
-        public StandInBrowser(bool isPopup)
-        {
-            IsPopup = isPopup;
-            MainFrame = new StandInFrame();
-        }
+        /// <inheritdoc/>
+        public bool IsPopup => false;
 
         /// <inheritdoc/>
-        public bool IsPopup { get; }
-
-        /// <inheritdoc/>
-        public IFrame MainFrame { get; }
+        public IFrame MainFrame { get; } = new StandInFrame();
     }
 
     /// <summary>
-    /// Plain stand-in for a frame: it records the address navigated to and every script sent to it.
+    /// Plain stand-in for a frame: it keeps the address navigated to; with no page, scripts have nothing to run on.
     /// </summary>
     public class StandInFrame : IFrame
     {
-        private readonly List<string> executedScripts = new List<string>();
-
-        /// <inheritdoc/>
-        public bool IsMain => true;
-
-        /// <inheritdoc/>
-        public string Url { get; set; }
-
         /// <summary>
-        /// Scripts sent to this frame, oldest first.
+        /// The address shown in the frame.
         /// </summary>
-        public IReadOnlyList<string> ExecutedScripts
-        {
-            get
-            {
-                lock (executedScripts)
-                {
-                    return executedScripts.ToArray();
-                }
-            }
-        }
+        public string Url { get; set; }
 
         /// <inheritdoc/>
         public void ExecuteJavaScriptAsync(string code)
         {
-            lock (executedScripts)
-            {
-                executedScripts.Add(code);
-            }
         }
     }
 }
