@@ -1,5 +1,5 @@
-// Stand-in for FontAwesome.WPF's FontAwesomeIcon: the glyphs of the Font Awesome font, each valued by its code
-// point. Only the browser glyphs are carried, the ones a browser card (GalveVel BrowserControl.BrowserIcon) shows.
+// Stand-in for FontAwesome.WPF's FontAwesomeIcon: the glyphs of the Font Awesome font. EllaLio names none of them
+// (GalveVel BrowserControl.BrowserIcon only carries the type), so no value is carried.
 namespace FontAwesome.WPF
 {
     /// <summary>
@@ -7,17 +7,5 @@ namespace FontAwesome.WPF
     /// </summary>
     public enum FontAwesomeIcon
     {
-        /// <summary>No glyph.</summary>
-        None = 0x0,
-        /// <summary>Google Chrome.</summary>
-        Chrome = 0xf268,
-        /// <summary>Mozilla Firefox.</summary>
-        Firefox = 0xf269,
-        /// <summary>Opera.</summary>
-        Opera = 0xf26a,
-        /// <summary>Internet Explorer.</summary>
-        InternetExplorer = 0xf26b,
-        /// <summary>Microsoft Edge.</summary>
-        Edge = 0xf282,
     }
 }

@@ -6,8 +6,6 @@ namespace Hardcodet.Wpf.TaskbarNotification
     /// </summary>
     public enum BalloonIcon
     {
-        /// <summary>No icon.</summary>
-        None,
         /// <summary>Information.</summary>
         Info,
         /// <summary>Warning.</summary>

@@ -1,11 +1,10 @@
 // Stand-in for Hardcodet.NotifyIcon.Wpf's TaskbarIcon, with the members the product's extended copy adds
 // (BalloonPosition, typed balloon tips, ResetBalloonCloseTimerToInfinite, IsIPMOpen, IsFingerprintBalloonClicked).
-// There is no real tray icon: a balloon tip is only kept (title, text, type, icon) so callers see it; a custom
-// balloon is hosted in a WPF Popup placed at its BalloonPosition and closed by its timer, as the original does.
+// There is no real tray icon, so a balloon tip shows nothing; a custom balloon is hosted in a WPF Popup placed
+// at its BalloonPosition and closed by its timer, as the original does.
 using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
-using System.Windows.Media;
 using System.Windows.Threading;
 
 namespace Hardcodet.Wpf.TaskbarNotification
@@ -16,18 +15,6 @@ namespace Hardcodet.Wpf.TaskbarNotification
     public class TaskbarIcon : FrameworkElement, IDisposable
     {
         /// <summary>
-        /// Image of the tray icon.
-        /// </summary>
-        public static readonly DependencyProperty IconSourceProperty =
-            DependencyProperty.Register(nameof(IconSource), typeof(ImageSource), typeof(TaskbarIcon), new PropertyMetadata(null));
-
-        /// <summary>
-        /// Text shown when hovering the tray icon.
-        /// </summary>
-        public static readonly DependencyProperty ToolTipTextProperty =
-            DependencyProperty.Register(nameof(ToolTipText), typeof(string), typeof(TaskbarIcon), new PropertyMetadata(string.Empty));
-
-        /// <summary>
         /// The TaskbarIcon that shows a balloon, set on the balloon and inherited by its children.
         /// </summary>
         public static readonly DependencyProperty ParentTaskbarIconProperty =
@@ -36,6 +23,8 @@ namespace Hardcodet.Wpf.TaskbarNotification
 
         private DispatcherTimer balloonCloseTimer;
         private int? balloonTimeout;
+        private Popup customBalloon;
+        private bool isDisposed;
 
         /// <summary>
         /// True while an IPM balloon is open (set by the IPM notification itself).
@@ -48,52 +37,9 @@ namespace Hardcodet.Wpf.TaskbarNotification
         public static bool IsFingerprintBalloonClicked { get; set; }
 
         /// <summary>
-        /// Image of the tray icon.
-        /// </summary>
-        public ImageSource IconSource
-        {
-            get { return (ImageSource)GetValue(IconSourceProperty); }
-            set { SetValue(IconSourceProperty, value); }
-        }
-
-        /// <summary>
         /// Text shown when hovering the tray icon.
         /// </summary>
-        public string ToolTipText
-        {
-            get { return (string)GetValue(ToolTipTextProperty); }
-            set { SetValue(ToolTipTextProperty, value); }
-        }
-
-        /// <summary>
-        /// Title of the balloon tip shown last, null when none is shown.
-        /// </summary>
-        public string BalloonTipTitle { get; private set; }
-
-        /// <summary>
-        /// Text of the balloon tip shown last, null when none is shown.
-        /// </summary>
-        public string BalloonTipText { get; private set; }
-
-        /// <summary>
-        /// Type of the balloon tip shown last (an ApplicationConst name such as "FingerprintChanged"), or null.
-        /// </summary>
-        public string BalloonTipType { get; private set; }
-
-        /// <summary>
-        /// Icon of the balloon tip shown last.
-        /// </summary>
-        public BalloonIcon BalloonTipIcon { get; private set; }
-
-        /// <summary>
-        /// The popup hosting the custom balloon shown now, or null.
-        /// </summary>
-        public Popup CustomBalloon { get; private set; }
-
-        /// <summary>
-        /// True once disposed.
-        /// </summary>
-        public bool IsDisposed { get; private set; }
+        public string ToolTipText { get; set; }
 
         /// <summary>
         /// The TaskbarIcon showing the balloon that holds d, or null.
@@ -112,23 +58,19 @@ namespace Hardcodet.Wpf.TaskbarNotification
         }
 
         /// <summary>
-        /// Shows a standard balloon tip.
+        /// Shows a standard balloon tip (no tray here, so nothing shows).
         /// </summary>
         public void ShowBalloonTip(string title, string message, BalloonIcon symbol)
         {
-            ShowBalloonTip(title, message, null, symbol);
+            EnsureNotDisposed();
         }
 
         /// <summary>
-        /// Shows a standard balloon tip of a given type, so a click on it can be told apart.
+        /// Shows a standard balloon tip of a given type, so a click on it can be told apart (no tray here, so nothing shows).
         /// </summary>
         public void ShowBalloonTip(string title, string message, string type, BalloonIcon symbol)
         {
             EnsureNotDisposed();
-            BalloonTipTitle = title;
-            BalloonTipText = message;
-            BalloonTipType = type;
-            BalloonTipIcon = symbol;
         }
 
         /// <summary>
@@ -136,10 +78,6 @@ namespace Hardcodet.Wpf.TaskbarNotification
         /// </summary>
         public void HideBalloonTip()
         {
-            BalloonTipTitle = null;
-            BalloonTipText = null;
-            BalloonTipType = null;
-            BalloonTipIcon = BalloonIcon.None;
         }
 
         /// <summary>
@@ -186,7 +124,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
                     break;
             }
 
-            CustomBalloon = popup;
+            customBalloon = popup;
             popup.IsOpen = true;
 
             balloonTimeout = timeout.HasValue && timeout.Value >= 0 ? timeout : null;
@@ -199,7 +137,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
         public void ResetBalloonCloseTimer()
         {
             StopBalloonCloseTimer();
-            if (CustomBalloon == null || !balloonTimeout.HasValue)
+            if (customBalloon == null || !balloonTimeout.HasValue)
             {
                 return;
             }
@@ -226,13 +164,13 @@ namespace Hardcodet.Wpf.TaskbarNotification
         public void CloseBalloon()
         {
             StopBalloonCloseTimer();
-            var popup = CustomBalloon;
+            var popup = customBalloon;
             if (popup == null)
             {
                 return;
             }
 
-            CustomBalloon = null;
+            customBalloon = null;
             popup.IsOpen = false;
             if (popup.Child != null)
             {
@@ -248,14 +186,13 @@ namespace Hardcodet.Wpf.TaskbarNotification
         /// </summary>
         public void Dispose()
         {
-            if (IsDisposed)
+            if (isDisposed)
             {
                 return;
             }
 
             CloseBalloon();
-            HideBalloonTip();
-            IsDisposed = true;
+            isDisposed = true;
         }
 
         private void StopBalloonCloseTimer()
@@ -269,7 +206,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
 
         private void EnsureNotDisposed()
         {
-            if (IsDisposed)
+            if (isDisposed)
             {
                 throw new ObjectDisposedException(nameof(TaskbarIcon));
             }
