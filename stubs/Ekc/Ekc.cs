@@ -19,7 +19,6 @@ namespace Ekc
 
         public enum TErrType
         {
-            tErrNone = 0,
             tErrUserAbort = 1,
             EKC_INVALID_LICENSE = 2,
             EKC_SERVER_NOT_AVAILABLE = 3

@@ -19,11 +19,8 @@ namespace System.Data.SqlServerCe
 
         public SqlCeConnection(string connectionString)
         {
-            ConnectionString = connectionString;
             Inner = new SQLiteConnection("Data Source=" + SqlCeEngine.FilePath(connectionString) + ";FailIfMissing=True;Journal Mode=Wal");
         }
-
-        public string ConnectionString { get; private set; }
 
         public ConnectionState State { get { return Inner.State; } }
 
@@ -136,10 +133,6 @@ namespace System.Data.SqlServerCe
     /// </summary>
     public class SqlCeCommand : IDisposable
     {
-        public SqlCeCommand()
-        {
-        }
-
         public SqlCeCommand(string commandText, SqlCeConnection connection)
         {
             CommandText = commandText;
@@ -228,28 +221,9 @@ namespace System.Data.SqlServerCe
 
         public object this[int ordinal] { get { return reader[ordinal]; } }
 
-        public bool HasRows { get { return reader.HasRows; } }
-
-        public int FieldCount { get { return reader.FieldCount; } }
-
         public bool Read()
         {
             return reader.Read();
-        }
-
-        public string GetName(int ordinal)
-        {
-            return reader.GetName(ordinal);
-        }
-
-        public bool IsDBNull(int ordinal)
-        {
-            return reader.IsDBNull(ordinal);
-        }
-
-        public void Close()
-        {
-            reader.Close();
         }
 
         public void Dispose()
@@ -261,15 +235,6 @@ namespace System.Data.SqlServerCe
 
     public class SqlCeDataAdapter : IDisposable
     {
-        public SqlCeDataAdapter()
-        {
-        }
-
-        public SqlCeDataAdapter(SqlCeCommand selectCommand)
-        {
-            SelectCommand = selectCommand;
-        }
-
         public SqlCeCommand SelectCommand { get; set; }
 
         /// <summary>
@@ -278,11 +243,6 @@ namespace System.Data.SqlServerCe
         public int Fill(DataSet dataSet, string srcTable)
         {
             DataTable table = dataSet.Tables.Contains(srcTable) ? dataSet.Tables[srcTable] : dataSet.Tables.Add(srcTable);
-            return Fill(table);
-        }
-
-        public int Fill(DataTable table)
-        {
             SqlCeConnection connection = SelectCommand.Connection;
             bool wasClosed = connection.State == ConnectionState.Closed;
             if (wasClosed)
