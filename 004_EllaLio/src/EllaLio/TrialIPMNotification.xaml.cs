@@ -22,7 +22,7 @@ namespace EllaLio
         /// <summary>
         /// Exposed to the page; its calls reach this window, the helper and the main window.
         /// </summary>
-        public CefAsyncTrialIPMNotification cefAsyncTrialIPMNotification;
+        private readonly CefAsyncTrialIPMNotification cefAsyncTrialIPMNotification;
 
         /// <summary>
         /// Set once the page reported its size.

@@ -72,7 +72,7 @@ namespace PrivacySDK
         /// "Profiles/abc.default"), or null when Firefox has no profile. The profile marked
         /// Default=1 wins; otherwise the first one with a Path.
         /// </summary>
-        public static string FirefoxProfileRelativePath()
+        private static string FirefoxProfileRelativePath()
         {
             string ini = Path.Combine(RoamingAppData, "Mozilla", "Firefox", "profiles.ini");
             if (!File.Exists(ini))

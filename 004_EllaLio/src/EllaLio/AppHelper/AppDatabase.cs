@@ -18,7 +18,7 @@ namespace EllaLio.AppHelper
         /// <summary>
         /// The schema file shipped beside the program.
         /// </summary>
-        public static string SchemaPath
+        private static string SchemaPath
         {
             get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database", "EllaLio.sql"); }
         }
@@ -26,7 +26,7 @@ namespace EllaLio.AppHelper
         /// <summary>
         /// The file the 002/003 parts open: parent of TEMP + \EllaLio + appSettings dbRelativePath.
         /// </summary>
-        public static string TempParentPath()
+        private static string TempParentPath()
         {
             return Directory.GetParent(Environment.GetEnvironmentVariable("TEMP")).FullName + @"\EllaLio" + Convert.ToString(ConfigurationManager.AppSettings["dbRelativePath"]);
         }
@@ -73,7 +73,7 @@ namespace EllaLio.AppHelper
         /// Creates the database file at path and runs the schema's statements (one per ';',
         /// comment lines dropped) in it.
         /// </summary>
-        public static void CreateDatabase(string path, string schemaPath)
+        private static void CreateDatabase(string path, string schemaPath)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             string connectionString = "Data Source=" + path + ";Persist Security Info=True;Password=DB_PASSWORD_PLACEHOLDER";

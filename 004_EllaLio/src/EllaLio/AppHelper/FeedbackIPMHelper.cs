@@ -16,7 +16,7 @@ namespace EllaLio.AppHelper
         /// <summary>
         /// Registry value (HKCU) holding the epoch the next feedback pop-up is due at.
         /// </summary>
-        public static readonly string epochForNextFeedbackIPM = "epochForNextFeedbackIPM";
+        private const string epochForNextFeedbackIPM = "epochForNextFeedbackIPM";
 
         /// <summary>
         /// The longest wait a DispatcherTimer takes (Int32.MaxValue ms, about 24.8 days); the
@@ -48,7 +48,7 @@ namespace EllaLio.AppHelper
         /// Seconds to wait before the pop-up: the gap up to the stored due time, or
         /// AppConstants.IPMConfig.AfterWait when none is stored or it is already past.
         /// </summary>
-        public static double GetSecondsUntilNextFeedbackIPM()
+        private static double GetSecondsUntilNextFeedbackIPM()
         {
             double currentEpoch = AppHelper.CurrentEpochTime();
             double.TryParse(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue(epochForNextFeedbackIPM).String(), out double dueEpoch);

@@ -29,7 +29,7 @@ namespace EllaLio.AppHelper
         /// <summary>
         /// Failed calls in a row; past AppConstants.IPMConfig.MaxTryOnException the timer stops.
         /// </summary>
-        public static int ExceptionTry = 0;
+        private static int ExceptionTry = 0;
 
         public TrialIPMHelper(Index mainForm, CefAsyncCommonObject cefCommon)
         {
@@ -49,7 +49,7 @@ namespace EllaLio.AppHelper
         /// Seconds to wait before the next IPM call: the gap up to HKCU epochForNextIPM, or
         /// AfterWait when that time is missing, unparsable or already past.
         /// </summary>
-        public static double GetSecondsUntilNextIPM()
+        private static double GetSecondsUntilNextIPM()
         {
             double currentEpoch = AppHelper.CurrentEpochTime();
             double.TryParse(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue(AppConstants.IPMConfig.epochForNextIPM).String(), out double expectedIPMEventTime);
@@ -77,7 +77,7 @@ namespace EllaLio.AppHelper
         /// the next due time, resyncs the timer and shows the message. Any other answer or failure
         /// counts as a failure and retries after ExceptionWait.
         /// </summary>
-        public void IpmExecute(object sender, EventArgs e)
+        private void IpmExecute(object sender, EventArgs e)
         {
             try
             {
@@ -174,7 +174,7 @@ namespace EllaLio.AppHelper
         /// <summary>
         /// Opens the message window; it stays hidden until its page reports its size.
         /// </summary>
-        public void ShowIPMNotification(IPMResponse ipmResponse)
+        private void ShowIPMNotification(IPMResponse ipmResponse)
         {
             try
             {

@@ -31,8 +31,6 @@ namespace EllaLio.AppHelper
         /// </summary>
         private const string AuthenticateURL = "https://api.vpnservice.example:3000/authenticate_account";
 
-        private readonly CefAsyncVPNObject CefVpn;
-
         private List<VPNLocation> vpnEndpoints = new List<VPNLocation>();
 
         private CancellationTokenSource certCancellationTokenSource;
@@ -48,9 +46,11 @@ namespace EllaLio.AppHelper
 
         public bool IsVPNConnectionInProgress { get; private set; }
 
+        /// <summary>
+        /// Made by the VPN tab's bound object (cefVpn), which is all it serves.
+        /// </summary>
         public VPNHelper(CefAsyncVPNObject cefVpn)
         {
-            CefVpn = cefVpn;
         }
 
         /// <summary>

@@ -1,19 +1,14 @@
 namespace PrivacyCore.Models.Enum
 {
     /// <summary>
-    /// The fields of the encrypted data file that can be updated one at a time
-    /// (PrivacyCore.Helper.EncryptDecryptHelper.UpdateFieldToFile).
+    /// The fields of the encrypted data file that are updated one at a time
+    /// (PrivacyCore.Helper.EncryptDecryptHelper.UpdateFieldToFile); each names a SecurityData property.
     /// </summary>
     public enum SecurityDataField
     {
         ActivationKey,
-        AppVersion,
         EpochAtActivation,
         EpochAtInstall,
-        GUID,
-        IsEliteAvailable,
-        IsFreemiumAvailable,
-        LicenseType,
-        UserEmail
+        GUID
     }
 }
