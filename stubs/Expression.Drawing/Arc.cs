@@ -16,21 +16,21 @@ namespace Microsoft.Expression.Shapes
         /// <summary>
         /// Angle where the arc starts.
         /// </summary>
-        public static readonly DependencyProperty StartAngleProperty =
+        private static readonly DependencyProperty StartAngleProperty =
             DependencyProperty.Register(nameof(StartAngle), typeof(double), typeof(Arc),
                 new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender));
 
         /// <summary>
         /// Angle where the arc ends.
         /// </summary>
-        public static readonly DependencyProperty EndAngleProperty =
+        private static readonly DependencyProperty EndAngleProperty =
             DependencyProperty.Register(nameof(EndAngle), typeof(double), typeof(Arc),
                 new FrameworkPropertyMetadata(90.0, FrameworkPropertyMetadataOptions.AffectsRender));
 
         /// <summary>
         /// Width of the band, in pixels, measured inwards from the ellipse.
         /// </summary>
-        public static readonly DependencyProperty ArcThicknessProperty =
+        private static readonly DependencyProperty ArcThicknessProperty =
             DependencyProperty.Register(nameof(ArcThickness), typeof(double), typeof(Arc),
                 new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender));
 

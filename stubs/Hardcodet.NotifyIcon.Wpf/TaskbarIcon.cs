@@ -17,7 +17,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
         /// <summary>
         /// The TaskbarIcon that shows a balloon, set on the balloon and inherited by its children.
         /// </summary>
-        public static readonly DependencyProperty ParentTaskbarIconProperty =
+        private static readonly DependencyProperty ParentTaskbarIconProperty =
             DependencyProperty.RegisterAttached("ParentTaskbarIcon", typeof(TaskbarIcon), typeof(TaskbarIcon),
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
@@ -52,7 +52,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
         /// <summary>
         /// Marks d as shown by taskbarIcon.
         /// </summary>
-        public static void SetParentTaskbarIcon(DependencyObject d, TaskbarIcon taskbarIcon)
+        private static void SetParentTaskbarIcon(DependencyObject d, TaskbarIcon taskbarIcon)
         {
             d.SetValue(ParentTaskbarIconProperty, taskbarIcon);
         }

@@ -95,7 +95,7 @@ namespace System.Data.SqlServerCe
 
     public class SqlCeException : Exception
     {
-        public SqlCeException(string message) : base(message)
+        internal SqlCeException(string message) : base(message)
         {
         }
     }
@@ -113,7 +113,7 @@ namespace System.Data.SqlServerCe
             Value = value;
         }
 
-        public string ParameterName { get; set; }
+        internal string ParameterName { get; }
 
         public object Value { get; set; }
     }
@@ -141,7 +141,7 @@ namespace System.Data.SqlServerCe
 
         public string CommandText { get; set; }
 
-        public SqlCeConnection Connection { get; set; }
+        internal SqlCeConnection Connection { get; }
 
         public SqlCeParameterCollection Parameters { get; } = new SqlCeParameterCollection();
 
