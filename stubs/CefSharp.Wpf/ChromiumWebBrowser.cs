@@ -1,6 +1,7 @@
 // Stand-in for CefSharp.Wpf's ChromiumWebBrowser: a WPF control with no Chromium engine behind it and no page
-// rendered. It does what a caller can see: the browser becomes initialized once the control is loaded, and Load
-// records the address and raises the loading events.
+// rendered. It does what a caller can see: the browser becomes initialized once the control is loaded, Load
+// records the address and raises the loading events, scripts are recorded by the main frame, and the
+// JavascriptObjectRepository keeps the bound objects.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,14 +17,18 @@ namespace CefSharp.Wpf
             DependencyProperty.RegisterReadOnly(nameof(IsBrowserInitialized), typeof(bool), typeof(ChromiumWebBrowser), new PropertyMetadata(false));
 
         private StandInBrowser browser;
-        private string address;
         private bool disposed;
 
         /// <summary>
-        /// Creates the control; the program starts the engine (Cef.Initialize) before.
+        /// Creates the control; the engine is started with default settings when the program did not start it.
         /// </summary>
         public ChromiumWebBrowser()
         {
+            if (!Cef.IsInitialized)
+            {
+                Cef.Initialize(new CefSettings());
+            }
+
             JavascriptObjectRepository = new JavascriptObjectRepository();
             Loaded += OnLoaded;
         }
@@ -33,43 +38,28 @@ namespace CefSharp.Wpf
         /// </summary>
         public event DependencyPropertyChangedEventHandler IsBrowserInitializedChanged;
 
-        /// <summary>
-        /// Raised when a load starts and when it ends.
-        /// </summary>
+        /// <inheritdoc/>
         public event EventHandler<LoadingStateChangedEventArgs> LoadingStateChanged;
 
-        /// <summary>
-        /// Raised when a load fails.
-        /// </summary>
-        public event EventHandler<LoadErrorEventArgs> LoadError
-        {
-            add { }
-            remove { }
-        }
+        /// <inheritdoc/>
+        public event EventHandler<LoadErrorEventArgs> LoadError;
 
-        /// <summary>
-        /// Objects the page can bind to.
-        /// </summary>
+        /// <inheritdoc/>
         public IJavascriptObjectRepository JavascriptObjectRepository { get; }
 
-        /// <summary>
-        /// True once the underlying browser exists.
-        /// </summary>
+        /// <inheritdoc/>
         public bool IsBrowserInitialized => (bool)GetValue(IsBrowserInitializedPropertyKey.DependencyProperty);
 
-        /// <summary>
-        /// Handler of the page's context menu.
-        /// </summary>
+        /// <inheritdoc/>
+        public string Address { get; private set; }
+
+        /// <inheritdoc/>
         public IContextMenuHandler MenuHandler { get; set; }
 
-        /// <summary>
-        /// Handler of pop-ups and of the browser's creation and closing.
-        /// </summary>
+        /// <inheritdoc/>
         public ILifeSpanHandler LifeSpanHandler { get; set; }
 
-        /// <summary>
-        /// Handler of drags and of the page's draggable regions.
-        /// </summary>
+        /// <inheritdoc/>
         public IDragHandler DragHandler { get; set; }
 
         /// <inheritdoc/>
@@ -89,7 +79,7 @@ namespace CefSharp.Wpf
                 throw new ObjectDisposedException(nameof(ChromiumWebBrowser));
             }
 
-            address = url;
+            Address = url;
             if (browser != null)
             {
                 Navigate();
@@ -128,12 +118,12 @@ namespace CefSharp.Wpf
                 return;
             }
 
-            browser = new StandInBrowser();
+            browser = new StandInBrowser(false);
             LifeSpanHandler?.OnAfterCreated(this, browser);
             SetInitialized(true);
 
             // An address given before the browser existed loads now.
-            if (browser != null && !string.IsNullOrEmpty(address) && ((StandInFrame)browser.MainFrame).Url != address)
+            if (browser != null && !string.IsNullOrEmpty(Address) && ((StandInFrame)browser.MainFrame).Url != Address)
             {
                 Navigate();
             }
@@ -154,9 +144,9 @@ namespace CefSharp.Wpf
         private void Navigate()
         {
             var current = browser;
-            LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(true));
-            ((StandInFrame)current.MainFrame).Url = address;
-            LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(false));
+            LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(current, true));
+            ((StandInFrame)current.MainFrame).Url = Address;
+            LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(current, false));
         }
     }
 }

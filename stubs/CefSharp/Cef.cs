@@ -1,5 +1,5 @@
 // Stand-in for CefSharp's Cef class (CefSharp.Core): start and end of the Chromium engine.
-// There is no engine here, so neither call has anything to do.
+// There is no engine here; it only keeps whether it was started and with which settings.
 namespace CefSharp
 {
     /// <summary>
@@ -8,10 +8,28 @@ namespace CefSharp
     public static class Cef
     {
         /// <summary>
-        /// Starts the engine with settings; must be called before the first browser is made.
+        /// True between a successful Initialize and Shutdown.
         /// </summary>
-        public static void Initialize(CefSettingsBase settings)
+        public static bool IsInitialized { get; private set; }
+
+        /// <summary>
+        /// The settings passed to Initialize, or null before it.
+        /// </summary>
+        public static CefSettingsBase Settings { get; private set; }
+
+        /// <summary>
+        /// Starts the engine once; a second call while it runs returns false, as CEF allows one start per process.
+        /// </summary>
+        public static bool Initialize(CefSettingsBase settings)
         {
+            if (IsInitialized)
+            {
+                return false;
+            }
+
+            Settings = settings;
+            IsInitialized = true;
+            return true;
         }
 
         /// <summary>
@@ -19,6 +37,7 @@ namespace CefSharp
         /// </summary>
         public static void Shutdown()
         {
+            IsInitialized = false;
         }
     }
 }

@@ -6,6 +6,8 @@ namespace CefSharp
     /// </summary>
     public enum CefErrorCode
     {
+        /// <summary>No error.</summary>
+        None = 0,
         /// <summary>The load was aborted, for example by a new navigation.</summary>
         Aborted = -3,
         /// <summary>The connection was aborted.</summary>

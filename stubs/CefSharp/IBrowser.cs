@@ -1,4 +1,6 @@
-// Stand-in for CefSharp's IBrowser and IFrame, with a plain browser and frame (no engine, no page).
+// Stand-in for CefSharp's IBrowser and IFrame, with a plain in-memory browser and frame (no engine, no page).
+using System.Collections.Generic;
+
 namespace CefSharp
 {
     /// <summary>
@@ -23,36 +25,76 @@ namespace CefSharp
     public interface IFrame
     {
         /// <summary>
+        /// True for the top-level frame.
+        /// </summary>
+        bool IsMain { get; }
+
+        /// <summary>
+        /// The address shown in the frame.
+        /// </summary>
+        string Url { get; }
+
+        /// <summary>
         /// Runs script in the frame without waiting for a result.
         /// </summary>
         void ExecuteJavaScriptAsync(string code);
     }
 
     /// <summary>
-    /// Plain stand-in for a Chromium browser: it has one main frame and no page; the stand-in makes no pop-ups.
+    /// Plain stand-in for a Chromium browser: it has one main frame and no page.
     /// </summary>
     public class StandInBrowser : IBrowser
     {
-        /// <inheritdoc/>
-        public bool IsPopup => false;
+        /// <summary>
+        /// Creates a browser; pop-ups are never made by the stand-in, so isPopup is false for controls.
+        /// </summary>
+        public StandInBrowser(bool isPopup)
+        {
+            IsPopup = isPopup;
+            MainFrame = new StandInFrame();
+        }
 
         /// <inheritdoc/>
-        public IFrame MainFrame { get; } = new StandInFrame();
+        public bool IsPopup { get; }
+
+        /// <inheritdoc/>
+        public IFrame MainFrame { get; }
     }
 
     /// <summary>
-    /// Plain stand-in for a frame: it keeps the address navigated to; with no page, scripts have nothing to run on.
+    /// Plain stand-in for a frame: it records the address navigated to and every script sent to it.
     /// </summary>
     public class StandInFrame : IFrame
     {
-        /// <summary>
-        /// The address shown in the frame.
-        /// </summary>
+        private readonly List<string> executedScripts = new List<string>();
+
+        /// <inheritdoc/>
+        public bool IsMain => true;
+
+        /// <inheritdoc/>
         public string Url { get; set; }
+
+        /// <summary>
+        /// Scripts sent to this frame, oldest first.
+        /// </summary>
+        public IReadOnlyList<string> ExecutedScripts
+        {
+            get
+            {
+                lock (executedScripts)
+                {
+                    return executedScripts.ToArray();
+                }
+            }
+        }
 
         /// <inheritdoc/>
         public void ExecuteJavaScriptAsync(string code)
         {
+            lock (executedScripts)
+            {
+                executedScripts.Add(code);
+            }
         }
     }
 }

@@ -40,6 +40,9 @@ namespace CefSharp
     /// </summary>
     public interface IMenuModel
     {
+        /// <summary>Number of items.</summary>
+        int Count { get; }
+
         /// <summary>Removes every item.</summary>
         bool Clear();
     }
@@ -49,20 +52,51 @@ namespace CefSharp
     /// </summary>
     public interface IRunContextMenuCallback
     {
+        /// <summary>Closes the menu with no command.</summary>
+        void Cancel();
+
+        /// <summary>Closes the menu with a chosen command.</summary>
+        void Continue(CefMenuCommand commandId, CefEventFlags eventFlags);
     }
 
     /// <summary>
-    /// Menu commands (no value is named by EllaLio).
+    /// Menu commands (values as CEF's).
     /// </summary>
     public enum CefMenuCommand
     {
+        /// <summary>No command.</summary>
+        NotFound = -1,
+        /// <summary>Back.</summary>
+        Back = 100,
+        /// <summary>Forward.</summary>
+        Forward = 101,
+        /// <summary>Reload.</summary>
+        Reload = 102,
+        /// <summary>Print.</summary>
+        Print = 131,
+        /// <summary>View source.</summary>
+        ViewSource = 132,
+        /// <summary>Copy.</summary>
+        Copy = 111,
+        /// <summary>Paste.</summary>
+        Paste = 112,
+        /// <summary>Select all.</summary>
+        SelectAll = 115,
     }
 
     /// <summary>
-    /// Keys and buttons held when a command was chosen (no value is named by EllaLio).
+    /// Keys and buttons held when a command was chosen.
     /// </summary>
     [System.Flags]
     public enum CefEventFlags : uint
     {
+        /// <summary>None.</summary>
+        None = 0,
+        /// <summary>Shift.</summary>
+        ShiftDown = 2,
+        /// <summary>Control.</summary>
+        ControlDown = 4,
+        /// <summary>Alt.</summary>
+        AltDown = 8,
     }
 }

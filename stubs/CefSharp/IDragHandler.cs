@@ -32,6 +32,18 @@ namespace CefSharp
     /// </summary>
     public struct DraggableRegion
     {
+        /// <summary>
+        /// Creates a region.
+        /// </summary>
+        public DraggableRegion(int width, int height, int x, int y, bool draggable)
+        {
+            Width = width;
+            Height = height;
+            X = x;
+            Y = y;
+            Draggable = draggable;
+        }
+
         /// <summary>Width in pixels.</summary>
         public int Width { get; }
 

@@ -30,10 +30,30 @@ namespace CefSharp
     }
 
     /// <summary>
-    /// How the page wants a new window opened (no value is named by EllaLio).
+    /// How the page wants a new window opened.
     /// </summary>
     public enum WindowOpenDisposition
     {
+        /// <summary>Unknown.</summary>
+        Unknown,
+        /// <summary>In the current tab.</summary>
+        CurrentTab,
+        /// <summary>In one tab for that address.</summary>
+        SingletonTab,
+        /// <summary>In a new tab in front.</summary>
+        NewForegroundTab,
+        /// <summary>In a new tab behind.</summary>
+        NewBackgroundTab,
+        /// <summary>In a pop-up.</summary>
+        NewPopup,
+        /// <summary>In a new window.</summary>
+        NewWindow,
+        /// <summary>Saved to disk.</summary>
+        SaveToDisk,
+        /// <summary>In an off-the-record window.</summary>
+        OffTheRecord,
+        /// <summary>Ignored.</summary>
+        IgnoreAction,
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 // Stand-in for CefSharp.Event's JavascriptBindingEventArgs and JavascriptBindingCompleteEventArgs.
-// With no page nothing binds here, so neither is raised.
 using System;
 
 namespace CefSharp.Event
@@ -9,6 +8,20 @@ namespace CefSharp.Event
     /// </summary>
     public class JavascriptBindingEventArgs : EventArgs
     {
+        /// <summary>
+        /// Creates the arguments for a request of one object.
+        /// </summary>
+        public JavascriptBindingEventArgs(IJavascriptObjectRepository objectRepository, string name)
+        {
+            ObjectRepository = objectRepository;
+            ObjectName = name;
+        }
+
+        /// <summary>
+        /// The repository to register the object in.
+        /// </summary>
+        public IJavascriptObjectRepository ObjectRepository { get; }
+
         /// <summary>
         /// Name the page asked for.
         /// </summary>
@@ -21,8 +34,28 @@ namespace CefSharp.Event
     public class JavascriptBindingCompleteEventArgs : EventArgs
     {
         /// <summary>
+        /// Creates the arguments for one bound object.
+        /// </summary>
+        public JavascriptBindingCompleteEventArgs(IJavascriptObjectRepository objectRepository, string name, bool alreadyBound)
+        {
+            ObjectRepository = objectRepository;
+            ObjectName = name;
+            AlreadyBound = alreadyBound;
+        }
+
+        /// <summary>
+        /// The repository that holds the object.
+        /// </summary>
+        public IJavascriptObjectRepository ObjectRepository { get; }
+
+        /// <summary>
         /// Name of the bound object.
         /// </summary>
         public string ObjectName { get; }
+
+        /// <summary>
+        /// True when the page had bound it before.
+        /// </summary>
+        public bool AlreadyBound { get; }
     }
 }

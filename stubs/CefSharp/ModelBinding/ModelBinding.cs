@@ -1,5 +1,6 @@
-// Stand-in for CefSharp.ModelBinding: IMethodInterceptor, IBinder and DefaultBinder.
+// Stand-in for CefSharp.ModelBinding: IMethodInterceptor, IBinder and DefaultBinder (argument conversion for bound methods).
 using System;
+using System.Globalization;
 
 namespace CefSharp.ModelBinding
 {
@@ -15,16 +16,41 @@ namespace CefSharp.ModelBinding
     }
 
     /// <summary>
-    /// Turns a value sent by the page into the .NET type a bound method takes (with no page, nothing is sent).
+    /// Turns a value sent by the page into the .NET type a bound method takes.
     /// </summary>
     public interface IBinder
     {
+        /// <summary>
+        /// Converts obj to modelType.
+        /// </summary>
+        object Bind(object obj, Type modelType);
     }
 
     /// <summary>
-    /// The binder CefSharp uses unless told otherwise.
+    /// Converts page values (strings, numbers, booleans) to the parameter types of bound methods.
     /// </summary>
     public class DefaultBinder : IBinder
     {
+        /// <inheritdoc/>
+        public object Bind(object obj, Type modelType)
+        {
+            if (obj == null)
+            {
+                return modelType.IsValueType ? Activator.CreateInstance(modelType) : null;
+            }
+
+            if (modelType.IsInstanceOfType(obj))
+            {
+                return obj;
+            }
+
+            var target = Nullable.GetUnderlyingType(modelType) ?? modelType;
+            if (target.IsEnum)
+            {
+                return obj is string s ? Enum.Parse(target, s, true) : Enum.ToObject(target, obj);
+            }
+
+            return Convert.ChangeType(obj, target, CultureInfo.InvariantCulture);
+        }
     }
 }
