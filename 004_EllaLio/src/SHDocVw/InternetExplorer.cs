@@ -42,16 +42,8 @@ namespace SHDocVw
     /// <summary>
     /// An Internet Explorer window (CLSID 0002DF01-0000-0000-C000-000000000046).
     /// </summary>
-    [ComImport, Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E"), CoClass(typeof(InternetExplorerClass))]
+    [ComImport, Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E")]
     public interface InternetExplorer : IWebBrowser2
-    {
-    }
-
-    /// <summary>
-    /// The InternetExplorer class object.
-    /// </summary>
-    [ComImport, Guid("0002DF01-0000-0000-C000-000000000046"), ClassInterface(ClassInterfaceType.None)]
-    public class InternetExplorerClass
     {
     }
 }

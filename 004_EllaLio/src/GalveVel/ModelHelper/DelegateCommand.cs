@@ -4,12 +4,11 @@ using System.Windows.Input;
 namespace GalveVel.ModelHelper
 {
     /// <summary>
-    /// A command that runs CommandAction; it can run unless CanExecuteFunc says otherwise.
+    /// A command that runs CommandAction; it can always run.
     /// </summary>
     public class DelegateCommand : ICommand
     {
         public Action CommandAction { get; set; }
-        public Func<bool> CanExecuteFunc { get; set; }
 
         public void Execute(object parameter)
         {
@@ -18,7 +17,7 @@ namespace GalveVel.ModelHelper
 
         public bool CanExecute(object parameter)
         {
-            return CanExecuteFunc == null || CanExecuteFunc();
+            return true;
         }
 
         public event EventHandler CanExecuteChanged
@@ -34,12 +33,10 @@ namespace GalveVel.ModelHelper
     public class DelegateCommand<T> : ICommand
     {
         private readonly Action<T> execute;
-        private readonly Func<T, bool> canExecute;
 
-        public DelegateCommand(Action<T> execute, Func<T, bool> canExecute = null)
+        public DelegateCommand(Action<T> execute)
         {
             this.execute = execute;
-            this.canExecute = canExecute;
         }
 
         public void Execute(object parameter)
@@ -49,7 +46,7 @@ namespace GalveVel.ModelHelper
 
         public bool CanExecute(object parameter)
         {
-            return canExecute == null || canExecute(parameter is T ? (T)parameter : default(T));
+            return true;
         }
 
         public event EventHandler CanExecuteChanged

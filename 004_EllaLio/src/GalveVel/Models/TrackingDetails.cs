@@ -8,7 +8,6 @@ namespace GalveVel.Models
     /// </summary>
     public class TrackingDetails
     {
-        public int Id { get; set; }
         public string TrackHeader { get; set; }
         public string Category { get; set; }
         public string CategoryType { get; set; }

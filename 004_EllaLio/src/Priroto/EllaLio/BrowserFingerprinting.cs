@@ -26,7 +26,7 @@ namespace Priroto.EllaLio
             try
             {
                 using (SqlCeConnection connection = new SqlCeConnection(GalveVelHelper.GetConnectionString()))
-                using (SqlCeCommand command = new SqlCeCommand("SELECT [Id],[EllaLioEntryDate],[ParentURL],[ChildURL],[TrackingCategory],[IsBlocked] FROM EllaLioEntries WHERE " + TrackingRows + " AND [EllaLioEntryDate] >= @from ORDER BY [EllaLioEntryDate] DESC, [Id] DESC", connection))
+                using (SqlCeCommand command = new SqlCeCommand("SELECT [EllaLioEntryDate],[ParentURL],[ChildURL],[TrackingCategory],[IsBlocked] FROM EllaLioEntries WHERE " + TrackingRows + " AND [EllaLioEntryDate] >= @from ORDER BY [EllaLioEntryDate] DESC, [Id] DESC", connection))
                 {
                     command.Parameters.AddWithValue("@from", DateTime.Now.AddMinutes(-minutes));
                     connection.Open();
@@ -36,7 +36,6 @@ namespace Priroto.EllaLio
                         {
                             list.Add(new TrackingDetails
                             {
-                                Id = Convert.ToInt32(reader["Id"]),
                                 TrackingDateTime = Convert.ToDateTime(reader["EllaLioEntryDate"]),
                                 TrackingSource = Convert.ToString(reader["ParentURL"]),
                                 TrackingChildSource = Convert.ToString(reader["ChildURL"]),
