@@ -1,15 +1,12 @@
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Windows;
-using GalveVel.ModelHelper;
 using GalveVel.Models;
 
 namespace GalveVel
 {
     /// <summary>
     /// Tells the user in which browsers (those flagged in the BrowserStatus) the extension still
-    /// has to be turned on; for Chrome it can open the extension's store page.
+    /// has to be turned on.
     /// </summary>
     public partial class EllaLio_ExtensionInstruction : Window
     {
@@ -29,22 +26,6 @@ namespace GalveVel
                 if (status.IE) browsers.Add(AllowedBrowsers.InternetExplorer.ToString());
             }
             lstBrowsers.ItemsSource = browsers;
-            btnChromeStore.Visibility = status != null && status.Chrome ? Visibility.Visible : Visibility.Collapsed;
-        }
-
-        /// <summary>
-        /// Opens the Chrome extension's store page in Chrome.
-        /// </summary>
-        private void btnChromeStore_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                Process.Start("chrome.exe", Constants.ConfigKey.ChromeExtensionPath);
-            }
-            catch (Exception ex)
-            {
-                Helper.WriteLogEntries(ex, "EllaLio_ExtensionInstruction => btnChromeStore_Click", "Error");
-            }
         }
 
         /// <summary>

@@ -97,14 +97,6 @@ namespace GalveVel
         }
 
         /// <summary>
-        /// Shows the activation tab.
-        /// </summary>
-        private void btnGoToActivation_Click(object sender, RoutedEventArgs e)
-        {
-            TabItemScreen6.IsSelected = true;
-        }
-
-        /// <summary>
         /// Activates the key through the licence library; its error is shown when it refuses.
         /// On success the e-mail address (when asked for) is stored and the screen closes with
         /// true.
