@@ -40,11 +40,11 @@ namespace NetFilter
             requestedPort = port;
         }
 
+        private Thread accept;
+
         /// <summary>
         /// The port the proxy listens on (the one chosen by the system when 0 was asked for).
         /// </summary>
-        private Thread accept;
-
         public int Port
         {
             get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
