@@ -45,17 +45,6 @@ namespace EllaLio.AppHelper
         }
 
         /// <summary>
-        /// Seconds to wait before the pop-up: the gap up to the stored due time, or
-        /// AppConstants.IPMConfig.AfterWait when none is stored or it is already past.
-        /// </summary>
-        private static double GetSecondsUntilNextFeedbackIPM()
-        {
-            double currentEpoch = AppHelper.CurrentEpochTime();
-            double.TryParse(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue(epochForNextFeedbackIPM).String(), out double dueEpoch);
-            return dueEpoch <= currentEpoch ? AppConstants.IPMConfig.AfterWait : dueEpoch - currentEpoch;
-        }
-
-        /// <summary>
         /// Sets the timer to the due time stored in the registry; a due time further off than the
         /// timer can wait is waited for in steps of MaxTimerSeconds.
         /// </summary>
@@ -64,7 +53,7 @@ namespace EllaLio.AppHelper
             try
             {
                 feedbackTimer.Stop();
-                feedbackTimer.Interval = TimeSpan.FromSeconds(Math.Min(GetSecondsUntilNextFeedbackIPM(), MaxTimerSeconds));
+                feedbackTimer.Interval = TimeSpan.FromSeconds(Math.Min(TrialIPMHelper.GetSecondsUntil(epochForNextFeedbackIPM), MaxTimerSeconds));
                 feedbackTimer.Start();
             }
             catch (Exception ex)

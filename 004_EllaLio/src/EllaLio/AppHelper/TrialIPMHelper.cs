@@ -46,13 +46,13 @@ namespace EllaLio.AppHelper
         }
 
         /// <summary>
-        /// Seconds to wait before the next IPM call: the gap up to HKCU epochForNextIPM, or
-        /// AfterWait when that time is missing, unparsable or already past.
+        /// Seconds to wait up to the epoch stored in HKCU under epochName (epochForNextIPM for the
+        /// next IPM call), or AfterWait when that time is missing, unparsable or already past.
         /// </summary>
-        private static double GetSecondsUntilNextIPM()
+        internal static double GetSecondsUntil(string epochName)
         {
             double currentEpoch = AppHelper.CurrentEpochTime();
-            double.TryParse(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue(AppConstants.IPMConfig.epochForNextIPM).String(), out double expectedIPMEventTime);
+            double.TryParse(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue(epochName).String(), out double expectedIPMEventTime);
             return expectedIPMEventTime <= currentEpoch ? AppConstants.IPMConfig.AfterWait : expectedIPMEventTime - currentEpoch;
         }
 
@@ -64,7 +64,7 @@ namespace EllaLio.AppHelper
         {
             try
             {
-                UpdateTimer(GetSecondsUntilNextIPM());
+                UpdateTimer(GetSecondsUntil(AppConstants.IPMConfig.epochForNextIPM));
             }
             catch (Exception ex)
             {
