@@ -128,6 +128,27 @@ namespace EllaLio.Tests
             Assert.True(restored.IsRestore);
         }
 
+        [Fact]
+        public void ChromeOff_LeavesTheSharedRowChanged_WhileOperaIsOn()
+        {
+            var config = PrivacyCore.PrivacyCore.Instance.ConfigHelper;
+            var row = new MiroTra.UA_InterceptHelper();
+            row.Insert("Abcd1234-5", "1,2,3", false, false, false);
+            config.UpdateValueByKey(ConfigKey.GlobalFGChangesCH, "True");
+            config.UpdateValueByKey(ConfigKey.GlobalFGChangesOPERA, "True");
+
+            // Chrome is switched off while Opera is on: Opera still reads the changed row.
+            Sdk.BrowserExtensionHelper.ChromeRestoreToDefault();
+            config.UpdateValueByKey(ConfigKey.GlobalFGChangesCH, "False");
+            Assert.Equal("Abcd1234-5", row.SelectData().UA);
+            Assert.False(row.SelectData().IsRestore);
+
+            // Then Opera too: nothing reads the row any longer, so it is restored.
+            Sdk.BrowserExtensionHelper.OperaRestoreToDefault();
+            Assert.Equal("", row.SelectData().UA);
+            Assert.True(row.SelectData().IsRestore);
+        }
+
         /// <summary>
         /// Under Mono the process named EllaLioFilter is a copy of the Mono runtime, running the
         /// real EllaLioFilter.exe built beside the tests (MONO_ENV_OPTIONS, read by the started

@@ -221,14 +221,20 @@ namespace PrivacySDK
             }
         }
 
+        /// <summary>
+        /// Chrome and Opera share one UA_Intercept row: it is restored only when Opera is off too.
+        /// </summary>
         public void ChromeRestoreToDefault()
         {
-            RestoreChromiumUserAgent();
+            RestoreChromiumUserAgent(ConfigKey.GlobalFGChangesOPERA);
         }
 
+        /// <summary>
+        /// Restores the shared UA_Intercept row only when Chrome is off too.
+        /// </summary>
         public void OperaRestoreToDefault()
         {
-            RestoreChromiumUserAgent();
+            RestoreChromiumUserAgent(ConfigKey.GlobalFGChangesCH);
         }
 
         /// <summary>
@@ -515,12 +521,17 @@ namespace PrivacySDK
         }
 
         /// <summary>
-        /// The default: no user agent and IsRestore true; plug-ins and manual flags stay.
+        /// The default: no user agent and IsRestore true; plug-ins and manual flags stay. Left as
+        /// it is while the other browser reading the row (its GlobalFGChanges key given) is on.
         /// </summary>
-        private void RestoreChromiumUserAgent()
+        private void RestoreChromiumUserAgent(string otherBrowserKey)
         {
             try
             {
+                if (PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(otherBrowserKey)?.Trim().ToLower() == "true")
+                {
+                    return;
+                }
                 var uaHelper = new MiroTra.UA_InterceptHelper();
                 var row = uaHelper.SelectData();
                 uaHelper.Insert(string.Empty, row.Plugins, true, row.IsManual, row.IsManualUA);
