@@ -66,11 +66,11 @@ namespace EllaLio.Tests
         {
             string chrome = Path.Combine(TestDatabase.Root, "Google", "Chrome", "User Data", "Default", "Cookies");
             Sql(chrome, "CREATE TABLE cookies (host_key TEXT, name TEXT)",
-                "INSERT INTO cookies VALUES ('.keep.test', 'a'), ('ads.tracker.test', 'b'), ('shop.example.test', 'c')");
+                "INSERT INTO cookies VALUES ('.keep.test', 'a'), ('ads.tracker.test', 'b'), ('shop.example.test', 'c'), ('keep.test', 'd'), ('notkeep.test', 'e'), ('keep.test.evil.test', 'f')");
             string roaming = Path.Combine(TestDatabase.Root, "Roaming");
             string firefox = Path.Combine(roaming, "Mozilla", "Firefox", "Profiles", "t.default", "cookies.sqlite");
             Sql(firefox, "CREATE TABLE moz_cookies (id INTEGER PRIMARY KEY, host TEXT, name TEXT)",
-                "INSERT INTO moz_cookies (host, name) VALUES ('.keep.test', 'a'), ('www.keep.test', 'b'), ('tracker.test', 'c')");
+                "INSERT INTO moz_cookies (host, name) VALUES ('.keep.test', 'a'), ('www.keep.test', 'b'), ('tracker.test', 'c'), ('notkeep.test', 'd'), ('keep.test.evil.test', 'e')");
             File.WriteAllText(Path.Combine(roaming, "Mozilla", "Firefox", "profiles.ini"), "[Profile0]\nName=default\nIsRelative=1\nPath=Profiles/t.default\nDefault=1\n");
             PrivacyCore.PrivacyCore.Instance.WhitelistHelper.AddCookieWhitelistEntry("keep.test", out bool added);
             // Mono's ApplicationData (Firefox's and Opera's roaming folder) follows XDG_CONFIG_HOME.
@@ -79,24 +79,25 @@ namespace EllaLio.Tests
             try
             {
                 var cookies = Sdk.BrowserCookieHelper;
-                Assert.Equal(3, cookies.GetGoogleChromeCookieCount());
-                Assert.Equal(3, cookies.GetMozillaFirefoxCookieCount());
-                Assert.Equal(6, cookies.GetCookieCount().TotalCookies);
+                Assert.Equal(6, cookies.GetGoogleChromeCookieCount());
+                Assert.Equal(5, cookies.GetMozillaFirefoxCookieCount());
+                Assert.Equal(11, cookies.GetCookieCount().TotalCookies);
 
                 var settings = new EllaLio.Models.CookieClearingSettings { IsHttpCookies = true };
-                Assert.Equal(2, cookies.ClearSelectedContent(new System.Collections.Generic.List<BrowserAttribute> { BrowserAttribute.HTTPCookies }, Browsers.GoogleChrome, settings, true));
-                Assert.Equal(".keep.test", Hosts(chrome, "SELECT group_concat(host_key) FROM cookies"));
+                // The whitelisted keep.test keeps keep.test, .keep.test and *.keep.test only.
+                Assert.Equal(4, cookies.ClearSelectedContent(new System.Collections.Generic.List<BrowserAttribute> { BrowserAttribute.HTTPCookies }, Browsers.GoogleChrome, settings, true));
+                Assert.Equal(".keep.test,keep.test", Hosts(chrome, "SELECT group_concat(host_key) FROM (SELECT host_key FROM cookies ORDER BY host_key)"));
                 Assert.Equal("True", PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(ConfigKey.IsSaveMySetting));
                 Assert.Contains("\"IsHttpCookies\":true", PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(ConfigKey.ClearDataSelectionSetting));
 
-                Assert.Equal(1, cookies.ClearCookiesOnScheduler("firefox.exe"));
+                Assert.Equal(3, cookies.ClearCookiesOnScheduler("firefox.exe"));
                 Assert.Equal(".keep.test,www.keep.test", Hosts(firefox, "SELECT group_concat(host) FROM (SELECT host FROM moz_cookies ORDER BY host)"));
 
                 cookies.UpdateCookieDataAfterClearing(2);
                 cookies.UpdateCookieDataAfterClearing(1);
                 Assert.Equal("3", PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(ConfigKey.TotalCookiesCleared));
                 Assert.Equal("3", PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(ConfigKey.CookieClearedToday));
-                Assert.Equal("3", Convert.ToString(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue("TotalCookies")));
+                Assert.Equal("4", Convert.ToString(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue("TotalCookies")));
             }
             finally
             {

@@ -231,7 +231,7 @@ namespace PrivacySDK
                 {
                     foreach (string store in ChromiumCookieStores(profile))
                     {
-                        DeleteCookies(store, "cookies", "host_key", true);
+                        DeleteCookies(store, "cookies", "host_key");
                     }
                 }
                 if (attributes.Contains(BrowserAttribute.RememberedFormEntries))
@@ -293,9 +293,8 @@ namespace PrivacySDK
                 }
                 if (attributes.Contains(BrowserAttribute.HTTPCookies))
                 {
-                    // Firefox's whitelist match is on the end of the host, e.g. "example.com"
-                    // keeps ".example.com" and "www.example.com".
-                    DeleteCookies(Path.Combine(profile, "cookies.sqlite"), "moz_cookies", "host", false);
+                    // A whitelisted "example.com" keeps ".example.com" and "www.example.com".
+                    DeleteCookies(Path.Combine(profile, "cookies.sqlite"), "moz_cookies", "host");
                 }
             }
             if (attributes.Contains(BrowserAttribute.FlashCookies))
@@ -491,11 +490,11 @@ namespace PrivacySDK
         }
 
         /// <summary>
-        /// Deletes every cookie row whose host matches no whitelisted domain. contains: the
-        /// domain may stand anywhere in the host (Chromium); otherwise the host must end with it
-        /// (Firefox). An empty whitelist deletes every cookie. Domains are bound as parameters.
+        /// Deletes every cookie row whose host matches no whitelisted domain: a domain keeps the
+        /// hosts "site", ".site" and those ending in ".site". An empty whitelist deletes every
+        /// cookie. Domains are bound as parameters.
         /// </summary>
-        private void DeleteCookies(string database, string table, string hostColumn, bool contains)
+        private void DeleteCookies(string database, string table, string hostColumn)
         {
             if (!File.Exists(database))
             {
@@ -504,8 +503,7 @@ namespace PrivacySDK
             try
             {
                 List<string> whitelist = BrowserPaths.WhitelistedDomains();
-                string pattern = contains ? " NOT LIKE '%' || @host{0} || '%'" : " NOT LIKE '%' || @host{0}";
-                string where = string.Join(" AND ", whitelist.Select((d, i) => hostColumn + string.Format(pattern, i)));
+                string where = string.Join(" AND ", whitelist.Select((d, i) => string.Format("{0} NOT LIKE @host{1} AND {0} NOT LIKE '%.' || @host{1}", hostColumn, i)));
                 using (var connection = new SQLiteConnection("Data Source=" + database))
                 using (var command = new SQLiteCommand("DELETE FROM " + table + (where.Length > 0 ? " WHERE " + where : string.Empty) + ";", connection))
                 {
