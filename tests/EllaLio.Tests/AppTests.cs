@@ -86,5 +86,27 @@ namespace EllaLio.Tests
                 Assert.Contains("install GUID=TEST-GUID LicenseState=Free datetime=" + data[2], server.WaitForLine("reseller event"));
             }
         }
+
+        [Fact]
+        public void InstallCallout_QueuedWithNoneOrEmptyState_LeavesTheQueueAfterOneReplay()
+        {
+            var registry = PrivacyCore.PrivacyCore.Instance.RegistryHelper;
+            registry.SaveHKCUKeyValue("GUID", "TEST-GUID");
+            registry.SaveHKCUKeyValue("LicenseType", "Free");
+            // Queued offline with the licence state NONE (sent as Basic) and with none at all.
+            registry.SaveHKCUKeyValue("V2APIPending", "install-NONE-1797185035.50848~install--1797185036.5~");
+
+            using (var server = new ServerStandInFixture())
+            {
+                // The replay, as Index.CheckV2PendingAPICalls runs it, one entry at a time.
+                AppHelper.AppHelper.InstallEllaLioAPICallout_V2("install", "NONE", 1797185035.50848, true);
+                Assert.Equal("install--1797185036.5~", WaitForPending(p => p.StartsWith("install--")));
+                AppHelper.AppHelper.InstallEllaLioAPICallout_V2("install", string.Empty, 1797185036.5, true);
+                Assert.Equal(string.Empty, WaitForPending(p => p.Length == 0));
+
+                Assert.Contains("LicenseState=Basic datetime=1797185035.50848", server.WaitForLine("reseller event 1:"));
+                Assert.Contains("LicenseState=Free datetime=1797185036.5", server.WaitForLine("reseller event 2:"));
+            }
+        }
     }
 }

@@ -285,10 +285,10 @@ namespace EllaLio.AppHelper
 
                                     if (epochTime != null)
                                     {
-                                        // The queue key is rebuilt from the same three parts used
-                                        // when queueing, so the sent entry is removed. This relies
-                                        // on epochTime formatting exactly as it did then.
-                                        string key = string.Format("{0}-{1}-{2}~", eventType, liceneceState, epochTime);
+                                        // The queue key is rebuilt from the three parts as queued (the
+                                        // licence state as passed in, not as sent), so the sent entry
+                                        // is removed. This relies on epochTime formatting as it did then.
+                                        string key = string.Format("{0}-{1}-{2}~", eventType, _licenseState, epochTime);
                                         transctionIDs = transctionIDs.Replace(key, "");
                                         transctionIDs = string.IsNullOrWhiteSpace(transctionIDs) ? string.Empty : transctionIDs.Trim();
                                         PrivacyCore.PrivacyCore.Instance.RegistryHelper.SaveHKCUKeyValue("V2APIPending", transctionIDs);
