@@ -33,9 +33,10 @@ namespace MiroTra
                 string rootPathUsrData = @"\AppData\Roaming\Mozilla\Plugins";
                 string actualValuePath = userprofilepath + @"\" + rootPathUsrData;
 
-                // Support and Resources paths depend on the current directory, so the process must
-                // start in the install folder.
-                string RestoreConfigFile = System.Environment.CurrentDirectory + "\\Support\\EllalioFiles\\FirefoxTemp.txt";
+                // The settings file is the one the program writes under the parent of TEMP; the
+                // Resources path depends on the current directory, so the process must start in
+                // the install folder.
+                string RestoreConfigFile = System.IO.Directory.GetParent(System.Environment.GetEnvironmentVariable("TEMP")).FullName + "\\Ellalio\\EllaLioFiles\\FirefoxTemp.txt";
                 string rootregPath = System.Environment.CurrentDirectory + "\\Resources\\Plugins";
                 string rootRegUserData = actualValuePath;
 
