@@ -92,6 +92,46 @@ namespace EllaLio.Tests
         }
 
         [Fact]
+        public void ResetTrackingAttempt_CountsAttemptsSinceCurrentTrackingID()
+        {
+            TestDatabase.Execute("DELETE FROM EllaLioEntries");
+            TestDatabase.Execute("DELETE FROM ObfuscationHistory");
+            var filter = new PFNetFilterCS.EllaLioEntriesHelper();
+            filter.Insert(DateTime.Now.AddMinutes(-30), "old.example", "old.example/tracker.js");
+            TestDatabase.Execute("INSERT INTO ObfuscationHistory ([Browser], [TrackingID], [Epoch]) VALUES ('GoogleChrome', 'id-1', " + DateTime.Now.AddMinutes(-40).LocalToEpochNoNull() + ")");
+            TestDatabase.Execute("INSERT INTO ObfuscationHistory ([Browser], [TrackingID], [Epoch]) VALUES ('GoogleChrome', 'id-2', " + DateTime.Now.AddMinutes(-20).LocalToEpochNoNull() + ")");
+            filter.Insert(DateTime.Now.AddMinutes(-10), "a.example", "a.example/tracker.js");
+            filter.Insert(DateTime.Now, "b.example", "b.example/tracker.js");
+
+            Core.Instance.ConfigHelper.ResetTrackingAttempt();
+
+            // Only the attempts since id-2, the latest row, belong to the current tracking ID.
+            Assert.Equal("2", Core.Instance.ConfigHelper.GetValue(ConfigKey.TrackingAttemptsBlocked_CurrentID));
+            Assert.Equal("3", Core.Instance.RegistryHelper.GetHKCUKeyValue("TrackingAttemptsBlocked"));
+        }
+
+        [Fact]
+        public void GetLatestTrackingActivityCount_TickWithNothingNew_KeepsLastShown()
+        {
+            TestDatabase.Execute("DELETE FROM EllaLioEntries");
+            var filter = new PFNetFilterCS.EllaLioEntriesHelper();
+            foreach (string source in new[] { "a.example", "b.example" })
+            {
+                filter.Insert(DateTime.Now, source, source + "/tracker.js");
+            }
+            TrackingHelper tracking = Core.Instance.TrackingHelper;
+            int lastShown = tracking.GetNTrackers(1)[0].Id;
+
+            // A tick with nothing new: ShowTrackingAttemptNotification stores latest.Id as the
+            // last shown, and the next tick counts from it.
+            Assert.Equal(0, tracking.GetLatestTrackingActivityCount(lastShown, out var latest, out bool step2));
+            filter.Insert(DateTime.Now, "c.example", "c.example/tracker.js");
+
+            Assert.Equal(1, tracking.GetLatestTrackingActivityCount(latest.Id, out latest, out step2));
+            Assert.Equal("c.example", latest.Source);
+        }
+
+        [Fact]
         public void WhitelistHelper_AddAndDelete_KeepOtherLines()
         {
             WhitelistHelper whitelist = Core.Instance.WhitelistHelper;

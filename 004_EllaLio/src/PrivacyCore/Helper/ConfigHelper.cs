@@ -108,7 +108,9 @@ namespace PrivacyCore.Helper
         /// <summary>
         /// Sets the blocked-tracking counters (in all, and of today, this week, this month and
         /// this year) to the tracking attempts the filter recorded since each began (local time),
-        /// so a counter starts again at 0 when its period turns over.
+        /// so a counter starts again at 0 when its period turns over. It also stores the attempts
+        /// since the current tracking ID was set (the latest obfuscation history row; 0 when there
+        /// is none) and writes the total to HKCU TrackingAttemptsBlocked.
         /// </summary>
         public void ResetTrackingAttempt()
         {
@@ -117,11 +119,14 @@ namespace PrivacyCore.Helper
                 DateTime today = DateTime.Today;
                 int sinceWeekStart = ((int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
                 TrackingHelper tracking = global::PrivacyCore.PrivacyCore.Instance.TrackingHelper;
-                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Total, tracking.CountTrackersSince(null).String());
+                int total = tracking.CountTrackersSince(null);
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Total, total.String());
                 UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Today, tracking.CountTrackersSince(today).String());
                 UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Week, tracking.CountTrackersSince(today.AddDays(-sinceWeekStart)).String());
                 UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Month, tracking.CountTrackersSince(new DateTime(today.Year, today.Month, 1)).String());
                 UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Year, tracking.CountTrackersSince(new DateTime(today.Year, 1, 1)).String());
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_CurrentID, tracking.GetLastNObfuscationHistory(1).Select(o => tracking.CountTrackersSince(o.Epoch.String().ToLocalDateTime())).FirstOrDefault().String());
+                global::PrivacyCore.PrivacyCore.Instance.RegistryHelper.SaveHKCUKeyValue("TrackingAttemptsBlocked", total.String());
             }
             catch (Exception ex)
             {

@@ -71,12 +71,13 @@ namespace PrivacyCore.Helper
 
         /// <summary>
         /// How many tracking attempts came after the one with id lastShownId. latest is the
-        /// newest of them (an empty Trackings when there is none); isStep2Required is true when
-        /// there is more than one, so the page shows the summary rather than the single attempt.
+        /// newest of them (when there is none, one carrying lastShownId, which the caller stores
+        /// back as the last shown); isStep2Required is true when there is more than one, so the
+        /// page shows the summary rather than the single attempt.
         /// </summary>
         public int GetLatestTrackingActivityCount(int lastShownId, out Trackings latest, out bool isStep2Required)
         {
-            latest = new Trackings();
+            latest = new Trackings { Id = lastShownId };
             isStep2Required = false;
             try
             {

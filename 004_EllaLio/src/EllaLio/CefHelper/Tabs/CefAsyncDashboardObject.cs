@@ -29,6 +29,8 @@ namespace EllaLio.CefHelper.Tabs
                 // Fetches up to 10 trackers, although the payload field is named Tracers.
                 var topTrackers = PrivacyCore.PrivacyCore.Instance?.TrackingHelper?.GetNTrackers(10);
                 var topFiveTrackingWebsite = EllaLio.AppHelper.AppHelper.GetTopFiveTrackingWebsites();
+                // Recounts the filter's rows, so the counters below follow them as they come.
+                PrivacyCore.PrivacyCore.Instance?.ConfigHelper?.ResetTrackingAttempt();
                 // Convert.ToInt32 on a null string gives 0, but non-numeric text throws and skips
                 // the whole update.
                 int totalBlockedToday = Convert.ToInt32(
