@@ -328,6 +328,10 @@ namespace ServerStandIn
         #endregion
 
         #region IPM
+        // The pages in Data\ipm.json bind the objects the pop-ups register (the trial IPM's under the
+        // name its page asks for, the feedback IPM's as boundAsyncFeedback) and call their methods
+        // as CefSharp names them for script, first letter lower case.
+
         /// <summary>
         /// Answers from Data\ipm.json by LicenseType: the message once its interval has passed
         /// since TimeOfLastIPM (Action "showipm"), else Action "none" with the seconds left.
@@ -358,8 +362,9 @@ namespace ServerStandIn
         }
 
         /// <summary>
-        /// The feedback message for guid: a page for a browser, else JSON with the epoch at which
-        /// the next one is due (now plus the licence's interval in Data\ipm.json).
+        /// The feedback message for guid: a page for a browser (its {nextEpoch} filled in), else
+        /// JSON with the epoch at which the next one is due (now plus the licence's interval in
+        /// Data\ipm.json).
         /// </summary>
         private static Reply FeedbackIpm(Dictionary<string, string> form, string[] acceptTypes)
         {
@@ -374,7 +379,7 @@ namespace ServerStandIn
             Console.WriteLine("feedback ipm for " + guid + ", next at " + nextEpoch.ToString("F0", CultureInfo.InvariantCulture));
             if (acceptTypes != null && acceptTypes.Any(t => t.StartsWith("text/html", StringComparison.OrdinalIgnoreCase)))
             {
-                return Text(200, "text/html", (string)data["feedbackHTML"]);
+                return Text(200, "text/html", ((string)data["feedbackHTML"]).Replace("{nextEpoch}", nextEpoch.ToString("F0", CultureInfo.InvariantCulture)));
             }
             return Json(200, new { status = 200, guid, nextEpoch });
         }

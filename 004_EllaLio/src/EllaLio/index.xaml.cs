@@ -2182,7 +2182,7 @@ namespace EllaLio
                 RootBrowser.ExecuteScriptAsync("$('.modal').modal('hide');");
                 RootBrowser.ExecuteScriptAsync("$('.responsive-select').select2('close');");
 
-                switch (destination)
+                switch (new[] { "TrackingID", "Settings", "TrackingActivity", "AppCheckOut" }.FirstOrDefault(d => string.Equals(d, destination, StringComparison.OrdinalIgnoreCase)) ?? destination)
                 {
                     case "TrackingID":
                         cefReports.UpdateSelectedTab("obfuscation");
