@@ -1,8 +1,8 @@
 // Stand-in for the servers EllaLio calls that can't be had here: the reseller API (/api/v2/freemium
 // install and activation events, /api/v1/app), the dark-web-scan API (/api/v1/search,
 // email/verification, email/status, email/monitor, email/edit), the IPM server (/api/v3/ipm), the
-// feedback IPM server (/api/v1/feedback/get-ipm), analytics (/collect) and the connectivity check
-// (/generate_204). Written from the requests the callers send and the answers they parse; every
+// feedback IPM server (/api/v1/feedback/get-ipm), analytics (/collect), the connectivity check
+// (/generate_204) and the VPN service (/get_clusters, /authenticate_account). Written from the requests the callers send and the answers they parse; every
 // answer is worked out from the request, the data files in Data\ and the state kept while it
 // runs. Licence activation is not among its jobs.
 // Start: ServerStandIn.exe <port> [data folder]   (under Mono: mono ServerStandIn.exe <port>)
@@ -14,6 +14,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 
 namespace ServerStandIn
@@ -96,6 +97,8 @@ namespace ServerStandIn
                     case "/api/v1/feedback/get-ipm": reply = FeedbackIpm(form, context.Request.AcceptTypes); break;
                     case "/collect": reply = AnalyticsHit(form); break;
                     case "/generate_204": reply = Text(204, "text/plain", string.Empty); break;
+                    case "/get_clusters": reply = post ? VpnClusters(form) : NotAllowed(); break;
+                    case "/authenticate_account": reply = post ? VpnAuthenticate(form) : NotAllowed(); break;
                     default: reply = Json(404, new { status = 404, message = "no such path" }); break;
                 }
             }
@@ -391,6 +394,60 @@ namespace ServerStandIn
         {
             return entries.Children<JObject>().FirstOrDefault(e => string.Equals((string)e["licenseType"], licence, StringComparison.OrdinalIgnoreCase))
                 ?? entries.Children<JObject>().FirstOrDefault(e => (string)e["licenseType"] == "*");
+        }
+        #endregion
+
+        #region VPN
+        /// <summary>
+        /// The endpoints of Data\vpn.json (ip and location) for a non-empty activation key.
+        /// </summary>
+        private static Reply VpnClusters(Dictionary<string, string> form)
+        {
+            string key = Field(form, "activation_key");
+            if (key.Length == 0)
+            {
+                return Json(200, new { status = "failure", message = "no activation_key found" });
+            }
+            JArray endpoints = JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "vpn.json")));
+            Console.WriteLine("vpn clusters for " + key + ": " + endpoints.Count);
+            return Json(200, endpoints.Children<JObject>().Select(e => new { ip = (string)e["ip"], location = (string)e["location"] }));
+        }
+
+        /// <summary>
+        /// An OpenVPN client configuration for the endpoint of Data\vpn.json whose ip was asked
+        /// for; there is no certificate authority here, so the account is a user name and password
+        /// worked out from the activation key, the uuid and the endpoint. An empty key or an
+        /// unknown endpoint is refused.
+        /// </summary>
+        private static Reply VpnAuthenticate(Dictionary<string, string> form)
+        {
+            string key = Field(form, "activation_key");
+            string ip = Field(form, "ip");
+            if (key.Length == 0)
+            {
+                return Json(200, new { status = "failure", message = "no activation_key found" });
+            }
+            JObject endpoint = JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "vpn.json"))).Children<JObject>().FirstOrDefault(e => (string)e["ip"] == ip);
+            if (endpoint == null)
+            {
+                return Json(200, new { status = "failure", message = "unknown endpoint " + ip });
+            }
+            string user = Hash(key + "|" + Field(form, "uuid")).Substring(0, 16);
+            string cert = string.Join("\n", "# EllaLio VPN, " + (string)endpoint["location"], "client", "dev tun", "proto " + (string)endpoint["proto"], "remote " + ip + " " + (int)endpoint["port"],
+                "resolv-retry infinite", "nobind", "persist-key", "persist-tun", "verb 3", "<auth-user-pass>", user, Hash(user + "|" + ip), "</auth-user-pass>", string.Empty);
+            Console.WriteLine("vpn config for " + ip + " (" + (string)endpoint["location"] + "), account " + user);
+            return Json(200, new { status = "success", message = "authenticated", cert });
+        }
+
+        /// <summary>
+        /// SHA-256 of the text's UTF-8 bytes, in lower-case hex.
+        /// </summary>
+        private static string Hash(string text)
+        {
+            using (SHA256 sha = SHA256.Create())
+            {
+                return string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
+            }
         }
         #endregion
 

@@ -11,7 +11,7 @@ namespace EllaLio.Tests
 {
     /// <summary>
     /// Starts the server stand-in (stubs/ServerStandIn) with its own copy of the data files on the
-    /// loopback port that this test assembly's config names for the servers (App.config: all five
+    /// loopback port that this test assembly's config names for the servers (App.config: all the
     /// address settings point at 127.0.0.1:28791, outside the ephemeral port ranges). The port is
     /// fixed because Mono's ConfigurationManager.RefreshSection does not reload settings.
     /// </summary>

@@ -27,9 +27,10 @@ namespace EllaLio.AppHelper
     public class VPNHelper
     {
         /// <summary>
-        /// The VPN service's certificate address (the endpoint list is GalveVel's VPNHelper's).
+        /// The VPN service's certificate address (the endpoint list is GalveVel's VPNHelper's);
+        /// appSettings VPNApiBaseUrl points the service elsewhere.
         /// </summary>
-        private const string AuthenticateURL = "https://api.vpnservice.example:3000/authenticate_account";
+        private static readonly string AuthenticateURL = (System.Configuration.ConfigurationManager.AppSettings["VPNApiBaseUrl"] is string setting && !string.IsNullOrWhiteSpace(setting) ? setting : "https://api.vpnservice.example:3000") + "/authenticate_account";
 
         private List<VPNLocation> vpnEndpoints = new List<VPNLocation>();
 
@@ -222,7 +223,7 @@ namespace EllaLio.AppHelper
                 }
 
                 string configFilePath = OpenVpnFolder() + "\\ellalio.ovpn";
-                File.WriteAllText(configFilePath, cert, new UTF8Encoding(true));
+                File.WriteAllText(configFilePath, cert, new UTF8Encoding(false));
                 return true;
             }
             catch (Exception ex)

@@ -15,7 +15,10 @@ namespace GalveVel.ModelHelper
     /// </summary>
     public static class VPNHelper
     {
-        private const string ClustersURL = "https://api.vpnservice.example:3000/get_clusters";
+        /// <summary>
+        /// The VPN service's endpoint list; appSettings VPNApiBaseUrl points the service elsewhere.
+        /// </summary>
+        private static readonly string ClustersURL = (System.Configuration.ConfigurationManager.AppSettings["VPNApiBaseUrl"] is string setting && !string.IsNullOrWhiteSpace(setting) ? setting : "https://api.vpnservice.example:3000") + "/get_clusters";
 
         /// <summary>
         /// The machine's hardware UUID (WMI Win32_ComputerSystemProduct); empty when it can't be
