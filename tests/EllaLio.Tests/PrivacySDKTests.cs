@@ -129,22 +129,30 @@ namespace EllaLio.Tests
         }
 
         /// <summary>
-        /// Under Mono the process named EllaLioFilter is a copy of the Mono runtime, running the
-        /// real EllaLioFilter.exe built beside the tests (MONO_ENV_OPTIONS, read by the started
-        /// runtime) on a port the system picks.
+        /// Under Mono the process named EllaLioFilter is a copy of the Mono runtime, made Config
+        /// NetfilterExe, running the real EllaLioFilter.exe at program (MONO_ENV_OPTIONS, read by
+        /// the started runtime, cleared by the caller) on a port the system picks. Tracking
+        /// detection is on.
         /// </summary>
-        [Fact]
-        public void Filter_StartsOneProcess_AndStopEndsItByName()
+        private static void UseFilter(string program)
         {
             string folder = Path.Combine(TestDatabase.Root, "NetFilter");
             Directory.CreateDirectory(folder);
             string filter = Path.Combine(folder, "EllaLioFilter.exe");
             File.Copy(Process.GetCurrentProcess().MainModule.FileName, filter, true);
             Process.Start(new ProcessStartInfo("chmod", "+x \"" + filter + "\"") { UseShellExecute = false }).WaitForExit();
-            string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EllaLioFilter.exe") + " 0";
             PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey("NetfilterExe", filter);
+            PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey(ConfigKey.GlobalFGChangesNetFilter, "True");
+            Environment.SetEnvironmentVariable("MONO_ENV_OPTIONS", program + " 0");
+        }
 
-            Environment.SetEnvironmentVariable("MONO_ENV_OPTIONS", program);
+        /// <summary>
+        /// The filter built beside the tests.
+        /// </summary>
+        [Fact]
+        public void Filter_StartsOneProcess_AndStopEndsItByName()
+        {
+            UseFilter(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EllaLioFilter.exe"));
             try
             {
                 Sdk.ProcessHelper.StartFilter();
@@ -159,6 +167,39 @@ namespace EllaLio.Tests
 
             Sdk.ProcessHelper.StopFilter();
             Assert.Empty(Process.GetProcessesByName("EllaLioFilter"));
+        }
+
+        /// <summary>
+        /// The settings toggle "tracking detection" writes GlobalFGChangesNetFilter False: the
+        /// next StartFilter (the tracking timer's tick) ends the filter and starts none; True
+        /// again, it starts. The filter is the one the build lays out in the program's NetFilter
+        /// folder.
+        /// </summary>
+        [Fact]
+        public void Filter_RunsOnlyWhileTrackingDetectionIsOn()
+        {
+            UseFilter(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "004_EllaLio", "bin", "Debug", "net48", "NetFilter", "EllaLioFilter.exe"));
+            try
+            {
+                Sdk.ProcessHelper.StartFilter();
+                System.Threading.Thread.Sleep(1000);
+                Assert.Single(Process.GetProcessesByName("EllaLioFilter"));
+
+                PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey(ConfigKey.GlobalFGChangesNetFilter, "False");
+                Sdk.ProcessHelper.StartFilter();
+                System.Threading.Thread.Sleep(1000);
+                Assert.Empty(Process.GetProcessesByName("EllaLioFilter"));
+
+                PrivacyCore.PrivacyCore.Instance.ConfigHelper.UpdateValueByKey(ConfigKey.GlobalFGChangesNetFilter, "True");
+                Sdk.ProcessHelper.StartFilter();
+                System.Threading.Thread.Sleep(1000);
+                Assert.Single(Process.GetProcessesByName("EllaLioFilter"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_ENV_OPTIONS", null);
+                Sdk.ProcessHelper.StopFilter();
+            }
         }
 
         [Fact]

@@ -23,11 +23,19 @@ namespace PrivacySDK
         /// Starts the filter unless a process named EllaLioFilter already runs, so calling it
         /// again (as the tracking timer does every minute) keeps one copy alive. The executable is
         /// Config NetfilterExe, by default &lt;install folder&gt;\NetFilter\EllaLioFilter.exe.
+        /// While tracking detection (Config GlobalFGChangesNetFilter) does not read as true, as the
+        /// settings tab and the privacy score read it, the filter is stopped instead.
         /// </summary>
         public void StartFilter()
         {
             try
             {
+                bool.TryParse(PrivacyCore.PrivacyCore.Instance?.ConfigHelper?.GetValue(ConfigKey.GlobalFGChangesNetFilter), out bool isTrackingDetection);
+                if (!isTrackingDetection)
+                {
+                    StopFilter();
+                    return;
+                }
                 if (Process.GetProcessesByName(FilterProcessName).Length > 0)
                 {
                     return;
