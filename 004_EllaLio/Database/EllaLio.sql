@@ -69,7 +69,7 @@ INSERT INTO [CONFIG] ([Key], [Value]) VALUES ('IsFreemiumAvailable', '');
 INSERT INTO [CONFIG] ([Key], [Value]) VALUES ('IsNewInstalled', '');
 INSERT INTO [CONFIG] ([Key], [Value]) VALUES ('IsSaveMySetting', '');
 INSERT INTO [CONFIG] ([Key], [Value]) VALUES ('IsTrackingNotify', 'False');
-INSERT INTO [CONFIG] ([Key], [Value]) VALUES ('IsVPNToConnectAtStart', '');
+INSERT INTO [CONFIG] ([Key], [Value]) VALUES ('IsVPNToConnectAtStart', 'False');
 INSERT INTO [CONFIG] ([Key], [Value]) VALUES ('IsVPNToConsider', '');
 INSERT INTO [CONFIG] ([Key], [Value]) VALUES ('LastShownTrackingActivityID', '');
 INSERT INTO [CONFIG] ([Key], [Value]) VALUES ('LicenseType', '');

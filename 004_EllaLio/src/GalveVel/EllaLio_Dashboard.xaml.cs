@@ -533,6 +533,9 @@ namespace GalveVel
                             DWSTabViewModel = new DWSViewModel(this);
                             ClearDWSDataMonthsBefore();
                         }
+                        // The tabs' views bind their DataContext to the view models above, read
+                        // from the window once they exist.
+                        DataContext = this;
                         LoadInitialSettings();
                         // The short sleep lets the first layout pass finish. The score animation
                         // message is then sent on the UI thread through the captured context.
