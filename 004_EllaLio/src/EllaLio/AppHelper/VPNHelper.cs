@@ -28,9 +28,9 @@ namespace EllaLio.AppHelper
     {
         /// <summary>
         /// The VPN service's certificate address (the endpoint list is GalveVel's VPNHelper's);
-        /// appSettings VPNApiBaseUrl points the service elsewhere.
+        /// the service's address is GalveVel's VPNHelper's too.
         /// </summary>
-        private static readonly string AuthenticateURL = (System.Configuration.ConfigurationManager.AppSettings["VPNApiBaseUrl"] is string setting && !string.IsNullOrWhiteSpace(setting) ? setting : "https://api.vpnservice.example:3000") + "/authenticate_account";
+        private static readonly string AuthenticateURL = GalveVel.ModelHelper.VPNHelper.ApiBaseURL + "/authenticate_account";
 
         private List<VPNLocation> vpnEndpoints = new List<VPNLocation>();
 

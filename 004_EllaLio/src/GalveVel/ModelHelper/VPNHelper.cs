@@ -16,9 +16,11 @@ namespace GalveVel.ModelHelper
     public static class VPNHelper
     {
         /// <summary>
-        /// The VPN service's endpoint list; appSettings VPNApiBaseUrl points the service elsewhere.
+        /// The VPN service's address; appSettings VPNApiBaseUrl points it elsewhere.
         /// </summary>
-        private static readonly string ClustersURL = (System.Configuration.ConfigurationManager.AppSettings["VPNApiBaseUrl"] is string setting && !string.IsNullOrWhiteSpace(setting) ? setting : "https://api.vpnservice.example:3000") + "/get_clusters";
+        internal static readonly string ApiBaseURL = System.Configuration.ConfigurationManager.AppSettings["VPNApiBaseUrl"] is string setting && !string.IsNullOrWhiteSpace(setting) ? setting : "https://api.vpnservice.example:3000";
+
+        private static readonly string ClustersURL = ApiBaseURL + "/get_clusters";
 
         /// <summary>
         /// The machine's hardware UUID (WMI Win32_ComputerSystemProduct); empty when it can't be
