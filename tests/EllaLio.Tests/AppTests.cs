@@ -53,13 +53,17 @@ namespace EllaLio.Tests
             return Convert.ToString(PrivacyCore.PrivacyCore.Instance.RegistryHelper.GetHKCUKeyValue("V2APIPending"));
         }
 
+        // Returns the read that met the check: under Mono a read that meets another thread's
+        // registry save reads nothing, so a second read may differ from the one that was checked.
         private static string WaitForPending(Func<string, bool> done)
         {
-            for (int i = 0; i < 200 && !done(Pending()); i++)
+            string pending = Pending();
+            for (int i = 0; i < 200 && !done(pending); i++)
             {
                 Thread.Sleep(50);
+                pending = Pending();
             }
-            return Pending();
+            return pending;
         }
 
         [Fact]
