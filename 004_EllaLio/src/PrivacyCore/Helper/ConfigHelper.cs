@@ -125,7 +125,7 @@ namespace PrivacyCore.Helper
                 UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Week, tracking.CountTrackersSince(today.AddDays(-sinceWeekStart)).String());
                 UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Month, tracking.CountTrackersSince(new DateTime(today.Year, today.Month, 1)).String());
                 UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_Year, tracking.CountTrackersSince(new DateTime(today.Year, 1, 1)).String());
-                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_CurrentID, tracking.GetLastNObfuscationHistory(1).Select(o => tracking.CountTrackersSince(o.Epoch.String().ToLocalDateTime())).FirstOrDefault().String());
+                UpdateValueByKey(ConfigKey.TrackingAttemptsBlocked_CurrentID, tracking.GetLastNObfuscationHistory(1).Select(o => tracking.CountTrackersSince(EpochHelper.ConvertEpochToDateTime(o.Epoch))).FirstOrDefault().String());
                 global::PrivacyCore.PrivacyCore.Instance.RegistryHelper.SaveHKCUKeyValue("TrackingAttemptsBlocked", total.String());
             }
             catch (Exception ex)
