@@ -130,7 +130,7 @@ namespace EllaLio.Tests
         }
 
         [Fact]
-        public void ChromeOff_LeavesTheSharedRowChanged_WhileOperaIsOn()
+        public void ChromeOff_LeavesTheSharedRowChanged_WhileOperaIsOn_TheExitRestoresIt()
         {
             var config = PrivacyCore.PrivacyCore.Instance.ConfigHelper;
             var row = new MiroTra.UA_InterceptHelper();
@@ -146,6 +146,14 @@ namespace EllaLio.Tests
 
             // Then Opera too: nothing reads the row any longer, so it is restored.
             Sdk.BrowserExtensionHelper.OperaRestoreToDefault();
+            Assert.Equal("", row.SelectData().UA);
+            Assert.True(row.SelectData().IsRestore);
+
+            // Both on, then the program closes: Index.CloseEllaLio restores every browser.
+            row.Insert("Abcd1234-5", "1,2,3", false, false, false);
+            config.UpdateValueByKey(ConfigKey.GlobalFGChangesCH, "True");
+            Sdk.BrowserExtensionHelper.ChromeRestoreToDefault(keepWhileOperaIsOn: false);
+            Sdk.BrowserExtensionHelper.OperaRestoreToDefault(keepWhileChromeIsOn: false);
             Assert.Equal("", row.SelectData().UA);
             Assert.True(row.SelectData().IsRestore);
         }

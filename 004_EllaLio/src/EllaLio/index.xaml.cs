@@ -611,11 +611,11 @@ namespace EllaLio
                 try
                 {
                     PrivacySDK.PrivacySDK.Instance.BrowserExtensionHelper.FontsRestoreToDefault();
-                    PrivacySDK.PrivacySDK.Instance.BrowserExtensionHelper.ChromeRestoreToDefault();
+                    PrivacySDK.PrivacySDK.Instance.BrowserExtensionHelper.ChromeRestoreToDefault(keepWhileOperaIsOn: false);
                     PrivacySDK.PrivacySDK.Instance.BrowserExtensionHelper.EdgeRestoreToDefault();
                     PrivacySDK.PrivacySDK.Instance.BrowserExtensionHelper.FirefoxRestoreToDefault();
                     PrivacySDK.PrivacySDK.Instance.BrowserExtensionHelper.IERestoreToDefault();
-                    PrivacySDK.PrivacySDK.Instance.BrowserExtensionHelper.OperaRestoreToDefault();
+                    PrivacySDK.PrivacySDK.Instance.BrowserExtensionHelper.OperaRestoreToDefault(keepWhileChromeIsOn: false);
                 }
                 catch (Exception ex)
                 {

@@ -102,11 +102,11 @@ namespace GalveVel
                 // A new BrowserFingerprinting instance replaces any earlier one held in bfp.
                 bfp = new BrowserFingerprinting();
                 bfp.FontsRestoreToDefault();
-                bfp.ChromeRestoreToDefault();
+                bfp.ChromeRestoreToDefault(keepWhileOperaIsOn: false);
                 bfp.IERestoreToDefault();
                 bfp.FirefoxRestoreToDefault();
                 bfp.EdgeRestoreToDefault();
-                bfp.OperaRestoreToDefault();
+                bfp.OperaRestoreToDefault(keepWhileChromeIsOn: false);
                 // If any call above throws, the catch skips every later step. The Stop calls below
                 // then do not run.
                 bfp.StopEllaLioFilter();

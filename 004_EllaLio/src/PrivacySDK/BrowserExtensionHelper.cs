@@ -222,19 +222,20 @@ namespace PrivacySDK
         }
 
         /// <summary>
-        /// Chrome and Opera share one UA_Intercept row: it is restored only when Opera is off too.
+        /// Chrome and Opera share one UA_Intercept row: switching Chrome off restores it only when
+        /// Opera is off too; the exit, which restores every browser, passes false.
         /// </summary>
-        public void ChromeRestoreToDefault()
+        public void ChromeRestoreToDefault(bool keepWhileOperaIsOn = true)
         {
-            RestoreChromiumUserAgent(ConfigKey.GlobalFGChangesOPERA);
+            RestoreChromiumUserAgent(ConfigKey.GlobalFGChangesOPERA, keepWhileOperaIsOn);
         }
 
         /// <summary>
-        /// Restores the shared UA_Intercept row only when Chrome is off too.
+        /// Restores the shared UA_Intercept row, when switching Opera off only if Chrome is off too.
         /// </summary>
-        public void OperaRestoreToDefault()
+        public void OperaRestoreToDefault(bool keepWhileChromeIsOn = true)
         {
-            RestoreChromiumUserAgent(ConfigKey.GlobalFGChangesCH);
+            RestoreChromiumUserAgent(ConfigKey.GlobalFGChangesCH, keepWhileChromeIsOn);
         }
 
         /// <summary>
@@ -521,14 +522,15 @@ namespace PrivacySDK
         }
 
         /// <summary>
-        /// The default: no user agent and IsRestore true; plug-ins and manual flags stay. Left as
-        /// it is while the other browser reading the row (its GlobalFGChanges key given) is on.
+        /// The default: no user agent and IsRestore true; plug-ins and manual flags stay. With
+        /// keepWhileOtherIsOn, left as it is while the other browser reading the row (its
+        /// GlobalFGChanges key given) is on.
         /// </summary>
-        private void RestoreChromiumUserAgent(string otherBrowserKey)
+        private void RestoreChromiumUserAgent(string otherBrowserKey, bool keepWhileOtherIsOn)
         {
             try
             {
-                if (PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(otherBrowserKey)?.Trim().ToLower() == "true")
+                if (keepWhileOtherIsOn && PrivacyCore.PrivacyCore.Instance.ConfigHelper.GetValue(otherBrowserKey)?.Trim().ToLower() == "true")
                 {
                     return;
                 }

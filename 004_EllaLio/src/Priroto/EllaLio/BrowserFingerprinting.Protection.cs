@@ -55,15 +55,15 @@ namespace Priroto.EllaLio
             return BookChange();
         }
 
-        public bool ChromeRestoreToDefault()
+        public bool ChromeRestoreToDefault(bool keepWhileOperaIsOn = true)
         {
-            Extensions.ChromeRestoreToDefault();
+            Extensions.ChromeRestoreToDefault(keepWhileOperaIsOn);
             return true;
         }
 
-        public bool OperaRestoreToDefault()
+        public bool OperaRestoreToDefault(bool keepWhileChromeIsOn = true)
         {
-            Extensions.OperaRestoreToDefault();
+            Extensions.OperaRestoreToDefault(keepWhileChromeIsOn);
             return true;
         }
 
