@@ -1,38 +1,20 @@
-using System.Windows;
-
 namespace GalveVel
 {
     /// <summary>
-    /// Tells the user a feature needs a higher licence. ShowDialog returns true when the user
-    /// chooses to upgrade (the caller then opens the activation screen), false otherwise.
+    /// Tells the user a feature needs a higher licence: the alert pop-up with "Not now" and
+    /// "Upgrade". ShowDialog returns true when the user chooses to upgrade (the caller then opens
+    /// the activation screen), false otherwise.
     /// </summary>
-    public partial class EllaLio_UpgradePopup : Window
+    public class EllaLio_UpgradePopup : EllaLio_AlertPopup
     {
         /// <summary>
         /// Shows title and message; showCancel adds the "Not now" button.
         /// </summary>
         public EllaLio_UpgradePopup(EllaLioDashboard dashboard, string title, string message, bool showCancel)
+            : base(dashboard, title, message, showCancel)
         {
-            InitializeComponent();
-            Title = txtTitle.Text = title;
-            txtMessage.Text = message;
-            btnCancel.Visibility = showCancel ? Visibility.Visible : Visibility.Collapsed;
-        }
-
-        /// <summary>
-        /// Closes with true.
-        /// </summary>
-        private void btnOK_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = true;
-        }
-
-        /// <summary>
-        /// Closes with false.
-        /// </summary>
-        private void btnCancel_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = false;
+            btnCancel.Content = "Not now";
+            btnOK.Content = "Upgrade";
         }
     }
 }
