@@ -79,14 +79,24 @@ namespace PFNetFilterCS
                 cmd.CommandText = "SELECT * FROM EllaLioEntries where convert(nvarchar(13),EllaLioEntryDate,120)=convert(nvarchar(13),'" + ellaLioEntryDate.ToString("yyyy-MM-dd HH") + "',120) and [ParentURL] like @parentUrl and [ChildURL] like @childUrl";
                 cmd.Parameters.AddWithValue("@parentUrl", (object)parentUrl ?? DBNull.Value);
                 cmd.Parameters.AddWithValue("@childUrl", "%" + childUrl + "%");
-                SqlCeDataReader dr = cmd.ExecuteReader();
-                if (dr.Read())
+                try
                 {
-                    return true;
+                    using (SqlCeDataReader dr = cmd.ExecuteReader())
+                    {
+                        if (dr.Read())
+                        {
+                            return true;
+                        }
+                        else
+                        {
+                            return false;
+                        }
+                    }
                 }
-                else
+                finally
                 {
-                    return false;
+                    cmd.Dispose();
+                    ConnectionClose();
                 }
 
             }
@@ -107,14 +117,24 @@ namespace PFNetFilterCS
                 cmd.CommandText = "SELECT * FROM EllaLioEntries where convert(nvarchar(13),EllaLioEntryDate,120)=convert(nvarchar(13),'" + ellaLioEntryDate.ToString("yyyy-MM-dd HH") + "',120) and [ParentURL] like @parentUrl and [ChildURL] like @childUrl";
                 cmd.Parameters.AddWithValue("@parentUrl", (object)parentUrl ?? DBNull.Value);
                 cmd.Parameters.AddWithValue("@childUrl", (object)childUrl ?? DBNull.Value);
-                SqlCeDataReader dr = cmd.ExecuteReader();
-                if (dr.Read())
+                try
                 {
-                    return true;
+                    using (SqlCeDataReader dr = cmd.ExecuteReader())
+                    {
+                        if (dr.Read())
+                        {
+                            return true;
+                        }
+                        else
+                        {
+                            return false;
+                        }
+                    }
                 }
-                else
+                finally
                 {
-                    return false;
+                    cmd.Dispose();
+                    ConnectionClose();
                 }
 
             }
