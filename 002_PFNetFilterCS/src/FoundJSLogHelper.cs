@@ -76,9 +76,12 @@ namespace PFNetFilterCS
                 // counts as not existing.
                 cmd.Parameters.AddWithValue("@url", (object)URL ?? DBNull.Value);
                 SqlCeDataReader dr = cmd.ExecuteReader();
-                // The reader and connection stay open on both return paths; the next call replaces
-                // conn with a new connection.
-                if (dr.Read())
+                // The reader and connection are closed before either return path.
+                bool found = dr.Read();
+                dr.Dispose();
+                cmd.Dispose();
+                ConnectionClose();
+                if (found)
                 {
                     return true;
                 }
