@@ -38,11 +38,14 @@ namespace EllaLio.CefHandler
                         foreach (var r in regions)
                         {
                             var aRectangle = new Rectangle(r.X, r.Y, r.Width, r.Height);
-                            // The first rectangle seeds the region whatever its Draggable flag, so
-                            // a leading non-draggable rectangle is still added.
+                            // The first draggable rectangle seeds the region; non-draggable
+                            // rectangles before it have nothing to exclude from.
                             if (region == null)
                             {
-                                region = new Region(aRectangle);
+                                if (r.Draggable)
+                                {
+                                    region = new Region(aRectangle);
+                                }
                             }
                             else if (r.Draggable)
                             {
