@@ -819,12 +819,15 @@ namespace EllaLio.CefHelper
             string clipboardData = string.Empty;
             try
             {
-                // The check runs on the calling thread, but the text is read through the window's
+                // The check and the read both run through the window's
                 // dispatcher. Returns empty when there is no text or the read fails.
-                if (Clipboard.ContainsText())
+                MainForm.Dispatcher.Invoke(() =>
                 {
-                    MainForm.Dispatcher.Invoke(() => { clipboardData = Clipboard.GetText(TextDataFormat.Text); });
-                }
+                    if (Clipboard.ContainsText())
+                    {
+                        clipboardData = Clipboard.GetText(TextDataFormat.Text);
+                    }
+                });
             }
             catch (Exception ex)
             {
