@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows.Forms;
 using PrivacyCore;
 
@@ -24,7 +25,20 @@ namespace EllaLio.CefHelper
             {
                 // Any exception from the clipboard call is logged and swallowed, so the JavaScript
                 // caller never sees a failure.
-                Clipboard.SetText(text);
+                var clipboardThread = new Thread(() =>
+                {
+                    try
+                    {
+                        Clipboard.SetText(text);
+                    }
+                    catch (Exception threadEx)
+                    {
+                        PrivacyCore.PrivacyCore.Instance?.LogHelper?.Logger?.Error(threadEx);
+                    }
+                });
+                clipboardThread.SetApartmentState(ApartmentState.STA);
+                clipboardThread.Start();
+                clipboardThread.Join();
             }
             catch (Exception ex)
             {
