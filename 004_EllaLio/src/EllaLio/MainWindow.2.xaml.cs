@@ -668,11 +668,18 @@ namespace EllaLio
                 // The GUID sent here is the same value just stored in the registry, so later
                 // reports can be matched to it.
                 string postData = "InstallDate=" + firstTimeStamp + "&Version=" + GetProductVersion() + "&Location=Elite-18" + "&GUID=" + randomUUid + "&Email=" + getUserEmail;
-                using (WebClient wc = new WebClient())
+                try
                 {
-                    wc.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                    using (WebClient wc = new WebClient())
+                    {
+                        wc.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
 
-                    myParameters = wc.UploadString(URI, postData);
+                        myParameters = wc.UploadString(URI, postData);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Helper.WriteLogEntries(ex, "SetFirstTimestamp");
                 }
                 SetChromeExtEnable();
                 SetFFEnable();
