@@ -246,7 +246,8 @@ namespace EllaLio
         /// <summary>
         /// Replaces the fonts installed last time with a new random set of .ttf files from the
         /// Fonts_Path folder. The count argument is always replaced by a random value from 1 to 5,
-        /// because Random.Next excludes its upper bound.
+        /// because Random.Next excludes its upper bound, lowered to the number of .ttf files in
+        /// the folder when there are fewer.
         /// </summary>
         private bool InstallFonts(int count)
         {
@@ -256,6 +257,7 @@ namespace EllaLio
             List<string> fileList = new List<string>();
             var fonts_Inst_App = "";
             count=GenearateRandomNbr(1,6);
+            count = Math.Min(count, Directory.GetFiles(directoryPath, "*.ttf").Length);
 
 
             // Draws until count distinct file names are picked. A repeated name is skipped without
@@ -315,7 +317,8 @@ namespace EllaLio
                                     // Whatever RemoveFontResource returns, the entry is dropped
                                     // from FontList, so the saved list never keeps a font this
                                     // method tried to remove.
-                                    RemoveFromAppConfig(item.ToString());
+                                    else
+                                        RemoveFromAppConfig(item.ToString());
                                 }
                             }
 
@@ -452,7 +455,8 @@ namespace EllaLio
                                 {
                                     RemoveFromAppConfig(item.ToString());
                                 }
-                                RemoveFromAppConfig(item.ToString());
+                                else
+                                    RemoveFromAppConfig(item.ToString());
                             }
                         }
                     }
@@ -484,7 +488,7 @@ namespace EllaLio
                 var indexOfNextFont = fonts.IndexOf(',', indexOfFont + 1);
                 string fontList = string.Empty;
 
-                if (indexOfFont < 0) indexOfFont = 0;
+                if (indexOfFont < 0) return;
 
                 if (fonts.Contains(","))
                 {
