@@ -345,6 +345,13 @@ namespace EllaLio {
                 Console.WriteLine("VPNNetworkStateCallback: " + VPNNetworkState.ToString() + " APAIStatus:" + vpnApiStatus + Environment.NewLine + network_state);
 
                 vpnNetworkState = Convert.ToInt32(VPNNetworkState.ToString());
+                Dispatcher.Invoke(
+                    new Action(
+                        () => {
+                            vpnNWSInterface(label_state, heading2_state, VPNNetworkState.ToString());
+                        }
+                    )
+                );
                 if (VPNNetworkState.ToString() == "4") {
                     Console.WriteLine("***VPN Activation Successful!!!!");
                     Dispatcher.Invoke(
