@@ -296,8 +296,9 @@ namespace EllaLio
                 int t = fontPath.IndexOf(',', s + 1);
                 String text = string.Empty;
                 // A list without any comma holds a single entry, so it is cleared outright.
+                // The last entry has no comma after it, so the comma before it is removed.
                 if (fontPath.Contains(","))
-                    text = fontPath.Remove(s, (t + 1) - s);
+                    text = t < 0 ? fontPath.Remove(s - 1) : fontPath.Remove(s, (t + 1) - s);
                 else
                     text = "";
                 configKeyHelper.Update("FontList", text);
@@ -323,8 +324,9 @@ namespace EllaLio
 
                 // Picks 1 to 5 fonts, because the upper bound of Random.Next is exclusive.
                 int NumberOfFontsToInstall = GenearateRandomNbr(1, 6);
-                // Duplicates are redrawn without decrementing, so the loop ends only if Fonts_Path
-                // holds at least as many distinct .ttf files as were drawn.
+                // Duplicates are redrawn without decrementing, so the count is first capped at the
+                // number of .ttf files in Fonts_Path.
+                NumberOfFontsToInstall = Math.Min(NumberOfFontsToInstall, new DirectoryInfo(DirPath).GetFiles("*.ttf").Length);
                 while (NumberOfFontsToInstall > 0)
                 {
                     var FileOrDirectoryName = getrandomfileFont(DirPath);
@@ -379,7 +381,8 @@ namespace EllaLio
                                         {
                                             RemoveFromAppConfig(font.ToString());
                                         }
-                                        RemoveFromAppConfig(font.ToString());
+                                        else
+                                            RemoveFromAppConfig(font.ToString());
                                     }
                                 }
                             }
@@ -854,7 +857,7 @@ namespace EllaLio
 
         /// <summary>
         /// DLLs already copied from the source are deleted first, so each run leaves only the newly
-        /// picked set. Duplicate picks are redrawn, so the source needs at least count DLLs.
+        /// picked set. Duplicate picks are redrawn, so count is capped at the number of DLLs in the source.
         /// </summary>
         public void CopyPluginFile(string directoryPath, int count)
         {
@@ -889,6 +892,7 @@ namespace EllaLio
 
                 List<string> copiedFontName = new List<string>();
 
+                count = Math.Min(count, new DirectoryInfo(sourcePath).GetFiles("*.dll").Length);
                 while (count > 0)
                 {
                     var FileOrDirectoryName = getrandomfile(sourcePath);
