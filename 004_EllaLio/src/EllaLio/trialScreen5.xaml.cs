@@ -98,7 +98,7 @@ namespace EllaLio
              try
              {
                  string format = @"^[\w!#$%&'*+\-/=?\^_`{|}~]+(\.[\w!#$%&'*+\-/=?\^_`{|}~]+)*"
-                               + "@" + @"((([\-\w]+\.)+[a-zA-Z]{2,4})|(([0-9]{1,3}\.){3}[0-9]{1,3}))$";
+                               + "@" + @"((([\-\w]+\.)+[a-zA-Z]{2,})|(([0-9]{1,3}\.){3}[0-9]{1,3}))$";
                  bool retVal = System.Text.RegularExpressions.Regex.IsMatch(textBoxEmail.Text, format);
 
                  return retVal;
