@@ -1077,9 +1077,9 @@ namespace GalveVel
                     {
                         directory = strAppPath + @"\Opera Software\Opera Stable\Current Session";
                         DeleteFolderAndFile(directory, false);
-                        directory = strAppPath + @"\Opera Software\Opera Stable\Login Data";
+                        directory = strAppPath + @"\Opera Software\Opera Stable\Top Sites";
                         DeleteFolderAndFile(directory, false);
-                        directory = strAppPath + @"\Opera Software\Opera Stable\Login Data-journal";
+                        directory = strAppPath + @"\Opera Software\Opera Stable\Top Sites-journal";
                         DeleteFolderAndFile(directory, false);
                         directory = strAppPath + @"\Opera Software\Opera Stable\History";
                         DeleteFolderAndFile(directory, false);
@@ -1091,7 +1091,7 @@ namespace GalveVel
                         DeleteFolderAndFile(directory, false);
                         directory = strAppPath + @"\Opera Software\Opera Stable\Last Session";
                         DeleteFolderAndFile(directory, false);
-                        directory = strAppPath + @"\Opera Software\Opera Stable\Local State";
+                        directory = strAppPath + @"\Opera Software\Opera Stable\Shortcuts";
                         DeleteFolderAndFile(directory, false);
                         directory = strAppPath + @"\Opera Software\Opera Stable\default_partner_content";
                         DeleteFolderAndFile(directory, false);
