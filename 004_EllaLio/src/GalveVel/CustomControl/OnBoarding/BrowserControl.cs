@@ -14,14 +14,14 @@ namespace GalveVel.CustomControl.OnBoarding
     public class BrowserControl : Control
     {
         /// <summary>
-        /// The icon glyph shown on the card. It has no default enum value, so set it before the
+        /// The icon glyph shown on the card. It defaults to the enum's zero value, so set it before the
         /// template shows it.
         /// </summary>
         public static readonly DependencyProperty BrowserIconProperty = DependencyProperty.Register(
             nameof(BrowserIcon),
             typeof(FontAwesomeIcon),
             typeof(BrowserControl),
-            new PropertyMetadata(null));
+            new PropertyMetadata(default(FontAwesomeIcon)));
 
         public FontAwesomeIcon BrowserIcon
         {
