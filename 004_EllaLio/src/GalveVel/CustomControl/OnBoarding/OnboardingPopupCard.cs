@@ -192,18 +192,18 @@ namespace GalveVel.CustomControl.OnBoarding
         }
 
         /// <summary>
-        /// Registered with type string and an empty-string default, while the CLR wrapper reads and
-        /// writes NotificationsType.
+        /// Registered with type NotificationsType and its default value, matching the CLR wrapper,
+        /// which reads and writes NotificationsType.
         /// </summary>
         public static readonly DependencyProperty CardTypeProperty = DependencyProperty.Register(
             nameof(CardType),
-            typeof(string),
+            typeof(NotificationsType),
             typeof(OnboardingPopupCard),
-            new PropertyMetadata(string.Empty));
+            new PropertyMetadata(default(NotificationsType)));
 
         /// <summary>
-        /// The getter casts the stored value straight to NotificationsType. Reading it while the
-        /// registered empty-string default is still in place would fail that cast.
+        /// The getter casts the stored value straight to NotificationsType, which the registered
+        /// type and default always hold.
         /// </summary>
         public NotificationsType CardType
         {
