@@ -109,9 +109,8 @@ namespace GalveVel.CustomControl
         {
             try
             {
-                // This is true on any mouse-up while the right button is up, so a left click also
-                // opens the menu.
-                if (e.RightButton == MouseButtonState.Released)
+                // The menu opens only when the right button itself is released.
+                if (e.ChangedButton == MouseButton.Right && e.RightButton == MouseButtonState.Released)
                 {
                     ContextMenu contextMenu = FindResource("RightClickContextMenu") as ContextMenu;
                     contextMenu.PlacementTarget = sender as Xceed.Wpf.Toolkit.WatermarkTextBox;
