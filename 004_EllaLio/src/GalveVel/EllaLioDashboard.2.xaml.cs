@@ -205,9 +205,11 @@ namespace GalveVel
                 {
                     try
                     {
-                        // The extension ID in browser.Value is checked with the Chrome check
-                        // whatever the browser key is.
-                        bool browserToBeRefreshed = bfp.IsChromeExtensionEnabled(browser.Value);
+                        // The extension ID in browser.Value is checked with the check that
+                        // matches the browser key.
+                        bool browserToBeRefreshed = browser.Key == AllowedBrowsers.MozillaFirefox ? bfp.IsFirefoxExtensionEnabled(browser.Value)
+                            : browser.Key == AllowedBrowsers.Opera ? bfp.IsOperaExtensionEnabled(browser.Value)
+                            : bfp.IsChromeExtensionEnabled(browser.Value);
 
                         if (browserToBeRefreshed)
                         {
@@ -526,9 +528,9 @@ namespace GalveVel
             bool? popupResult = false;
             try
             {
-                // BeginInvoke queues the dialog and returns straight away, so popupResult is
-                // returned before ShowDialog runs and is always the initial false.
-                Dashboard.Dispatcher.BeginInvoke(new Action(() =>
+                // Invoke blocks until the dialog closes, so popupResult holds the dialog's
+                // result when it is returned.
+                Dashboard.Dispatcher.Invoke(new Action(() =>
                 {
 
                     EllaLio_PromptPopup ellaLio_PromptPopup = new EllaLio_PromptPopup(functionality, Dashboard, languageDictionary, header1Text, header2Text, header3Text, inputGhostText, buttonContentText) { Owner = Dashboard };
