@@ -98,16 +98,16 @@ namespace GalveVel
 
 				// A blank stored value is read as 0 instead of failing the conversion.
 				TotalDataEncrypted = string.IsNullOrWhiteSpace(appSettingKeys[ConfigKey.TotalDataEncrypted]) ? 0 : Convert.ToDouble(appSettingKeys[ConfigKey.TotalDataEncrypted]);
-				// A null value converts to 0, but an empty or non-numeric string throws. That
+				// A blank value is read as 0, but a non-numeric string throws. That
 				// exception goes to the outer catch, which skips the remaining assignments and the
 				// cookie count refresh.
-				TotalCookieCleared = Convert.ToInt32(appSettingKeys[ConfigKey.TotalCookiesCleared]);
+				TotalCookieCleared = string.IsNullOrWhiteSpace(appSettingKeys[ConfigKey.TotalCookiesCleared]) ? 0 : Convert.ToInt32(appSettingKeys[ConfigKey.TotalCookiesCleared]);
 				CookiesLastCleared = appSettingKeys[ConfigKey.CookiesLastCleared];
 
                 // The weekly figure is set only if the My Tracks view model exists. Otherwise the
                 // stored value is ignored here.
                 if (MyTracksTabViewModel != null)
-				    MyTracksTabViewModel.CookieClearedByWeek = Convert.ToInt32(appSettingKeys[ConfigKey.CookieClearedByWeek]);
+				    MyTracksTabViewModel.CookieClearedByWeek = string.IsNullOrWhiteSpace(appSettingKeys[ConfigKey.CookieClearedByWeek]) ? 0 : Convert.ToInt32(appSettingKeys[ConfigKey.CookieClearedByWeek]);
 
 				// During launch the count is built per browser so partial totals appear early.
 				// Otherwise a single helper call supplies the whole total in one step.
