@@ -157,6 +157,7 @@ namespace EllaLio.Tests
         public void EmailCheckAndEpochConversions()
         {
             Assert.True(Core.Instance.CommonHelper.EmailValid("user.name@example.com"));
+            Assert.True(Core.Instance.CommonHelper.EmailValid("user@example.online"));
             Assert.False(Core.Instance.CommonHelper.EmailValid("user@"));
 
             DateTime local = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime();

@@ -265,7 +265,7 @@ namespace GalveVel.ModelHelper
             if (string.IsNullOrEmpty(email)) return false;
             try
             {
-                string pattern = @"^[\w-_]+(\.[\w-_]+)*@((([\-\w]+\.)+[a-zA-Z]{2,4})|(([0-9]{1,3}\.){3}[0-9]{1,3}))$";
+                string pattern = @"^[\w\-_]+(\.[\w\-_]+)*@((([\-\w]+\.)+[a-zA-Z]{2,})|(([0-9]{1,3}\.){3}[0-9]{1,3}))$";
                 bool status = System.Text.RegularExpressions.Regex.IsMatch(email, pattern);
                 return status;
             }
