@@ -30,11 +30,11 @@ namespace GalveVel.ModelHelper
 
         [PreserveSig]
         void Clone(
-            [MarshalAs(UnmanagedType.IUnknown)] object ppenum);
+            [MarshalAs(UnmanagedType.IUnknown)] out object ppenum);
 
         [PreserveSig]
         void SetFilter(
-            ref string poszFilter,
+            [MarshalAs(UnmanagedType.LPWStr)] string poszFilter,
             uint dwFlags);
     }
 
@@ -49,24 +49,24 @@ namespace GalveVel.ModelHelper
     {
         [PreserveSig]
         void AddUrl(
-            ref string pocsUrl,
-            ref string pocsTitle,
+            [MarshalAs(UnmanagedType.LPWStr)] string pocsUrl,
+            [MarshalAs(UnmanagedType.LPWStr)] string pocsTitle,
             uint dwFlags);
 
         [PreserveSig]
         void DeleteUrl(
-            ref string pocsUrl,
+            [MarshalAs(UnmanagedType.LPWStr)] string pocsUrl,
             uint dwFlags);
 
         [PreserveSig]
         void QueryUrl(
-            ref string pocsUrl,
+            [MarshalAs(UnmanagedType.LPWStr)] string pocsUrl,
             uint dwFlags,
             ref STATURL lpSTATURL);
 
         [PreserveSig]
         void BindToObject(
-            ref string pocsUrl,
+            [MarshalAs(UnmanagedType.LPWStr)] string pocsUrl,
             System.IntPtr riid,
             [MarshalAs(UnmanagedType.IUnknown)] out object ppvOut);
 
