@@ -382,9 +382,10 @@ namespace GalveVel.ViewModels
                                 // Copies only the first TotalLatestTrackingActivity entries. The
                                 // header and category are localized here, while CategoryType keeps
                                 // the raw category.
+                                var latestTrackingActivity = new ObservableCollection<TrackingDetails>();
                                 for (int i = 0; i < TotalLatestTrackingActivity; i++)
                                 {
-                                    LatestTrackingActivity.Add(new TrackingDetails
+                                    latestTrackingActivity.Add(new TrackingDetails
                                     {
                                         TrackHeader = ellaLioHelper.GetLocalizedTrackHeader(prev.Result[i].Category, prev.Result[i].IsBlocked),
                                         Category = ellaLioHelper.GetLocalizedCategory(prev.Result[i].Category),
@@ -395,6 +396,7 @@ namespace GalveVel.ViewModels
                                         TrackingSource = prev.Result[i].TrackingSource
                                     });
                                 }
+                                LatestTrackingActivity = latestTrackingActivity;
                                 SelectedTrackingActivity = LatestTrackingActivity.FirstOrDefault();
                                 // Paging restarts at page 1 each time the list is rebuilt.
                                 TrackingActivitySelectedIndex = 1;
