@@ -1371,6 +1371,7 @@ namespace GalveVel.ViewModels
             {
                 if (isEnable)
                 {
+                    AllowedBrowsers? browser = extensionId == Constants.ConfigKey.ChromeExtensionID ? AllowedBrowsers.GoogleChrome : extensionId == Constants.ConfigKey.FirefoxExtensionID ? AllowedBrowsers.MozillaFirefox : extensionId == Constants.ConfigKey.OperaExtensionID ? AllowedBrowsers.Opera : this.browser;
                     bool isExtensionknown;
                     // The assignment inside the condition makes isExtensionknown true when the
                     // extension is not yet enabled.
