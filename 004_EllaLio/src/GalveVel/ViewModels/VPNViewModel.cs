@@ -1429,7 +1429,7 @@ namespace GalveVel.ViewModels
                             CurrentRetryIndex +=1;
                             UIUpdate_InProgress();
                             if (!LogCancellationTokenSource.IsCancellationRequested)
-                                ConnectToEndpointAction(ipRequestedForConnect);
+                                ConnectToEndpointAction(_VPNEndpoints?.FirstOrDefault(f => f.ip == ipRequestedForConnect)?.location);
                         }
                     }
                     fileStream.Close();
@@ -1535,7 +1535,7 @@ namespace GalveVel.ViewModels
 
         /// <summary>
         /// Reacts to network changes by reading the public IP while the TAP adapter is up. The
-        /// check body runs only when this call comes less than 5 seconds after the previous one.
+        /// check body runs only when this call comes at least 5 seconds after the previous one.
         /// The timestamp at the end is refreshed on every call, whether or not the check ran.
         /// </summary>
         void CheckVPNStatus()
@@ -1543,7 +1543,7 @@ namespace GalveVel.ViewModels
             try
             {
                 var secFromLastExecCount = (DateTime.Now - this.lastExecutionVPNStatus).TotalSeconds;
-                if (secFromLastExecCount < 5) //To handle the consecutive execution within split seconds
+                if (secFromLastExecCount >= 5) //To handle the consecutive execution within split seconds
                 {
                     Task.Factory.StartNew(() =>
                     {
