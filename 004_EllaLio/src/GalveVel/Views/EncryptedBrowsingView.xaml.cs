@@ -57,7 +57,7 @@ namespace GalveVel.Views
             // Resumes the visual state on startup when the last saved state was connected ("4") or
             // connect-at-start is set. Convert.ToBoolean throws on a non-boolean value, and an
             // empty value is treated as false.
-            if (Convert.ToString(appConfigKeys[ConfigKey.VpnNetworkState]) == "4" || Convert.ToBoolean(appConfigKeys[ConfigKey.IsVPNToConnectAtStart]))
+            if (Convert.ToString(appConfigKeys[ConfigKey.VpnNetworkState]) == "4" || (!string.IsNullOrEmpty(appConfigKeys[ConfigKey.IsVPNToConnectAtStart]) && Convert.ToBoolean(appConfigKeys[ConfigKey.IsVPNToConnectAtStart])))
             {
                 // If a connection attempt is already running, the spinning animation is shown.
                 // Otherwise the screen shows the disconnected state.
@@ -100,6 +100,8 @@ namespace GalveVel.Views
             string comboText = string.Empty;
             string endpointip = string.Empty;
 
+            if (viewModel == null)
+                viewModel = DataContext as EncryptedBrowsingViewModel;
             comboText = viewModel?.SelectedVPNLocation;
 
             // A missing selection, or a placeholder whose text contains "retrieving", means
@@ -593,6 +595,8 @@ namespace GalveVel.Views
                 string path = key.GetValue("InstallLocation").ToString();
                 path = path.Replace("\"", "");
                 path = path + "\\openvpn\\x86\\";
+                certVpnPath = path + "ellalio.ovpn";
+                vpnPath = path + "openvpn.exe";
 
                 // --log sends the client's output to the file that TailVPNLog reads. --service
                 // CloseEllaLioVPN 0 names an exit event the client watches, so another component
