@@ -110,6 +110,8 @@ namespace System.Windows.Forms
             // The outline is drawn at the full width and height, so its right and bottom edges
             // land one pixel past the filled area.
             e.Graphics.DrawRectangle(borderPen, 0, 0, rect.Width, rect.Height);
+            borderPen.Dispose();
+            blackHighlightedColor.Dispose();
 
             // Only the left side gets a border, 3 pixels wide in the highlight color, which draws
             // the red marker beside the selected item; the other three sides have zero width.
