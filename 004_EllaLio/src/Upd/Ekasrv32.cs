@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Collections.Generic;
 using System.Windows;
 using System.Runtime.InteropServices;
 
@@ -70,6 +71,8 @@ namespace Upd
         public delegate void cbResultProcUpd(UInt16 nType, UInt16 nMode, string strParameter);
         public delegate void evResultProcUpd(int nType, int nMode, string strParameter);
         private static cbResultProcUpd fnCallBackUpd;
+        // Every delegate handed to the native library stays referenced here for the life of the process.
+        private static readonly List<cbResultProcUpd> passedCallBacks = new List<cbResultProcUpd>();
         private evResultProcUpd LastResultProcUpd;
 
         private UInt32 m_lKeyID;
@@ -482,6 +485,11 @@ namespace Upd
                 OnResultUpd += Event;
 
                 GC.KeepAlive(OnResultUpd);
+                lock (passedCallBacks)
+                {
+                    if (fnCallBackUpd != null && !passedCallBacks.Contains(fnCallBackUpd))
+                        passedCallBacks.Add(fnCallBackUpd);
+                }
 
                 InitResProp();
                 if (isProcess64())
