@@ -635,7 +635,7 @@ namespace GalveVel
                         response = client.UploadString(uri, data);
                     }
                 }
-                // TO-15100: GUID generation for existing users (those who is installed V1.2 and not yet updated to V1.3)
+                // GUID generation for existing users (those who is installed V1.2 and not yet updated to V1.3)
                 if (keyThree != null && keyThree.GetValue(IPMConfig.epochAtInstall) == null)
                 {
                     UpdateEpochAtInstallForGuidExists(keyThree);
@@ -662,8 +662,8 @@ namespace GalveVel
                 RegistryKey keyThree = Registry.CurrentUser.OpenSubKey(RegistryPath.UninstallEllaLioTimeVersionPath, true);
                 if (keyThree == null)
                     keyThree = Registry.CurrentUser.CreateSubKey(RegistryPath.UninstallEllaLioTimeVersionPath);
-                // Task/Changes : If GUID is null or Blank or 4000-4200, create new unique GUID
-                // #TO-7247 changes (GA Id like 4000-4200 is assigned for new or freemium user), to identify the user after registration we are creating unique ID
+                // If GUID is null or Blank or 4000-4200, create new unique GUID
+                // A GA Id like 4000-4200 is assigned for a new or freemium user; to identify the user after registration we are creating unique ID
                 // We should assign Unique id only for guid with 4000-4200
                 if (keyThree != null && string.IsNullOrWhiteSpace(Convert.ToString(keyThree.GetValue("GUID"))))
                 {
@@ -685,7 +685,7 @@ namespace GalveVel
                     string GUID = GetRandomString();
                     keyThree.SetValue("GUID", GUID);
                 }
-                // TO-15100: GUID generation for existing users (those who is installed V1.2 and not yet updated to V1.3)
+                // GUID generation for existing users (those who is installed V1.2 and not yet updated to V1.3)
                 if (keyThree != null && keyThree.GetValue(IPMConfig.epochAtInstall) == null)
                 {
                     UpdateEpochAtInstallForGuidExists(keyThree);
