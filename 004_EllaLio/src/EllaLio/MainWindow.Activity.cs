@@ -23,9 +23,9 @@ namespace EllaLio
       try
       {
         txtVPNStatus.Text = "Deactivating...";
-        txtVPNStatus.Foreground = (System.Windows.Media.Brush)(new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)(System.Windows.Media.ColorConverter.ConvertFromString("#FF002EFF"))));
+        txtVPNStatus.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FF002EFF"));
         lblVPNProtection.Text = "Deactivating VPN Protection...";
-        lblVPNProtection.Foreground = (System.Windows.Media.Brush)(new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)(System.Windows.Media.ColorConverter.ConvertFromString("#FF002EFF"))));
+        lblVPNProtection.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FF002EFF"));
         imgVPNEnabled.Visibility = System.Windows.Visibility.Hidden;
         imgVPNActivating.Visibility = System.Windows.Visibility.Visible;
         // Stops the connecting timer so it does not change the status while deactivation runs.
@@ -46,9 +46,9 @@ namespace EllaLio
             // UI thread, the window does not respond during that time.
             System.Threading.Thread.Sleep(1000);
             txtVPNStatus.Text = "Not Connected";
-            txtVPNStatus.Foreground = (System.Windows.Media.Brush)(new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)(System.Windows.Media.ColorConverter.ConvertFromString("#FFC91C2A"))));
+            txtVPNStatus.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFC91C2A"));
             lblVPNProtection.Text = "VPN Protection is not Enabled";
-            lblVPNProtection.Foreground = (System.Windows.Media.Brush)(new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)(System.Windows.Media.ColorConverter.ConvertFromString("#FFC91C2A"))));
+            lblVPNProtection.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFC91C2A"));
             imgVPNDisabled.Visibility = System.Windows.Visibility.Visible;
             imgVPNEnabled.Visibility = System.Windows.Visibility.Hidden;
             imgVPNActivating.Visibility = System.Windows.Visibility.Hidden;

@@ -104,7 +104,7 @@ namespace System.Windows.Forms
 
             if (e?.Item?.Enabled == true)
             {
-                e.Graphics.FillRectangle(blackHighlightedColor, (RectangleF) rect);
+                e.Graphics.FillRectangle(blackHighlightedColor, rect);
             }
 
             // The outline is drawn at the full width and height, so its right and bottom edges
