@@ -864,10 +864,10 @@ namespace EllaLio
             try
             {
 
-                string Str2 = "";
-                Str2 = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                string Str3 = @"\Mozilla\Plugins";
-                string FireFox_Plugin_Path = Str2 + @"\" + @Str3;
+                string appDataFolder = "";
+                appDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string pluginsSubfolder = @"\Mozilla\Plugins";
+                string FireFox_Plugin_Path = appDataFolder + @"\" + pluginsSubfolder;
 
                 var sourcePath = directoryPath;
                 var destinationPath = FireFox_Plugin_Path;
@@ -1688,10 +1688,10 @@ namespace EllaLio
                 try
                 {
                     String PluginPath = configKeyHelper.GetAppValue("FF_PluginPath");
-                    string Str2 = "";
-                    Str2 = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-                    string Str3 = @"\AppData\Roaming\Mozilla\Plugins";
-                    string FireFox_Plugin_Path = Str2 + @"\" + @Str3;
+                    string userProfileFolder = "";
+                    userProfileFolder = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+                    string pluginsSubfolder = @"\AppData\Roaming\Mozilla\Plugins";
+                    string FireFox_Plugin_Path = userProfileFolder + @"\" + pluginsSubfolder;
                     if (Directory.Exists(FireFox_Plugin_Path))
                     {
 
