@@ -348,7 +348,7 @@ namespace GalveVel.ViewModels
             {
                 bfp = new BrowserFingerprinting();
                 // A fresh empty collection is bound first, so the UI shows nothing rather than
-                // stale entries until the task fills it.
+                // stale entries until the task replaces it.
                 LatestTrackingActivity = new ObservableCollection<TrackingDetails>();
                 Task<List<TrackingDetails>>.Factory.StartNew(() =>
                 {
