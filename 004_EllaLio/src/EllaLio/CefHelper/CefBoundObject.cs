@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using System.Windows.Forms;
 using PrivacyCore;
 
@@ -25,20 +24,7 @@ namespace EllaLio.CefHelper
             {
                 // Any exception from the clipboard call is logged and swallowed, so the JavaScript
                 // caller never sees a failure.
-                var clipboardThread = new Thread(() =>
-                {
-                    try
-                    {
-                        Clipboard.SetText(text);
-                    }
-                    catch (Exception threadEx)
-                    {
-                        PrivacyCore.PrivacyCore.Instance?.LogHelper?.Logger?.Error(threadEx);
-                    }
-                });
-                clipboardThread.SetApartmentState(ApartmentState.STA);
-                clipboardThread.Start();
-                clipboardThread.Join();
+                MainForm.Dispatcher.Invoke(() => Clipboard.SetText(text));
             }
             catch (Exception ex)
             {
