@@ -207,9 +207,7 @@ namespace GalveVel
                     {
                         // The extension ID in browser.Value is checked with the check that
                         // matches the browser key.
-                        bool browserToBeRefreshed = browser.Key == AllowedBrowsers.MozillaFirefox ? bfp.IsFirefoxExtensionEnabled(browser.Value)
-                            : browser.Key == AllowedBrowsers.Opera ? bfp.IsOperaExtensionEnabled(browser.Value)
-                            : bfp.IsChromeExtensionEnabled(browser.Value);
+                        bool browserToBeRefreshed = ellaLioHelper.IsBrowserExtensionEnabled(browser.Key, browser.Value);
 
                         if (browserToBeRefreshed)
                         {
