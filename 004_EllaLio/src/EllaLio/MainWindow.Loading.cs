@@ -617,7 +617,7 @@ namespace EllaLio
                 RegistryKey guidReg = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\TimenVersion");
                 string getUserEmail = configKeyHelper.GetAppValue("UserEmail");
                 var guid = guidReg.GetValue("GUID").ToString();
-                string URI = "http://203.0.113.10/reportrevwire.php";
+                string URI = "https://203.0.113.10/reportrevwire.php";
                 // appSettings ReportServerBaseUrl, when set, points this report at another server.
                 if (!string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"]))
                 {
@@ -658,7 +658,7 @@ namespace EllaLio
                 configRegKey.SetValue("GUID", randomUUid);
                 configRegKey.SetValue("ActNowSeen", "0");
                 configRegKey.SetValue("TrackingAttempts", "0");
-                string URI = "http://203.0.113.10/reportfirstrun.php";
+                string URI = "https://203.0.113.10/reportfirstrun.php";
                 // appSettings ReportServerBaseUrl, when set, points this report at another server.
                 if (!string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["ReportServerBaseUrl"]))
                 {

@@ -626,7 +626,7 @@ namespace GalveVel
                     keyThree.SetValue(IPMConfig.epochForNextIPM, (DateTime.UtcNow.AddSeconds(IPMConfig.FirstLaunchWait) - new DateTime(1970, 1, 1)).TotalSeconds);
                     ipmHelper.SyncIPMTimer();
 
-                    string uri = @"http://203.0.113.10/reportfirstrun.php";
+                    string uri = @"https://203.0.113.10/reportfirstrun.php";
                     string response = "";
                     string data = "InstallDate=" + HttpUtility.UrlEncode(firstTimestamp) + "&Version=" + GetProductVersion() + "&Location=Elite-18" + "&GUID=" + GUID + "&Email=" + HttpUtility.UrlEncode(userEmail);
                     using (WebClient client = new WebClient())
