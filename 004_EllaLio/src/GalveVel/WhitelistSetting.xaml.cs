@@ -20,9 +20,8 @@ namespace GalveVel
         private MainWindow UniMainWindow;
         private ResXResourceSet resxSet;
         /// <summary>
-        /// The whitelist file is read once, when the window is built. The ListView_SelectionChanged
-        /// handler adds these stale lines, so entries added or deleted later in the session are not
-        /// reflected in this array.
+        /// The whitelist file as last read by ListView_Open, so entries added or deleted in the
+        /// session are reflected in this array.
         /// </summary>
         String[] CookieWhitelist = File.ReadAllLines(Directory.GetParent(Environment.GetEnvironmentVariable("TEMP")).FullName + @"\Ellalio\EllaLioFiles\CookieWhitelist.txt").ToArray();
         ConfigKeyHelper configKeyHelper = new ConfigKeyHelper();
@@ -231,8 +230,7 @@ namespace GalveVel
         }
 
         /// <summary>
-        /// Appends every line from the snapshot read at construction as a raw string each time the
-        /// selection changes, so items accumulate alongside the ListViewItem entries.
+        /// Adds, as a ListViewItem, each line of the last read file that is not shown yet.
         /// </summary>
         private void ListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -243,7 +241,8 @@ namespace GalveVel
             {
                 try
                 {
-                    WhitelistView.Items.Add(i);
+                    if (!WhitelistView.Items.Cast<ListViewItem>().Any(x => (string)x.Content == i))
+                        WhitelistView.Items.Add(new ListViewItem() { Content = i });
                 }
                 catch (Exception ex)
                 {
@@ -263,6 +262,7 @@ namespace GalveVel
             String UserTEMP = Directory.GetParent(Environment.GetEnvironmentVariable("TEMP")).FullName;
 
             string[] whitelistfull = File.ReadAllLines(UserTEMP + @"\Ellalio\EllaLioFiles\CookieWhitelist.txt").ToArray();
+            CookieWhitelist = whitelistfull;
 
             foreach (String i in whitelistfull)
             {
