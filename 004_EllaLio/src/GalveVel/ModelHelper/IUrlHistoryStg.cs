@@ -59,7 +59,7 @@ namespace GalveVel.ModelHelper
             uint dwFlags);
 
         [PreserveSig]
-        void QueryUrl(
+        int QueryUrl(
             [MarshalAs(UnmanagedType.LPWStr)] string pocsUrl,
             uint dwFlags,
             ref STATURL lpSTATURL);
